@@ -1,0 +1,105 @@
+using System;
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Android.Runtime;
+using AsyncAwaitBestPractices;
+using Geode.Core.IoC;
+using Geode.Droid.ViewModels;
+using SELVEREN.Common.Logging;
+using Mvvm.Core;
+using Exception = System.Exception;
+
+#pragma warning disable 1591
+
+namespace Geode.Droid
+{
+    [Application]
+    public class App : Application, Application.IActivityLifecycleCallbacks
+    {
+        private ILogger _logger;
+
+        private IMockLocationProvider _mockLocationProvider;
+
+        private static App instance;
+
+        public App(IntPtr handle, JniHandleOwnership transfer)
+            : base(handle, transfer)
+        {
+
+        }
+
+        public static Activity CurrentActivity { get; private set; }
+
+        public static IAppServiceContainer IoC { get; private set; }
+
+        public static Context GetContext() => instance;
+
+        private void Initialize()
+        {
+            // Geode.Core initialization
+            IoC = MainModule.Initialize(new DroidPlatformServices());
+            _logger = IoC.Get<ILogger>();
+
+            // Setup global error handling
+            SafeFireAndForgetExtensions.Initialize(false);
+            SafeFireAndForgetExtensions.SetDefaultExceptionHandling(e =>
+                {
+                    // With no logger, the error is dropped rather than thrown inside the handler.
+                    _logger?.Error(e.Message, e);
+                });
+
+            // Initialize Mock Location Provider
+            _mockLocationProvider = IoC.Get<IMockLocationProvider>();
+        }
+
+        public void OnActivityCreated(Activity activity, Bundle savedInstanceState)
+        {
+            // Set on create, start and resume but never cleared, so a destroyed activity can
+            // remain here.
+            CurrentActivity = activity;
+        }
+
+        public void OnActivityDestroyed(Activity activity)
+        {
+
+        }
+
+        public void OnActivityPaused(Activity activity)
+        {
+
+        }
+
+        public void OnActivityResumed(Activity activity)
+        {
+            CurrentActivity = activity;
+        }
+             
+        public void OnActivitySaveInstanceState(Activity activity, Bundle outState)
+        {
+
+        }
+             
+        public void OnActivityStarted(Activity activity)
+        {
+            CurrentActivity = activity;
+        }
+             
+        public void OnActivityStopped(Activity activity)
+        {
+
+        }
+
+        public override void OnCreate()
+        {
+            RegisterActivityLifecycleCallbacks(this);
+            // Until this line runs, GetContext returns null.
+            instance = this;
+
+            // IoC and the logger are set before OnCreate returns, so later activities can rely on
+            // them.
+            Initialize();
+            base.OnCreate();
+        }
+    }
+}

@@ -1,0 +1,19 @@
+namespace GARRINIX
+{
+    /// <summary>
+    /// Immutable snapshot of one battery's charge percentage, status code and id.
+    /// </summary>
+    public class BatteryInfo
+    {
+        public int Percentage { get; }
+        public int Status { get; }
+        public int Id { get; }
+
+        public BatteryInfo(int percentage, int status, int id)
+        {
+            this.Percentage = percentage;
+            this.Status = status;
+            this.Id = id;
+        }
+    }
+}

@@ -1,0 +1,20 @@
+namespace GARRINIX.Devices.Configurations
+{
+    /// <summary>
+    /// Keyboard layout suggested when editing a text setting.
+    /// </summary>
+    public enum InputScope
+    {
+        Default = 0,
+        Ascii,
+        NumbersAndPunctuation,
+        Url,
+        NumberPad,
+        PhonePad,
+        NamePhonePad,
+        Email,
+        DecimalPad,
+        Password,
+        AsciiNumPad
+    }
+}

@@ -1,0 +1,10 @@
+namespace GARRINIX.Devices
+{
+    /// <summary>
+    /// A locator whose positions come from NMEA sentences.
+    /// </summary>
+    public interface INmeaGeoLocator : IGeoLocator
+    {
+        INmeaProcessor NmeaProcessor { get; }
+    }
+}
