@@ -16,5 +16,6 @@ namespace Geode.Core.Model
             Kml,
             [Description("KMZ File")]
             Kmz,
+            NotSpecified,
         }
 }

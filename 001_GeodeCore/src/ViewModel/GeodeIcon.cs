@@ -30,6 +30,17 @@ namespace Geode.Core.ViewModel
         Export,
         SelectAll,
         Close,
-        AccessPointNetwork
+        AccessPointNetwork,
+        Bolt,
+        Gnss,
+        Receiver,
+        CpsBaseStationOn,
+        CpsSingle,
+        NetworkRtk,
+        RoverStationMovingBaseStationSendingCorrections,
+        MagnaOff,
+        MagnaOn,
+        Settings,
+        Task
     }
 }

@@ -10,7 +10,6 @@ using GARRINIX.Devices;
 using GARRINIX.Devices.Configurations;
 using GARRINIX.Devices.Hemisphere;
 using GARRINIX.Nmea;
-using GARRINIX.Ntrip.Requests;
 using GARRINIX.Positioning;
 using Microsoft.AppCenter.Analytics;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using GARRINIX.Devices.Configurations;
 using GARRINIX.Devices.Hemisphere.PELNERO;
-using GARRINIX.Devices.Hemisphere.PELNERO.JShow;
 using GARRINIX.Properties;
 
 namespace GARRINIX.Devices.Hemisphere

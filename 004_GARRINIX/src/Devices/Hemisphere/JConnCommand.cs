@@ -1,4 +1,3 @@
-using GARRINIX.Localization;
 using SELVEREN.Common.Logging;
 using System;
 using System.Collections.Generic;

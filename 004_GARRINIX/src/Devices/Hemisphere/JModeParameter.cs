@@ -1,8 +1,5 @@
-using GARRINIX.Localization;
 using System;
-using GARRINIX.Helpers;
 using GARRINIX.Devices.Configurations;
-using GARRINIX.Devices.Hemisphere.Helpers;
 using GARRINIX.Devices;
 using GARRINIX.Devices.Hemisphere;
 using SELVEREN.Common.Logging;

@@ -1,7 +1,6 @@
 using SELVEREN.Common.Logging;
 using System;
 using System.Collections.Generic;
-using GARRINIX.Localization;
 
 namespace GARRINIX.Devices.Hemisphere
 {

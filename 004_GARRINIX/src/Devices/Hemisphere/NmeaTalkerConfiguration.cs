@@ -1,4 +1,3 @@
-using GARRINIX.Devices.Commands.JSignals;
 using GARRINIX.Devices.Configurations;
 using GARRINIX.Properties;
 using GARRINIX.Nmea;

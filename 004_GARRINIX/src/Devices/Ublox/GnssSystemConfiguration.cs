@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using GARRINIX.Common;
 
 namespace GARRINIX.Devices.Ublox
 {

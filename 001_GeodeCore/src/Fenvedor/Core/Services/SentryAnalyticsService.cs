@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
-using Fenvedor.Core.Model;
+using Geode.Core.Model;
 using Sentry;
 
-namespace Fenvedor.Core.Services
+namespace Geode.Core.Services
 {
     public abstract partial class SentryAnalyticsService : IAnalytics
     {

@@ -1,12 +1,12 @@
 using System;
 using AsyncAwaitBestPractices;
-using Fenvedor.Core.Model;
+using Geode.Core.Model;
 using GARRINIX.Devices;
 using Mvvm.Core.Notification;
 using ILogger = SELVEREN.Common.Logging.ILogger;
-using Resources = Fenvedor.Core.Properties.Resources;
+using Resources = Geode.Core.Properties.Resources;
 
-namespace Fenvedor.Core.Services
+namespace Geode.Core.Services
 {
     public class TcpServerService : ITcpServerService, IDisposable
     {

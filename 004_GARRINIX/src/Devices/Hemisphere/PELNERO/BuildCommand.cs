@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using SELVEREN.Common.Logging;
-using GARRINIX.Devices.Hemisphere.PELNERO.Messages;
 
 namespace GARRINIX.Devices.Hemisphere.PELNERO
 {
