@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using Geode.Core.Storage;
 using SELVEREN.Common.Core.Units;
 using Newtonsoft.Json;
 

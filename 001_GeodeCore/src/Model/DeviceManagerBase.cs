@@ -7,10 +7,8 @@ using AsyncAwaitBestPractices;
 using Geode.Core.Model;
 using GalaSoft.MvvmLight.Messaging;
 using SELVEREN.Common;
-using SELVEREN.Common.Events;
 using SELVEREN.Common.IO.Ports;
 using SELVEREN.Common.Logging;
-using SELVEREN.Common.ViewModel;
 using GARRINIX.Devices;
 using GARRINIX.Devices.Commands;
 using GARRINIX.Devices.Hemisphere;
@@ -19,7 +17,6 @@ using Mvvm.Core;
 using Mvvm.Core.Notification;
 using Mvvm.Core.ViewModel;
 
-using Geode.Core.DependencyInjection;
 using Geode.Core.Properties;
 using GARRINIX.Devices.Geode.BluetoothFirmware;
 

@@ -2,7 +2,6 @@ using SELVEREN.Common;
 using SELVEREN.Common.Logging;
 using GARRINIX.Devices;
 using GARRINIX.Devices.Configurations;
-using GARRINIX.Devices.GNSS;
 using GARRINIX.Devices.Hemisphere;
 using Mvvm.Core.Notification;
 using Newtonsoft.Json;

@@ -1,5 +1,4 @@
 using System;
-using Geode.Core.Serialization;
 using GARRINIX.Geometry;
 using Newtonsoft.Json;
 

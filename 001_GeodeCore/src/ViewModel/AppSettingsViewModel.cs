@@ -8,6 +8,7 @@ using Mvvm.Core;
 using Mvvm.Core.ViewModel;
 using Mvvm.Core.Notification;
 using SimpleInjector;
+using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows.Input;

@@ -66,7 +66,9 @@ namespace Geode.Core.ViewModel
                 // are logged and shown using the action label.
                 actions.Add(UserNotificationAction.ForAction(async () =>
                 {
-                    var progress = ProgressMessage.Show(showCancel: true);
+                    var progress = new ProgressMessage();
+                    progress.CancelCommand = new RelayCommand(() => progress.Hide(true));
+                    ((ScreenChangeMessage)progress).Show();
                     try
                     {
                         await Task.Run(async () => {

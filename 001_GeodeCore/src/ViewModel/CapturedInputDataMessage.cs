@@ -1,3 +1,4 @@
+using Geode.Core.Model;
 using Geode.Core.Model.Input;
 using Mvvm.Core;
 using GalaSoft.MvvmLight;

@@ -17,7 +17,6 @@ using System.Windows.Input;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using SELVEREN.Common.Logging;
-using GARRINIX.Services.GeodeWeb;
 using Geode.Core.Services;
 
 namespace Geode.Core.ViewModel

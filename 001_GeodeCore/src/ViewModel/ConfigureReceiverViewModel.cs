@@ -9,7 +9,6 @@ using Geode.Core.ViewModel.Profiles;
 using Geode.Core.Properties;
 using GalaSoft.MvvmLight.Command;
 using SELVEREN.Common.Logging;
-using SELVEREN.Common.Util;
 using GARRINIX.Devices;
 using GARRINIX.Devices.Configurations;
 using GARRINIX.Devices.Hemisphere;

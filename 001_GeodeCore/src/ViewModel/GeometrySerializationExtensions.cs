@@ -17,7 +17,7 @@ namespace Geode.Core.ViewModel
             fileStore.GeometryData.Add(ToSeriazableGeometry(screenGeoVm));
         }
 
-        public static List<ScreenGeometryViewModel> LoadScreenGeometry(this GeometryFileStoreBase fileStore, PointsViewModel vm)
+        public static List<ScreenGeometryViewModel> LoadScreenGeometry(this GeometryFileStoreBase fileStore, MapViewModel vm)
         {
             var screenGeometries = new List<ScreenGeometryViewModel>();
 
@@ -43,7 +43,7 @@ namespace Geode.Core.ViewModel
         }
 
         public static ScreenGeometryViewModel ToScreenGeometryViewModel(
-            this SerializableGeometry serialGeo, PointsViewModel vm, int num = 0)
+            this SerializableGeometry serialGeo, MapViewModel vm, int num = 0)
         {
             var geo = new ScreenGeometryViewModel(num, vm, serialGeo.Geometry, serialGeo.TimeStamp)
                           {

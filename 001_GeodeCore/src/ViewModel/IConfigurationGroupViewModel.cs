@@ -1,3 +1,4 @@
+using System;
 using SELVEREN.Common.Logging;
 using GARRINIX.Devices;
 

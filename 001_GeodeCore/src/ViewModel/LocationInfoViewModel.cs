@@ -1,8 +1,6 @@
-using SELVEREN.Common.Extensions;
 using SELVEREN.Common.Logging;
 using GARRINIX.Devices;
 using GARRINIX.Devices.Configurations;
-using GARRINIX.GPS;
 using GARRINIX.Positioning;
 using Geode.Core.Model;
 using Mvvm.Core;
@@ -14,7 +12,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using SELVEREN.Common.Extensions.Enum;
 
 namespace Geode.Core.ViewModel
 {

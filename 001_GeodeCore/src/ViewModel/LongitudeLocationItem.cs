@@ -1,6 +1,5 @@
 using SELVEREN.Common.Logging;
 using GARRINIX.Devices;
-using GARRINIX.GPS;
 using GARRINIX.Positioning;
 using Geode.Core.Model;
 using Geode.Core.Properties;

@@ -8,20 +8,17 @@ namespace Geode.Core.ViewModel
     using System.Windows.Input;
 
     // GalaSoft
-    using System.Mvvm;
 
     using GalaSoft.MvvmLight.Command;
 
     using Model;
 
-    using Points;
 
     using Newtonsoft.Json;
 
     using Mvvm.Core;
     using Mvvm.Core.Notification;
 
-    using SELVEREN.Common;
     using SELVEREN.Common.Logging;
     using SELVEREN.Common.Core;
     using SELVEREN.Common.Core.Units;
@@ -30,7 +27,6 @@ namespace Geode.Core.ViewModel
     using GARRINIX.Devices;
     using GARRINIX.Geometry;
     using GARRINIX.Positioning;
-    using GARRINIX.Sensors;
     using GARRINIX.Units;
 
     using GARRINIX.Devices.Hemisphere;

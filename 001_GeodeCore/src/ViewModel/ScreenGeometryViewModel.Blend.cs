@@ -26,7 +26,7 @@ namespace Geode.Core.ViewModel
         InfoItem _subMenu;
         string _toPointName;
 
-        public ScreenGeometryViewModel(int number, PointsViewModel pointsViewModel, IGeometry geometry, string timeStamp = "")
+        public ScreenGeometryViewModel(int number, MapViewModel pointsViewModel, IGeometry geometry, string timeStamp = "")
         {
             Number = number;
             Parent = pointsViewModel;
@@ -219,7 +219,7 @@ namespace Geode.Core.ViewModel
         public int Number { get; }
 
         [JsonIgnore]
-        public PointsViewModel Parent { get; }
+        public MapViewModel Parent { get; }
 
         public string Position
         {

@@ -1,19 +1,16 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using System.Resources;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Geode.Core.Model;
-using Geode.Core.Resources;
 using GalaSoft.MvvmLight.Command;
 using SELVEREN.Common.Logging;
 using GARRINIX.Devices;
 using GARRINIX.Devices.Commands;
 using GARRINIX.Devices.Hemisphere;
-using GARRINIX.Devices.Nmea;
 using GARRINIX.Nmea;
 using GARRINIX.Positioning;
 

@@ -1,5 +1,4 @@
 using System;
-using SELVEREN.Common;
 
 namespace GARRINIX.Devices
 {

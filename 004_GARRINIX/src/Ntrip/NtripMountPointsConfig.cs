@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Threading.Tasks;
 using SELVEREN.Common.Core.IO;
-using SELVEREN.Common.Logging;
 using GARRINIX.Devices;
 using GARRINIX.Devices.Configurations;
 using GARRINIX.Properties;

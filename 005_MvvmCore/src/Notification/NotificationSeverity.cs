@@ -8,6 +8,11 @@ namespace Mvvm.Core.Notification
         Success = 0,
         Normal = 1,
         Warning = 2,
-        Error = 3
+        Error = 3,
+
+        /// <summary>
+        /// A question put to the user, answered with the notification's actions.
+        /// </summary>
+        Question = 4
     }
 }

@@ -270,7 +270,7 @@ namespace Geode.Core.ViewModel.Profiles
 
             var applyingProfileMessage = ProgressMessage.Show(
                 string.Format(Resources.ApplyingProfileProgressMessage, profile.ProfileName),
-                isDeterminate: true);
+                indeterminant: true);
 
             try
             {
@@ -512,7 +512,7 @@ namespace Geode.Core.ViewModel.Profiles
         {
             var importProgressMessage = ProgressMessage.Show(
                 Resources.ImportingProfileProgressMessage,
-                isDeterminate: true);
+                indeterminant: true);
 
             try
             {

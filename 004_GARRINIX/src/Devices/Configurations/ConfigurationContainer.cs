@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SELVEREN.Common.Extensions;
 using SELVEREN.Common.Logging;
 using GARRINIX.Properties;
 

@@ -12,6 +12,8 @@ namespace GARRINIX.Devices.Configurations
         DecimalEntry,
         Button,
         FirmwareUpdate,
-        DisplayText
+        DisplayText,
+        Separator,
+        Progress
     }
 }

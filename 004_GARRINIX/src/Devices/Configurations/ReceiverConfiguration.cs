@@ -36,6 +36,8 @@ namespace GARRINIX.Devices.Configurations
 
         public event EventHandler IsEnabledChanged;
 
+        public event EventHandler IsVisibleChanged;
+
         public event EventHandler<HasChangesArgs> HasChangesChanged;
 
         public event EventHandler TriggerRefresh;
@@ -79,6 +81,25 @@ namespace GARRINIX.Devices.Configurations
                 if (isOldValueEnabled != _isEnabled)
                 {
                     RaiseIsEnabledChanged();
+                }
+            }
+        }
+
+        private bool _isVisible = true;
+
+        /// <summary>
+        /// Whether the configuration is shown; true until set otherwise. IsVisibleChanged fires
+        /// only when the value actually changes.
+        /// </summary>
+        public bool IsVisible
+        {
+            get { return _isVisible; }
+            set
+            {
+                if (_isVisible != value)
+                {
+                    _isVisible = value;
+                    IsVisibleChanged?.Invoke(this, EventArgs.Empty);
                 }
             }
         }

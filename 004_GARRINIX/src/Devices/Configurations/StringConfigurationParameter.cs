@@ -3,9 +3,8 @@ namespace GARRINIX.Devices.Configurations
     using System;
     using System.Collections.Generic;
 
-    using Common;
     using SELVEREN.Common.Core.Units;
-    using Common.Units;
+    using SELVEREN.Common.Units;
 
     /// <summary>
     /// Text setting checked by a plain validator, a unit-aware validator, or a list of allowed

@@ -65,7 +65,7 @@ namespace GARRINIX.Devices.Hemisphere
             }
         }
 
-        private void UpdaterOnProgressChanged(object sender, Common.ProgressEventArgs e)
+        private void UpdaterOnProgressChanged(object sender, SELVEREN.Common.ProgressEventArgs e)
         {
             _receiver.Logger.Debug($"Firmware update progress: {e.CurrentWork}/{e.TotalWork} {e.Status}");
 

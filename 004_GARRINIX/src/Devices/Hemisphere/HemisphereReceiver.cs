@@ -1,4 +1,3 @@
-using SELVEREN.Common.Core;
 using SELVEREN.Common.Core.IO;
 using SELVEREN.Common.Logging;
 using GARRINIX.Devices.Commands;

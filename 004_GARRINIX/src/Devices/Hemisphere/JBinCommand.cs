@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading.Tasks;
-using SELVEREN.Common.Configurations;
 using SELVEREN.Common.Logging;
 using GARRINIX.Devices.Commands;
 

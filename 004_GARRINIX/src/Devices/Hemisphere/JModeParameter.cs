@@ -2,7 +2,6 @@ using System;
 using GARRINIX.Devices.Configurations;
 using GARRINIX.Devices;
 using GARRINIX.Devices.Hemisphere;
-using SELVEREN.Common.Logging;
 using System.Linq.Expressions;
 using System.Timers;
 

@@ -160,7 +160,7 @@ namespace GARRINIX.Devices.Hemisphere
             return result;
         }
 
-        protected override bool OnFieldParsed(string fieldData, int fieldIndex, Common.Logging.ILogger logger)
+        protected override bool OnFieldParsed(string fieldData, int fieldIndex, SELVEREN.Common.Logging.ILogger logger)
         {
             return true;
         }

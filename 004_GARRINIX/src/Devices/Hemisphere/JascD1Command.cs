@@ -1,4 +1,3 @@
-using SELVEREN.Common.Configurations;
 using SELVEREN.Common.Logging;
 using GARRINIX.Devices.Commands;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SELVEREN.Common.Extensions;
 using GARRINIX.Devices.Commands;
 using GARRINIX.Devices.Configurations;
 using GARRINIX.Nmea;

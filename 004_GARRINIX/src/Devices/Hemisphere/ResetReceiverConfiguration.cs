@@ -1,4 +1,3 @@
-using SELVEREN.Common.Extensions;
 using GARRINIX.Devices.Commands;
 using GARRINIX.Devices.Configurations;
 using GARRINIX.Properties;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using JetBrains.Annotations;
-using SELVEREN.Common;
 using GARRINIX.Devices.Commands;
 using GARRINIX.Devices.Configurations;
 using GARRINIX.Properties;

@@ -1,5 +1,4 @@
 using JetBrains.Annotations;
-using SELVEREN.Common;
 using GARRINIX.Devices.Commands;
 using GARRINIX.Devices.Configurations;
 using GARRINIX.Properties;
