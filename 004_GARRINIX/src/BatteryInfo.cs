@@ -6,13 +6,13 @@ namespace GARRINIX
     public class BatteryInfo
     {
         public int Percentage { get; }
-        public int Status { get; }
+        public BatteryState Status { get; }
         public int Id { get; }
 
         public BatteryInfo(int percentage, int status, int id)
         {
             this.Percentage = percentage;
-            this.Status = status;
+            this.Status = (BatteryState)status;
             this.Id = id;
         }
     }

@@ -91,8 +91,8 @@ namespace Stubs.Ntrip
         {
             foreach (var client in TakeClients())
             {
-                client.Client.LingerState = new LingerOption(true, 0);
-                client.Close();
+                // A zero linger time closes with a reset rather than an orderly shutdown.
+                client.Client.Close(0);
             }
         }
 

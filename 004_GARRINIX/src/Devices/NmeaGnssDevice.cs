@@ -1145,6 +1145,8 @@ namespace GARRINIX.Devices
                                    //These don't always coincide.
                                    GeoidalAltitude = stringSet.Gga.GeoidSeparation,
                                    FixQuality = stringSet.Gga.FixQuality,
+                                   AgeOfDifferentialCorrection = stringSet.Gga.AgeOfDiffCorr,
+                                   DifferentialReferenceStationId = stringSet.Gga.DiffRefStationId,
                                    Accuracy = new GnssPositionAccuracy(),
                                    ReceiveTime = stringSet.ReceiveTime
                                };
@@ -1190,6 +1192,8 @@ namespace GARRINIX.Devices
                             nmeaStringGns.NorthSouthIndicator, nmeaStringGns.EastWestIndicator, nmeaStringGns.AntennaAltitude ?? double.NaN)
                 {
                     FixQuality = GnsModeToFix(nmeaStringGns.GpsMode),
+                    AgeOfDifferentialCorrection = nmeaStringGns.AgeOfDiffCorr,
+                    DifferentialReferenceStationId = nmeaStringGns.DiffRefStationId,
                     Accuracy = new GnssPositionAccuracy(),
                     ReceiveTime = stringSet.ReceiveTime
                 };

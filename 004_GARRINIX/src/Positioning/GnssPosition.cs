@@ -183,6 +183,16 @@ namespace GARRINIX.Positioning
 
         public GnssPositionAccuracy Accuracy { get; set; }
 
+        /// <summary>
+        /// Age in seconds of the differential correction data (GGA/GNS); null if not available.
+        /// </summary>
+        public double? AgeOfDifferentialCorrection { get; set; }
+
+        /// <summary>
+        /// Differential reference station ID (GGA/GNS); null if not available.
+        /// </summary>
+        public int? DifferentialReferenceStationId { get; set; }
+
         public FixQuality FixQuality { get; set; }
 
         public FixType FixType { get; set; }
@@ -1254,6 +1264,8 @@ namespace GARRINIX.Positioning
             Longitude = position.Longitude;
             SeaLevelAltitude = position.SeaLevelAltitude;
             GeoidalAltitude = position.GeoidalAltitude;
+            AgeOfDifferentialCorrection = position.AgeOfDifferentialCorrection;
+            DifferentialReferenceStationId = position.DifferentialReferenceStationId;
             Accuracy = position.Accuracy;
             Speed = position.Speed;
             TrueHeading = position.TrueHeading;

@@ -31,6 +31,19 @@ namespace GARRINIX.Devices.Configurations
 
         public event EventHandler AvailableItemsChanged;
 
+        public event EventHandler<PreviewSelectionArgs> PreCommitSelectionChanged;
+
+        /// <summary>
+        /// Raised by the editor when the user picks an item or undoes a pick, before the selection
+        /// is committed. The warning is the one the last handler left in the arguments, or null.
+        /// </summary>
+        public void RaisePreCommitSelectionChanged(object newValue, object oldValue, bool isUndo, out PreviewSelectionArgs.UserWarningContents warning)
+        {
+            var args = new PreviewSelectionArgs(newValue, oldValue, isUndo);
+            PreCommitSelectionChanged?.Invoke(this, args);
+            warning = args.UserWarning;
+        }
+
         /// <summary>
         /// Never raised here; whoever changes the items must call it.
         /// </summary>

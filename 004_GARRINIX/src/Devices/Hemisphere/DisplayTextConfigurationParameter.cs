@@ -1,3 +1,4 @@
+using System;
 using GARRINIX.Devices.Configurations;
 
 namespace GARRINIX.Devices.Hemisphere
@@ -12,6 +13,24 @@ namespace GARRINIX.Devices.Hemisphere
 			DisplayName = displayName;
 		}
 
-		public string DisplayText { get; set; }
+		private string _displayText;
+
+		public event EventHandler DisplayTextUpdated;
+
+		/// <summary>
+		/// DisplayTextUpdated fires only when the text actually changes.
+		/// </summary>
+		public string DisplayText
+		{
+			get { return _displayText; }
+			set
+			{
+				if (_displayText != value)
+				{
+					_displayText = value;
+					DisplayTextUpdated?.Invoke(this, EventArgs.Empty);
+				}
+			}
+		}
 	}
 }

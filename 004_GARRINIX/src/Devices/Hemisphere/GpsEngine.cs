@@ -7,6 +7,7 @@ namespace GARRINIX.Devices.Hemisphere
     {
         Unknown = 0,
         DF4r,
-        DF5r
+        DF5r,
+        Atlasiii
     }
 }

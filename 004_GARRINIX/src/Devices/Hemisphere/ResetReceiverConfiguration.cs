@@ -26,6 +26,11 @@ namespace GARRINIX.Devices.Hemisphere
             });
         }
 
+        /// <summary>
+        /// Raised after a soft or hard reset once the defaults have been restored and saved.
+        /// </summary>
+        public event EventHandler OnResetCompleted;
+
         private async Task OnCancel(IGnssReceiver receiver)
         {
         }
@@ -53,12 +58,14 @@ namespace GARRINIX.Devices.Hemisphere
             }
 
             await ConfigureDefaults((HemisphereReceiver)receiver);
+            OnResetCompleted?.Invoke(this, EventArgs.Empty);
         }
 
         private async Task OnSoftReset(IGnssReceiver receiver)
         {
             receiver.SendCommand(HemisphereCommands.JReset, true);
             await ConfigureDefaults((HemisphereReceiver)receiver);
+            OnResetCompleted?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>
