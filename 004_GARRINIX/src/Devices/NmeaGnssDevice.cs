@@ -1105,7 +1105,7 @@ namespace GARRINIX.Devices
         protected virtual GnssPosition ProcessStringSet(NmeaStringSet stringSet)
         {
             // calculate update rate
-            if (EstimatedUpdateRate == ReceiverUpdateRates.UpdateRate1Hz || _lastTimeStamp == null)
+            if (EstimatedUpdateRate == ReceiverUpdateRates.One || _lastTimeStamp == null)
             {
                 if (_lastStringSet.ReceiveTime != stringSet.ReceiveTime)
                 {

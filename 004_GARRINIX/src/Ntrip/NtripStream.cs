@@ -86,7 +86,7 @@ namespace GARRINIX.Ntrip
         {
             // Only fixes with a valid quality are kept, so the GGA sent to the caster always
             // describes a real position.
-            if (e.GgaString.FixQuality != NMEAGpsFixQuality.Invalid)
+            if (e.GgaString.FixQuality != Positioning.FixQuality.Invalid)
             {
                 _lastGga = e.GgaString;
             }

@@ -19,7 +19,7 @@ namespace GARRINIX.Devices.Hemisphere
         {
             switch(enumValue)
             {
-                case BaudRate.B0:
+                case BaudRate.Unspecified:
                     return false;
                 case BaudRate.B4800:
                     return false;

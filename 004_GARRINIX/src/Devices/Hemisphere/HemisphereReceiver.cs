@@ -837,7 +837,7 @@ namespace GARRINIX.Devices.Hemisphere
                 DetectionSuccessful = true;
                 // Any reported GPS engine switches the display name from the default to the Geode
                 // name.
-                if (command.GpsEngine != GpsEngine.None )
+                if (command.GpsEngine != GpsEngine.Unknown )
                 {
                     _receiverName = Resources.GeodeReceiverName;
                 }

@@ -12,7 +12,7 @@ namespace GARRINIX.Devices.Hemisphere
 		private readonly StringConfigurationParameter _upgradeSubscriptionKeyParameter;
 
 		public HemisphereSubscriptionApplyCodeConfiguration()
-			: base((int)HemisphereConfigurations.AvailableSubscriptions)
+			: base((int)HemisphereConfigurations.SubscriptionsAvailable)
 		{
 			DisplayName = "Apply Unlock Code";
 			Description = "Apply activation or subscription codes to unlock features for this receiver.";
@@ -59,9 +59,9 @@ namespace GARRINIX.Devices.Hemisphere
 			// subscription data from the receiver.
 			hemisphereReceiver.ForceActiveSubscriptionRefresh = true;
 
-			UpdateSubscriptionRelatedConfiguration(hemisphereReceiver, (int)HemisphereConfigurations.ActivationsAndSubscriptions);
+			UpdateSubscriptionRelatedConfiguration(hemisphereReceiver, (int)HemisphereConfigurations.Subscription);
 
-			receiver.GetConfiguration((int)HemisphereConfigurations.AvailableSubscriptions).RaiseTriggerRefresh();
+			receiver.GetConfiguration((int)HemisphereConfigurations.SubscriptionsAvailable).RaiseTriggerRefresh();
 
 			// The D1 activation event is sent only when Atlas was inactive before this save.
 			if (wasAtlasSubscriptionNotActive)

@@ -20,7 +20,7 @@ namespace GARRINIX.Devices.Hemisphere
 		/// </summary>
 		private bool _forceRefresh = true;
 
-		public HemisphereSubscriptionConfiguration() : base((int)HemisphereConfigurations.ActivationsAndSubscriptions)
+		public HemisphereSubscriptionConfiguration() : base((int)HemisphereConfigurations.Subscription)
 		{
 			DisplayName = "Activations and Subscriptions";
 			Description = "View and configure receiver activations and subscriptions.";

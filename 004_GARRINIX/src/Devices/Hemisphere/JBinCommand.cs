@@ -31,7 +31,7 @@ namespace GARRINIX.Devices.Hemisphere
 		{
 			_rate = rate;
 			_message = message;
-			if (message == HemisphereBinaryMessages.None)
+			if (message == HemisphereBinaryMessages.Handler)
 			{
 				//there should be no timeout
 				Timeout = TimeSpan.Zero;
@@ -74,7 +74,7 @@ namespace GARRINIX.Devices.Hemisphere
 
 		protected internal override void OnSend(IGnssReceiver receiver, bool originatesAtConfiguration)
 		{
-			if (_message == HemisphereBinaryMessages.None)
+			if (_message == HemisphereBinaryMessages.Handler)
 			{
 				receiver.Logger.Info("Configured hemisphere binary handler");
 				_receiver = (HemisphereReceiver)receiver;
@@ -85,7 +85,7 @@ namespace GARRINIX.Devices.Hemisphere
 
 		public override ParseResult TryParse(ReceiverReplyArgs args)
 		{
-			if (_message != HemisphereBinaryMessages.None)
+			if (_message != HemisphereBinaryMessages.Handler)
 				return base.TryParse(args);
 
 			//if we are here, we are subscribed to all incoming messages, but when we are calling on-send and we are looking for the complete command to be returned, we need to let it wrap-up before we start parsing all binary data
@@ -125,7 +125,7 @@ namespace GARRINIX.Devices.Hemisphere
 
 		protected override ParseResult ProcessChar(char ch, ReceiverReplyArgs args)
 		{
-			if (_message != HemisphereBinaryMessages.None)
+			if (_message != HemisphereBinaryMessages.Handler)
 				return base.ProcessChar(ch, args);
 
 			var debugWatch = Stopwatch.StartNew();

@@ -8,7 +8,7 @@ namespace GARRINIX.Devices.Hemisphere
 {
     internal class MaskAngleConfiguration : ReceiverConfiguration
     {
-        public MaskAngleConfiguration() : base(ReceiverConfigurations.MaskAngle)
+        public MaskAngleConfiguration() : base(HemisphereConfigurations.Mask)
         {
             DisplayName = Resources.MaskAngle;
             Description = Resources.MaskAngleDescription;

@@ -11,7 +11,7 @@ namespace GARRINIX.Devices.Hemisphere
         /// One check box per mode; only the six listed JMode values are offered, and any other
         /// value of the enum is left out.
         /// </summary>
-        public ModeConfiguration() : base(ReceiverConfigurations.Mode)
+        public ModeConfiguration() : base(HemisphereConfigurations.Mode)
         {
             DisplayName = Resources.ReceiverMode;
             Description = Resources.ReceiverModeDescription;

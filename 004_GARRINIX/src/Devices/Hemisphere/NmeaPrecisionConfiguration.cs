@@ -7,7 +7,7 @@ namespace GARRINIX.Devices.Hemisphere
 {
     internal class NmeaPrecisionConfiguration : ReceiverConfiguration
     {
-        public NmeaPrecisionConfiguration() : base(ReceiverConfigurations.NmeaPrecision)
+        public NmeaPrecisionConfiguration() : base(HemisphereConfigurations.NmeaPrecision)
         {
             DisplayName = Resources.NmeaPrecisionConfiguration;
             Description = Resources.NmeaPrecisionDescription;

@@ -12,7 +12,7 @@ namespace GARRINIX.Devices.Hemisphere
     {
         private readonly IEnumerable<HemisphereNmeaSentences> _values;
 
-        public NmeaStringsConfiguration() : base(ReceiverConfigurations.NMEAStrings)
+        public NmeaStringsConfiguration() : base(HemisphereConfigurations.NmeaStrings)
         {
             DisplayName = Resources.NMEASentences;
             Description = Resources.NMEASentencesDescription;
@@ -33,7 +33,7 @@ namespace GARRINIX.Devices.Hemisphere
             // Taken before any command is sent, so every enable or disable choice is measured
             // against the state from before this save.
             var enabled = GetEnabledSentences(hemisphere);
-            var talkerID = (NmeaTalkerConfiguration)receiver.GetConfiguration(ReceiverConfigurations.NmeaTalker);
+            var talkerID = (NmeaTalkerConfiguration)receiver.GetConfiguration(HemisphereConfigurations.NmeaTalker);
 
             foreach (var item in Parameters.OfType<HemisphereNmeaSentenceParameter>())
             {

@@ -16,7 +16,7 @@ namespace GARRINIX.Devices.Hemisphere
         public static readonly List<string> multiGnssTalkers = new List<string>()
             {"GN", "GL", "GB", "GA"};
 
-        public NmeaTalkerConfiguration() : base(ReceiverConfigurations.NmeaTalker)
+        public NmeaTalkerConfiguration() : base(HemisphereConfigurations.NmeaTalker)
         {
             DisplayName = Resources.NmeaTalkerId;
             Description = Resources.NmeaTalkerIdDescription;
@@ -34,7 +34,7 @@ namespace GARRINIX.Devices.Hemisphere
         {
             // The sentences are saved first so each talker form is turned on or off to match the
             // new choice before the signal setup.
-            receiver.GetConfiguration(ReceiverConfigurations.NMEAStrings).Save(receiver);
+            receiver.GetConfiguration(HemisphereConfigurations.NmeaStrings).Save(receiver);
 
             this.ConfigureJSignal(receiver);
         }
