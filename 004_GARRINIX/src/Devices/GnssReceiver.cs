@@ -293,7 +293,7 @@ namespace GARRINIX.Devices
                     // no data gives NoData.
                     if (result == null || this.ErrorCount >= this.MaxDetectionErrorCount)
                     {
-                        result = this.ErrorCount >= this.MaxDetectionErrorCount ? DetectionResult.Failed : DetectionResult.Unhandled;
+                        result = this.ErrorCount >= this.MaxDetectionErrorCount ? DetectionResult.ErrorOut : DetectionResult.ReceiverReplyFailed;
                         if (ErrorCount == 0 && this.DetectionDataReceived == 0)
                         {
                             result = DetectionResult.NoData;

@@ -576,7 +576,7 @@ namespace GARRINIX.Devices
                         if (!isProprietary && !NmeaString.HasValidChecksum(nmeaString))
                         {
                             _startData = null;
-                            RaiseNmeaChecksumFailed(new NmeaEventArgs(nmeaString, null, null));
+                            RaiseNmeaChecksumFailed(new NmeaEventArgs(nmeaString, (byte[])null, null));
                         }
                         else
                         {
@@ -728,21 +728,21 @@ namespace GARRINIX.Devices
                     {
                         ProcessGgaData(gga, localReceiveTime);
                     }
-                    else RaiseNmeaParseFailed(new NmeaEventArgs(rawString, null, null));
+                    else RaiseNmeaParseFailed(new NmeaEventArgs(rawString, (byte[])null, null));
 
                     break;
                 case "GSA":
                     NmeaStringGsa gsa;
                     if (NmeaString.TryParseString(rawString, out gsa))
                         ProcessGsaData(gsa, localReceiveTime);
-                    else RaiseNmeaParseFailed(new NmeaEventArgs(rawString, null, null));
+                    else RaiseNmeaParseFailed(new NmeaEventArgs(rawString, (byte[])null, null));
                     break;
 
                 case "GSV":
                     NmeaStringGsv gsv;
                     if (NmeaString.TryParseString(rawString, out gsv))
                         ProcessGsvData(gsv, localReceiveTime);
-                    else RaiseNmeaParseFailed(new NmeaEventArgs(rawString, null, null));
+                    else RaiseNmeaParseFailed(new NmeaEventArgs(rawString, (byte[])null, null));
 
                     break;
 
@@ -750,7 +750,7 @@ namespace GARRINIX.Devices
                     NmeaStringGll gll;
                     if (NmeaString.TryParseString(rawString, out gll))
                         ProcessGllData(gll, localReceiveTime);
-                    else RaiseNmeaParseFailed(new NmeaEventArgs(rawString, null, null));
+                    else RaiseNmeaParseFailed(new NmeaEventArgs(rawString, (byte[])null, null));
 
                     break;
 
@@ -758,7 +758,7 @@ namespace GARRINIX.Devices
                     NmeaStringRmc rmc;
                     if (NmeaString.TryParseString(rawString, out rmc))
                         ProcessRmcData(rmc, localReceiveTime);
-                    else RaiseNmeaParseFailed(new NmeaEventArgs(rawString, null, null));
+                    else RaiseNmeaParseFailed(new NmeaEventArgs(rawString, (byte[])null, null));
 
                     break;
 
@@ -766,7 +766,7 @@ namespace GARRINIX.Devices
                     NmeaStringVtg vtg;
                     if (NmeaString.TryParseString(rawString, out vtg))
                         ProcessVtgData(vtg, localReceiveTime);
-                    else RaiseNmeaParseFailed(new NmeaEventArgs(rawString, null, null));
+                    else RaiseNmeaParseFailed(new NmeaEventArgs(rawString, (byte[])null, null));
 
                     break;
 
@@ -774,7 +774,7 @@ namespace GARRINIX.Devices
                     NmeaStringGbs gbs;
                     if (NmeaString.TryParseString(rawString, out gbs))
                         ProcessGbsData(gbs, localReceiveTime);
-                    else RaiseNmeaParseFailed(new NmeaEventArgs(rawString, null, null));
+                    else RaiseNmeaParseFailed(new NmeaEventArgs(rawString, (byte[])null, null));
 
                     break;
 
@@ -782,7 +782,7 @@ namespace GARRINIX.Devices
                     NmeaStringGst gst;
                     if (NmeaString.TryParseString(rawString, out gst))
                         ProcessGstData(gst, localReceiveTime);
-                    else RaiseNmeaParseFailed(new NmeaEventArgs(rawString, null, null));
+                    else RaiseNmeaParseFailed(new NmeaEventArgs(rawString, (byte[])null, null));
 
                     break;
 
@@ -790,7 +790,7 @@ namespace GARRINIX.Devices
                     NmeaStringRre rre;
                     if (NmeaString.TryParseString(rawString, out rre))
                         ProcessRreData(rre, localReceiveTime);
-                    else RaiseNmeaParseFailed(new NmeaEventArgs(rawString, null, null));
+                    else RaiseNmeaParseFailed(new NmeaEventArgs(rawString, (byte[])null, null));
 
                     break;
 
@@ -798,7 +798,7 @@ namespace GARRINIX.Devices
                     NmeaStringGns gns;
                     if (NmeaString.TryParseString(rawString, out gns))
                         ProcessGnsData(gns, localReceiveTime);
-                    else RaiseNmeaParseFailed(new NmeaEventArgs(rawString, null, null));
+                    else RaiseNmeaParseFailed(new NmeaEventArgs(rawString, (byte[])null, null));
 
                     break;
 
@@ -806,7 +806,7 @@ namespace GARRINIX.Devices
                     NmeaStringPjsi pjsi;
                     if (NmeaString.TryParseString(rawString, out pjsi))
                         ProcessPjsiData(pjsi, localReceiveTime);
-                    else RaiseNmeaParseFailed(new NmeaEventArgs(rawString, null, null));
+                    else RaiseNmeaParseFailed(new NmeaEventArgs(rawString, (byte[])null, null));
                     break;
 
                 case "RD1":
@@ -814,7 +814,7 @@ namespace GARRINIX.Devices
                     // RD1 is the only type parsed with this extra flag.
                     if (NmeaString.TryParseString(rawString, out jascD1, true))
                         ProcessJascD1Data(jascD1, localReceiveTime);
-                    else RaiseNmeaParseFailed(new NmeaEventArgs(rawString, null, null));
+                    else RaiseNmeaParseFailed(new NmeaEventArgs(rawString, (byte[])null, null));
                     break;
 
                 default:
@@ -826,7 +826,7 @@ namespace GARRINIX.Devices
                         ProcessUnknownNmeaData(generic, localReceiveTime);
                     }
                     else
-                        RaiseNmeaParseFailed(new NmeaEventArgs(rawString, null, null));
+                        RaiseNmeaParseFailed(new NmeaEventArgs(rawString, (byte[])null, null));
 
                     break;
             }

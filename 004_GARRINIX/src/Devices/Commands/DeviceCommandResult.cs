@@ -121,7 +121,7 @@ namespace GARRINIX.Devices.Commands
 
 		public bool IsPending { get; internal set; }
 
-		public virtual void Complete(bool completedSynchronously)
+		public virtual void Complete(bool completedSynchronously = false)
 		{
 	        if (!_elapsed.HasValue)
 	        {
@@ -139,7 +139,7 @@ namespace GARRINIX.Devices.Commands
 			}
 		}
 
-		public void Complete(Exception exception, bool completedSynchronously)
+		public void Complete(Exception exception, bool completedSynchronously = false)
 		{
 			if (!_elapsed.HasValue)
 			{

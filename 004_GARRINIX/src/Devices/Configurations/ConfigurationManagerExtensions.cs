@@ -10,7 +10,7 @@ namespace GARRINIX.Devices.Configurations
             manager.Container.RegisterConfigurationGroup(groupKey, displayName, parentKey, sortOrder);
         }
 
-        public static void Register(this IConfigurationManager manager, ReceiverConfiguration configuration, int groupKey)
+        public static void Register(this IConfigurationManager manager, ReceiverConfiguration configuration, int groupKey = ConfigurationContainer.RootGroup)
         {
             manager.Container.Register(configuration, groupKey);
         }
@@ -20,7 +20,7 @@ namespace GARRINIX.Devices.Configurations
             return manager.Container.HasConfigurationGroup(groupKey);
         }
 
-        public static bool RemoveConfiguration(this IConfigurationManager manager, ReceiverConfiguration configuration, int groupKey)
+        public static bool RemoveConfiguration(this IConfigurationManager manager, ReceiverConfiguration configuration, int groupKey = ConfigurationContainer.RootGroup)
         {
             return manager.Container.RemoveConfiguration(configuration, groupKey);
         }

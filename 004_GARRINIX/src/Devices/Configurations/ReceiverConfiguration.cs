@@ -10,7 +10,7 @@ namespace GARRINIX.Devices.Configurations
     /// </summary>
     public abstract class ReceiverConfiguration
     {
-        protected ReceiverConfiguration(int key) : this(key, null)
+        protected ReceiverConfiguration(int key) : this(key, (ReceiverCommand[])null)
         {            
         }
 

@@ -15,7 +15,7 @@ namespace GARRINIX.Devices.Hemisphere
         public const string OTHER = "OTHER";
         public const string SAVE = "SAVE";
 
-        public abstract override Dictionary<Port, string> PopulateAlternateAsciiCommands(string commandId, string command);
+        public override Dictionary<Port, string> PopulateAlternateAsciiCommands(string commandId, string command) => base.PopulateAlternateAsciiCommands(commandId, command);
 
         protected internal enum ParseState
         {
@@ -42,7 +42,7 @@ namespace GARRINIX.Devices.Hemisphere
         private int _fieldIndex = 0;
 
         protected internal HemisphereAsciiCommand(string commandId, string command)
-            : base(commandId, command, null)
+            : base(commandId, command, (string)null)
         {
             // The trailing comma is part of the id match, so an id that is only a prefix of a
             // longer one fails at the comma position.

@@ -17,6 +17,10 @@ namespace GARRINIX.Devices.Hemisphere
         MultiFrequency = 0x20,
         MultiConstellation = 0x40,
         Heading = 0x100,
+        /// <summary>
+        /// Internal marker of the receiver's subscription code; never shown as a feature.
+        /// </summary>
+        SubscriptionOverride = 0x200,
         AtlasLBandTracking = 0x400,
         AtlasH10 = 0x800,
         AtlasH30 = 0x1000,

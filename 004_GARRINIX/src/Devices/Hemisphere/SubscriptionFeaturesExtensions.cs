@@ -77,6 +77,7 @@ namespace GARRINIX.Devices.Hemisphere
                     return "50 Hz";
                 case SubscriptionFeatures.TenHertz:
                     return "10 Hz";
+                case SubscriptionFeatures.SubscriptionOverride:
                 case SubscriptionFeatures.ExpirableSubscriptions:
                 case SubscriptionFeatures.ActivableSubscriptions:
                     return null;

@@ -1,0 +1,171 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using SELVEREN.Common.IO.Ports;
+
+namespace GARRINIX.Tests.Helpers
+{
+    /// <summary>
+    /// Test helper: an <see cref="ISerialPort"/> with no device behind it. It records what is written,
+    /// lets a test push received bytes in through the callback given to <see cref="Enable"/>, and can
+    /// be scripted to answer a written command with a reply, as a receiver on the other end would.
+    /// </summary>
+    public class TestSerialPort : ISerialPort
+    {
+        private readonly object _lock = new object();
+        private readonly List<byte[]> _writes = new List<byte[]>();
+        private readonly List<Tuple<Func<string, bool>, Func<string, byte[]>>> _answers =
+            new List<Tuple<Func<string, bool>, Func<string, byte[]>>>();
+
+        private Action<byte[]> _dataReceived;
+        private Task _replies = Task.CompletedTask;
+
+        public event EventHandler<SerialPortErrorReceivedEventArgs> ErrorReceived;
+        public event EventHandler<SerialPortPinChangedEventArgs> PinChanged;
+        public event EventHandler<SerialPortChangedEventArgs> PortChanged;
+
+        public string PortName { get; set; } = "TEST1";
+
+        /// <summary>
+        /// Above 9600 so the receivers add no slow-link time to their command timeouts.
+        /// </summary>
+        public int BaudRate { get; set; } = 115200;
+
+        public bool BreakState => false;
+
+        public bool CDHolding => false;
+
+        public bool IsOpen { get; private set; }
+
+        /// <summary>
+        /// Gets every block written to the port, strings as their ASCII bytes, in order.
+        /// </summary>
+        public IReadOnlyList<byte[]> WrittenBytes
+        {
+            get
+            {
+                lock (_lock)
+                {
+                    return _writes.ToList();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets every block written to the port as ASCII text, in order.
+        /// </summary>
+        public IReadOnlyList<string> Written => WrittenBytes.Select(Encoding.ASCII.GetString).ToList();
+
+        public void Enable(Action<byte[]> dataReceived)
+        {
+            _dataReceived = dataReceived;
+            IsOpen = true;
+        }
+
+        public void Disable()
+        {
+            IsOpen = false;
+        }
+
+        public void Write(byte[] data)
+        {
+            Record(data);
+        }
+
+        public void Write(string text)
+        {
+            Record(Encoding.ASCII.GetBytes(text));
+        }
+
+        /// <summary>
+        /// Answers every written block whose text starts with <paramref name="command"/> (ignoring
+        /// case and leading white space) with <paramref name="reply"/>.
+        /// </summary>
+        public void AnswerWith(string command, string reply)
+        {
+            AnswerWith(text => text.TrimStart().StartsWith(command, StringComparison.OrdinalIgnoreCase),
+                text => Encoding.ASCII.GetBytes(reply));
+        }
+
+        /// <summary>
+        /// Answers every written block that <paramref name="match"/> accepts (given as ASCII text)
+        /// with the bytes <paramref name="reply"/> makes of it. Answers arrive in order, after the
+        /// write has returned, on a worker thread as a real port's data does; the first match wins.
+        /// </summary>
+        public void AnswerWith(Func<string, bool> match, Func<string, byte[]> reply)
+        {
+            lock (_lock)
+            {
+                _answers.Add(Tuple.Create(match, reply));
+            }
+        }
+
+        /// <summary>
+        /// Passes the bytes to the receiving side now, on the calling thread, if the port is open.
+        /// </summary>
+        public void Push(byte[] data)
+        {
+            if (IsOpen)
+            {
+                _dataReceived?.Invoke(data);
+            }
+        }
+
+        /// <summary>
+        /// Passes the ASCII text to the receiving side now, on the calling thread, if the port is open.
+        /// </summary>
+        public void Push(string text)
+        {
+            Push(Encoding.ASCII.GetBytes(text));
+        }
+
+        /// <summary>
+        /// Waits until a written block's text satisfies <paramref name="match"/>.
+        /// </summary>
+        /// <returns><c>true</c> if one was written within the timeout.</returns>
+        public bool WaitForWrite(Func<string, bool> match, int timeoutMilliseconds)
+        {
+            lock (_lock)
+            {
+                var deadline = DateTime.UtcNow.AddMilliseconds(timeoutMilliseconds);
+                while (!_writes.Select(Encoding.ASCII.GetString).Any(match))
+                {
+                    var left = deadline - DateTime.UtcNow;
+                    if (left <= TimeSpan.Zero)
+                    {
+                        return false;
+                    }
+
+                    Monitor.Wait(_lock, left);
+                }
+
+                return true;
+            }
+        }
+
+        public void Dispose()
+        {
+            IsOpen = false;
+        }
+
+        private void Record(byte[] data)
+        {
+            var text = Encoding.ASCII.GetString(data);
+            lock (_lock)
+            {
+                _writes.Add(data);
+                Monitor.PulseAll(_lock);
+
+                var answer = _answers.FirstOrDefault(a => a.Item1(text));
+                if (answer != null)
+                {
+                    var reply = answer.Item2(text);
+                    _replies = _replies.ContinueWith(t => Push(reply), TaskScheduler.Default);
+                }
+            }
+        }
+    }
+}
