@@ -38,7 +38,7 @@ namespace GARRINIX.Devices
         /// e.g. 4.5 gives Two and 0.2 gives One. Anything under 0.1, including negatives, gives
         /// Zero.
         /// </summary>
-        public static ReceiverUpdateRates ToUpdateRate(double updateRate)
+        public static ReceiverUpdateRates ToUpdateRate(this double updateRate)
         {
             if (updateRate >= 20)
                 return ReceiverUpdateRates.Twenty;

@@ -48,6 +48,14 @@ namespace GARRINIX.Nmea
         }	
 
 		/// <summary>
+		/// Creates event args that carry only a <see cref="Message"/>; NmeaStrings is empty.
+		/// </summary>
+		public NmeaEventArgs()
+		{
+			NmeaStrings = new List<string>();
+		}
+
+		/// <summary>
 		/// Gets the raw nmea strings contained in these event args.
 		/// </summary>
 		public IList<string> NmeaStrings { get; private set; }

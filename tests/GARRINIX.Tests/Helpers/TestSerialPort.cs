@@ -16,9 +16,9 @@ namespace GARRINIX.Tests.Helpers
     public class TestSerialPort : ISerialPort
     {
         private readonly object _lock = new object();
+        private readonly object _pushLock = new object();
         private readonly List<byte[]> _writes = new List<byte[]>();
-        private readonly List<Tuple<Func<string, bool>, Func<string, byte[]>>> _answers =
-            new List<Tuple<Func<string, bool>, Func<string, byte[]>>>();
+        private readonly List<Tuple<Func<byte[], bool>, byte[]>> _answers = new List<Tuple<Func<byte[], bool>, byte[]>>();
 
         private Action<byte[]> _dataReceived;
         private Task _replies = Task.CompletedTask;
@@ -86,16 +86,16 @@ namespace GARRINIX.Tests.Helpers
         /// </summary>
         public void AnswerWith(string command, string reply)
         {
-            AnswerWith(text => text.TrimStart().StartsWith(command, StringComparison.OrdinalIgnoreCase),
-                text => Encoding.ASCII.GetBytes(reply));
+            AnswerWith(data => Encoding.ASCII.GetString(data).TrimStart().StartsWith(command, StringComparison.OrdinalIgnoreCase),
+                Encoding.ASCII.GetBytes(reply));
         }
 
         /// <summary>
-        /// Answers every written block that <paramref name="match"/> accepts (given as ASCII text)
-        /// with the bytes <paramref name="reply"/> makes of it. Answers arrive in order, after the
-        /// write has returned, on a worker thread as a real port's data does; the first match wins.
+        /// Answers every written block that <paramref name="match"/> accepts with
+        /// <paramref name="reply"/>. Answers arrive in order, after the write has returned, on a
+        /// worker thread as a real port's data does; the first matching answer wins.
         /// </summary>
-        public void AnswerWith(Func<string, bool> match, Func<string, byte[]> reply)
+        public void AnswerWith(Func<byte[], bool> match, byte[] reply)
         {
             lock (_lock)
             {
@@ -105,12 +105,16 @@ namespace GARRINIX.Tests.Helpers
 
         /// <summary>
         /// Passes the bytes to the receiving side now, on the calling thread, if the port is open.
+        /// Blocks never overlap, as a real port delivers from one reading thread.
         /// </summary>
         public void Push(byte[] data)
         {
-            if (IsOpen)
+            lock (_pushLock)
             {
-                _dataReceived?.Invoke(data);
+                if (IsOpen)
+                {
+                    _dataReceived?.Invoke(data);
+                }
             }
         }
 
@@ -153,17 +157,15 @@ namespace GARRINIX.Tests.Helpers
 
         private void Record(byte[] data)
         {
-            var text = Encoding.ASCII.GetString(data);
             lock (_lock)
             {
                 _writes.Add(data);
                 Monitor.PulseAll(_lock);
 
-                var answer = _answers.FirstOrDefault(a => a.Item1(text));
+                var answer = _answers.FirstOrDefault(a => a.Item1(data));
                 if (answer != null)
                 {
-                    var reply = answer.Item2(text);
-                    _replies = _replies.ContinueWith(t => Push(reply), TaskScheduler.Default);
+                    _replies = _replies.ContinueWith(t => Push(answer.Item2), TaskScheduler.Default);
                 }
             }
         }

@@ -35,13 +35,13 @@ namespace GARRINIX.Devices.Hemisphere
 
             // Both attempts may fail; CurrentCorrectionOption then keeps its previous value and
             // the pick list selection is matched against that.
-            DeviceCommandResult result = receiver.SendCommand(command, retryUntilConfirmed: true);
+            DeviceCommandResult result = receiver.SendCommand(command, wait: true);
             if(!result.CompletedSuccessfully)
             {
                 // The retry command is built with an explicit "JDIFFX,INCLUDE" text, and its
                 // IncludeDifferentialTypes are the ones read when it succeeds.
                 command = new JDiffXCommand(JDiffXCommandTypes.INCLUDE, "JDIFFX,INCLUDE");
-                result = receiver.SendCommand(command, retryUntilConfirmed: true);
+                result = receiver.SendCommand(command, wait: true);
             }
 
             if(result.CompletedSuccessfully)
@@ -116,13 +116,13 @@ namespace GARRINIX.Devices.Hemisphere
                     .ToList();
 
                 JDiffXCommand command = new JDiffXCommand(JDiffXCommandTypes.EXCLUDE, correctionsToDisable);
-                receiver.SendCommand(command, retryUntilConfirmed: true);
+                receiver.SendCommand(command, wait: true);
             }
 
             if(selectedCorrectionOption != CorrectionOption.None)
             {
                 JDiffXCommand command = new JDiffXCommand(JDiffXCommandTypes.INCLUDE, correctionsToEnable);
-                receiver.SendCommand(command, retryUntilConfirmed: true);
+                receiver.SendCommand(command, wait: true);
             }
 
             //fallback, should be getting a proper one from differential mode command
@@ -158,7 +158,7 @@ namespace GARRINIX.Devices.Hemisphere
             //(my) manual pages 6-30, 6-31 display syntax without the "@Header" portion at the start
             string command = $",{differentialMode},SAVE";
             JDiffCommand saveCommand = new JDiffCommand(command);
-            receiver.SendCommand(saveCommand, retryUntilConfirmed: true);
+            receiver.SendCommand(saveCommand, wait: true);
         }
 
         /// <summary>

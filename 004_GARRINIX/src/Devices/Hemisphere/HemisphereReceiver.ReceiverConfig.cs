@@ -104,7 +104,7 @@ namespace GARRINIX.Devices.Hemisphere
 				{
 					// Field 0 of the response is the message id and field 1 is its current rate.
 					commandId = response.Data[0];
-					isMatch = response.IsJshowDataFromSelectedPort(hemisphere, selectedPort);
+					isMatch = hemisphere.IsJshowDataFromSelectedPort(response, selectedPort);
 				}
 				if (!isMatch)
 				{
@@ -341,7 +341,7 @@ namespace GARRINIX.Devices.Hemisphere
 			selectedUpdateRate = (from item in configuration.Response
 					where item.Key == JshowCommand.JshowType.Asc || item.Key == JshowCommand.JshowType.Bin
 					from response in item.Value
-					where response.IsJshowDataFromSelectedPort(hemisphere, selectedPort)
+					where hemisphere.IsJshowDataFromSelectedPort(response, selectedPort)
 					let message = response.Data[0]
 					where !String.IsNullOrEmpty(message) &&
 					      (message.ToUpperInvariant().StartsWith("G") || item.Key == JshowCommand.JshowType.Bin)

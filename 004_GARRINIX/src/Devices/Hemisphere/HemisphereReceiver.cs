@@ -83,7 +83,7 @@ namespace GARRINIX.Devices.Hemisphere
         {
             // State changes are ignored while the data provider is disabled, because no command
             // could be delivered.
-            if (!DataProvider.IsEnabled)
+            if (DataProvider == null || !DataProvider.IsEnabled)
                 return;
             // On the DF5r engine, RTK fix mode is switched to SUREFIX each time NTRIP enters the
             // Connecting state.
@@ -217,7 +217,7 @@ namespace GARRINIX.Devices.Hemisphere
             {
                 Logger.Warn("Receiver lost NTRIP connection unexpectedly");
                 RaiseError(new GnssDeviceErrorEventArgs(new Exception(Resources.LostNtripConnectionError), false));
-                NotificationHelper.SendUser(this,
+                NotificationHelper.SendUser?.Invoke(this,
                     new NotificationArgs(Resources.LostNtripConnectionError, Resources.NTRIPConnection, Severity.Warning, UserNotificationActionGroup.NtripConfiguration));
             }
         }
@@ -912,6 +912,25 @@ namespace GARRINIX.Devices.Hemisphere
             }
 
             return _activeConfiguration;
+        }
+
+        /// <summary>
+        /// Turns on the output a configuration of the given type needs on the port being
+        /// configured. For Asc this is GGA at 1 Hz; other types send nothing. The cached
+        /// configuration is expired, and read again when refresh is set.
+        /// </summary>
+        public void SetValidConfiguration(JshowCommand.JshowType type, bool wait, bool refresh)
+        {
+            if (type == JshowCommand.JshowType.Asc)
+            {
+                SendConfigurationCommand(new JascCommand(HemisphereNmeaSentences.Gga), wait);
+            }
+
+            ExpireActiveConfiguration();
+            if (refresh)
+            {
+                GetValidActiveConfiguration(false);
+            }
         }
 
         /// <summary>

@@ -26,7 +26,7 @@ namespace GARRINIX.Devices.Hemisphere
         /// When configuring the connected port, the reply carries no port field, so two or fewer
         /// fields count as a match. Otherwise the third field must equal the selected port name.
         /// </summary>
-        public static bool IsJshowDataFromSelectedPort(HemisphereReceiver hemisphere, JshowResponse reply, string selectedPort)
+        public static bool IsJshowDataFromSelectedPort(this HemisphereReceiver hemisphere, JshowResponse reply, string selectedPort)
         {
             return hemisphere.IsConfiguringConnectedPort
                 ? reply.Data.Count <= 2

@@ -108,7 +108,8 @@ namespace GARRINIX.Devices.Ublox
                 }
             }
 
-            if (args.UnhandledData.Count > 0)
+            // The args keep only the bytes that are not part of the reply.
+            if (args.UnhandledData.Count > 0 || result == ParseResult.Failed)
             {
                 args.UpdateToUnhandledData();
                 if (result == ParseResult.Complete)
