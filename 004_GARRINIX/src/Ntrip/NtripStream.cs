@@ -150,6 +150,9 @@ namespace GARRINIX.Ntrip
                     // Every chunk is copied out before delivery, because _recieveBuffer is reused
                     // on the next read.
                     int recieved = await _socket.ReceiveAsync(_recieveBuffer);
+                    // A zero-byte read means the caster closed the connection.
+                    if (recieved == 0)
+                        break;
                     byteCounter += recieved;
                     byte[] buffer = new byte[recieved];
                     Array.Copy(_recieveBuffer, buffer, recieved);
