@@ -179,7 +179,7 @@ namespace Geode.Core.Model
                 {
                     // Over a serial or Bluetooth port the user is only told to connect over USB.
                     // On any other port an in-app update is offered.
-                    if (hemisphereReceiver.ConnectedPort is Port.Serial or Port.Bt)
+                    if (hemisphereReceiver.ConnectedPort is Port.PORTB or Port.PORTA)
                     {
                         UserNotification.SendNormal("An update to the Bluetooth firmware is available. Connect using Geode Connect PC via USB to perform a firmware update.",
                         "Firmware Update Available", UserNotificationAction.NoOp("Ok"));
@@ -595,7 +595,7 @@ namespace Geode.Core.Model
 
             // Raised whether or not a compatible receiver was found.
             RaiseBaudRateChanged(e);
-            if (detectionResult != DetectionResult.CompatibleReceiverFound)
+            if (detectionResult != DetectionResult.Success)
             {
                 Logger.WarnFormatted(Resources.FailedToDetectAfterBaudrateChange);
                 CurrentGnssDataProvider.Disable();
@@ -604,7 +604,7 @@ namespace Geode.Core.Model
             }
 
             // Kind of a hack here to get the connect/disconnect button back working on the receiver connection page
-            RaiseDataProviderIsEnabledChanged(detectionResult == DetectionResult.CompatibleReceiverFound);
+            RaiseDataProviderIsEnabledChanged(detectionResult == DetectionResult.Success);
         }
 
         #endregion

@@ -205,7 +205,7 @@ namespace Geode.Core.Model
 
             // NaN coordinates show as "--" instead of a number.
             var lat = !double.IsNaN(position.Y)
-                ? GnssPosition.ToString(position.Y, format, CultureInfo.CurrentCulture)
+                ? GnssPosition.ToString(position.Y, format, CultureInfo.CurrentCulture, false)
                 : "--";
 
             // The extra true argument is passed only for longitude.

@@ -61,21 +61,21 @@ namespace Geode.Core.ViewModel
         {
             switch (item.Type)
             {
-                case ConfigurationParameterType.Text:
+                case ConfigurationParameterType.StringEntry:
                     var stringParameter = (StringConfigurationParameter)item;
                     // A non-null item list, even an empty one, selects the combo box editor.
                     if (stringParameter.SelectableItems != null)
                         return new ComboBoxParameterViewModel(stringParameter, parent, analytics);
                     return new StringParameterViewModel(stringParameter, parent, analytics);
-                case ConfigurationParameterType.Picklist:
+                case ConfigurationParameterType.PickList:
                     return new PickListConfigurationViewModel((PickListConfigurationParameter)item, parent, analytics);
-                case ConfigurationParameterType.Checkbox:
+                case ConfigurationParameterType.CheckBox:
                     return new CheckBoxParameterViewModel((CheckboxConfigurationParameter)item, parent, analytics);
-                case ConfigurationParameterType.Number:
+                case ConfigurationParameterType.NumericEntry:
                     return new NumericParameterViewModel((NumericConfigurationParameter)item, parent, analytics);
                 case ConfigurationParameterType.Separator:
                     return null;
-                case ConfigurationParameterType.Action:
+                case ConfigurationParameterType.Button:
                     var action = (ButtonConfigurationParameter)item;
                     if (action.IsToggle)
                         return new ToggleButtonConfigurationParameterViewModel(action, parent, analytics);

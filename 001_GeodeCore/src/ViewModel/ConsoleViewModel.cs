@@ -568,22 +568,22 @@ namespace Geode.Core.ViewModel
                 return 60;
             }
 
-            ReceiverUpdateRates updateRate = ReceiverUpdateRates.None;
+            ReceiverUpdateRates updateRate = ReceiverUpdateRates.Zero;
 
             // A Hemisphere target rate is used only if it is set and is not one hertz. Otherwise
             // the receiver's estimated rate is used, and one hertz if that is unknown too.
-            if (_receiver is HemisphereReceiver hemisphereReceiver && hemisphereReceiver.TargetUpdateRate != ReceiverUpdateRates.None && hemisphereReceiver.TargetUpdateRate != ReceiverUpdateRates.OneHertz)
+            if (_receiver is HemisphereReceiver hemisphereReceiver && hemisphereReceiver.TargetUpdateRate != ReceiverUpdateRates.Zero && hemisphereReceiver.TargetUpdateRate != ReceiverUpdateRates.One)
             {
                 updateRate = hemisphereReceiver.TargetUpdateRate;
             }
 
-            if (updateRate == ReceiverUpdateRates.None && _receiver != null)
+            if (updateRate == ReceiverUpdateRates.Zero && _receiver != null)
             {
                 updateRate = _receiver.EstimatedUpdateRate;
 
-                if (updateRate == ReceiverUpdateRates.None)
+                if (updateRate == ReceiverUpdateRates.Zero)
                 {
-                    updateRate = ReceiverUpdateRates.OneHertz;
+                    updateRate = ReceiverUpdateRates.One;
                 }
             }
 

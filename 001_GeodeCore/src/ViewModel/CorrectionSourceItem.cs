@@ -58,7 +58,7 @@ namespace Geode.Core.ViewModel
         {
             // An active WAAS source with SBAS mode None is shown under the generic SBAS label.
             // Every other source shows its own enum name.
-            if (ActiveCorrectionSource == CorrectionSourceType.WAAS && SbasCorrectionMode == SBAS.None)
+            if (ActiveCorrectionSource == CorrectionSourceType.SBAS && SbasCorrectionMode == SBAS.None)
             {
                 Data = CorrectionSourceType.SBAS.ToString();
             }
@@ -77,13 +77,13 @@ namespace Geode.Core.ViewModel
         {
             // This applies the same WAAS-to-SBAS relabelling as UpdateData, so both fields read
             // alike. A requested source of None is shown as Auto.
-            if (RequestedCorrectionSource == CorrectionSourceType.WAAS && SbasCorrectionMode == SBAS.None)
+            if (RequestedCorrectionSource == CorrectionSourceType.SBAS && SbasCorrectionMode == SBAS.None)
             {
                 Units = CorrectionSourceType.SBAS.ToString();
             }
             else if (RequestedCorrectionSource == CorrectionSourceType.None)
             {
-                Units = CorrectionSourceType.Auto.ToString();
+                Units = CorrectionOption.Auto.ToString();
             }
             else
             {

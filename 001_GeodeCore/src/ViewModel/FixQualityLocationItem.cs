@@ -56,13 +56,13 @@ namespace Geode.Core.ViewModel
                     // converged instead of RTK.
                     if (_receiverHost.Current is HemisphereReceiver receiver)
                     {
-                        if (receiver.ActiveCorrectionSource == CorrectionSourceType.Atlas)
+                        if (receiver.ActiveCorrectionSource == CorrectionSourceType.ATLAS)
                         {
                             Data = "Atlas Converged";
                             break;
                         }
 
-                        if (receiver.ActiveCorrectionSource == CorrectionSourceType.Galhas)
+                        if (receiver.ActiveCorrectionSource == CorrectionSourceType.ALTPPP)
                         {
                             Data = "GALHAS Converged";
                             break;
@@ -75,13 +75,13 @@ namespace Geode.Core.ViewModel
                     // In the same way, an RTK float fix from these sources shows as converging.
                     if (_receiverHost.Current is HemisphereReceiver receiver2)
                     {
-                        if (receiver2.ActiveCorrectionSource == CorrectionSourceType.Atlas)
+                        if (receiver2.ActiveCorrectionSource == CorrectionSourceType.ATLAS)
                         {
                             Data = "Atlas Converging";
                             break;
                         }
 
-                        if (receiver2.ActiveCorrectionSource == CorrectionSourceType.Galhas)
+                        if (receiver2.ActiveCorrectionSource == CorrectionSourceType.ALTPPP)
                         {
                             Data = "GALHAS Converging";
                             break;

@@ -97,7 +97,7 @@ namespace Geode.Core.ViewModel
             this.Settings = settings;
             _logger = logger;
             this.Analytics = analytics;
-            this.MapCenter = this.CurrentLocation = new GnssPosition(DefaultMapCenterLat, DefaultMapCenterLng);
+            this.MapCenter = this.CurrentLocation = new GnssPosition(DefaultMapCenterLat, DefaultMapCenterLng, 0);
 
             this.Settings.UnitsChanged += this.OnUnitChange;
 

@@ -1,9 +1,9 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Threading;
-using System.Threading.Tasks;
 using SELVEREN.Common.IO.Ports;
 
 namespace GARRINIX.Tests.Helpers
@@ -20,8 +20,10 @@ namespace GARRINIX.Tests.Helpers
         private readonly List<byte[]> _writes = new List<byte[]>();
         private readonly List<Tuple<Func<byte[], bool>, byte[]>> _answers = new List<Tuple<Func<byte[], bool>, byte[]>>();
 
+        private readonly BlockingCollection<byte[]> _replies = new BlockingCollection<byte[]>();
+
         private Action<byte[]> _dataReceived;
-        private Task _replies = Task.CompletedTask;
+        private Thread _replyThread;
 
         public event EventHandler<SerialPortErrorReceivedEventArgs> ErrorReceived;
         public event EventHandler<SerialPortPinChangedEventArgs> PinChanged;
@@ -93,7 +95,7 @@ namespace GARRINIX.Tests.Helpers
         /// <summary>
         /// Answers every written block that <paramref name="match"/> accepts with
         /// <paramref name="reply"/>. Answers arrive in order, after the write has returned, on a
-        /// worker thread as a real port's data does; the first matching answer wins.
+        /// thread of the port's own, as a real port's data does; the first matching answer wins.
         /// </summary>
         public void AnswerWith(Func<byte[], bool> match, byte[] reply)
         {
@@ -165,7 +167,20 @@ namespace GARRINIX.Tests.Helpers
                 var answer = _answers.FirstOrDefault(a => a.Item1(data));
                 if (answer != null)
                 {
-                    _replies = _replies.ContinueWith(t => Push(answer.Item2), TaskScheduler.Default);
+                    _replies.Add(answer.Item2);
+                    if (_replyThread == null)
+                    {
+                        // A thread of its own, so replies are not held up when the thread pool is
+                        // busy with the receivers' blocking waits.
+                        _replyThread = new Thread(() =>
+                        {
+                            foreach (var reply in _replies.GetConsumingEnumerable())
+                            {
+                                Push(reply);
+                            }
+                        }) { IsBackground = true };
+                        _replyThread.Start();
+                    }
                 }
             }
         }

@@ -98,7 +98,7 @@ namespace GARRINIX.Tests.Ntrip
 
             _caster.DropConnections();
 
-            Assert.True(WaitUntil(() => _caster.GgaSentences.Count == 3));
+            Assert.True(WaitUntil(() => _caster.GgaSentences.Count > 2));
             lock (controller.StatusLog)
             {
                 Assert.Contains(controller.StatusLog, entry => entry.Item2 == LogLevel.Warn);

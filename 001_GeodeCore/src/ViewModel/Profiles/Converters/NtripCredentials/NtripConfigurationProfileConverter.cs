@@ -36,7 +36,7 @@ namespace Geode.Core.ViewModel.Profiles.Converters.NtripCredentials
             // The configuration is reloaded from the store after the saves, so it has to come
             // after them.
             var ntripConfiguration =
-                _receiverHost.Current.GetConfiguration(PersistableConfigurationExtensions.NtripConfigurationKey);
+                _receiverHost.Current.GetConfiguration(GARRINIX.Ntrip.NtripConfiguration.NtripConfigurationKey);
             ((IPersistableConfiguration)ntripConfiguration).OnRefresh(_settingStore);
         }
 

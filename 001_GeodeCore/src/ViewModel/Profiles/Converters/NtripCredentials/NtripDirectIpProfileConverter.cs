@@ -28,7 +28,7 @@ namespace Geode.Core.ViewModel.Profiles.Converters.NtripCredentials
 
             // Reloading from the store makes the receiver pick up the values just saved.
             var ntripConfiguration =
-                _receiverHost.Current.GetConfiguration(PersistableConfigurationExtensions.NtripDirectIpKey);
+                _receiverHost.Current.GetConfiguration(GARRINIX.Ntrip.NtripConfiguration.NtripConfigurationKey);
             ((IPersistableConfiguration)ntripConfiguration).OnRefresh(_settingStore);
         }
 

@@ -30,7 +30,7 @@ namespace Geode.Core.ViewModel.Profiles.Converters.NtripCredentials
 
             // Reloaded after saving so the receiver configuration matches the store.
             var ntripConfiguration =
-                _receiverHost.Current.GetConfiguration(PersistableConfigurationExtensions.NtripProxyKey);
+                _receiverHost.Current.GetConfiguration(GARRINIX.Ntrip.NtripConfiguration.NtripConfigurationKey);
             ((IPersistableConfiguration)ntripConfiguration).OnRefresh(_settingStore);
         }
 

@@ -27,7 +27,7 @@ namespace Geode.Core.ViewModel.Profiles.Converters.NtripCredentials
 
             // Reloaded after saving so the receiver uses the new protocol.
             var ntripConfiguration =
-                _receiverHost.Current.GetConfiguration(PersistableConfigurationExtensions.NtripRtkStandardKey);
+                _receiverHost.Current.GetConfiguration(NtripConfiguration.NtripConfigurationKey);
             ((IPersistableConfiguration)ntripConfiguration).OnRefresh(_settingStore);
         }
 

@@ -26,7 +26,7 @@ namespace Geode.Core.ViewModel.Profiles.Converters.NtripCredentials
 
             // Reloaded after saving so the receiver configuration takes the new flag.
             var ntripConfiguration =
-                _receiverHost.Current.GetConfiguration(PersistableConfigurationExtensions.NtripUseTlsSslKey);
+                _receiverHost.Current.GetConfiguration(GARRINIX.Ntrip.NtripConfiguration.NtripConfigurationKey);
             ((IPersistableConfiguration)ntripConfiguration).OnRefresh(_settingStore);
         }
 

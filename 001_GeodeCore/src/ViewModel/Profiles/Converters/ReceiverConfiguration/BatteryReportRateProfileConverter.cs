@@ -78,7 +78,7 @@ namespace Geode.Core.ViewModel.Profiles.Converters.ReceiverConfiguration
             // No selection is recorded as NeverReport, so a profile loaded this way always has a
             // rate.
             profile.BatteryReportRate = batteryReportConfigurationReportRateParameter.SelectedItem == null
-                ? BatteryReportRate.NeverReport
+                ? BatteryReportRate.Disabled
                 : (BatteryReportRate)batteryReportConfigurationReportRateParameter.SelectedItem.Item;
         }
         

@@ -21,7 +21,7 @@ namespace Geode.Core.ViewModel.Profiles.Converters.ReceiverConfiguration
         public void ApplyProfile(ConfigurationProfileModel profile)
         {
             // A missing or Unknown speed leaves the receiver's current speed unchanged.
-            if (profile.BaudRate is null or BaudRate.Unknown)
+            if (profile.BaudRate is null or BaudRate.Unspecified)
                 return;
 
             var configuration = _receiverHost.Current.GetConfiguration(3);

@@ -65,7 +65,7 @@ namespace Geode.Core.ViewModel.Profiles.Converters.ReceiverConfiguration
 
             // The ATLAS subscription check applies only to Hemisphere receivers. For other
             // receiver types it is skipped and the profile is accepted.
-            if (profile.CorrectionSource == CorrectionOption.Atlas)
+            if (profile.CorrectionSource == CorrectionOption.ATLAS)
             {
                 if (receiver is not null && !receiver.ActiveSubscription.IsAtlasSubscriptionActive)
                 {
@@ -89,7 +89,7 @@ namespace Geode.Core.ViewModel.Profiles.Converters.ReceiverConfiguration
             var parameter = configuration.Parameters.OfType<EnumPickListConfigurationParameter<CorrectionOption>>().First();
             // No selection on the receiver is stored as Off, so a loaded profile always carries a
             // correction source.
-            profile.CorrectionSource = parameter.SelectedItem is null ? CorrectionOption.Off : (CorrectionOption)parameter.SelectedItem.Item;
+            profile.CorrectionSource = parameter.SelectedItem is null ? CorrectionOption.None : (CorrectionOption)parameter.SelectedItem.Item;
         }
     }
 }

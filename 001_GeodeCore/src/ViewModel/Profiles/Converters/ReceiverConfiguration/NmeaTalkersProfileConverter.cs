@@ -9,8 +9,8 @@ using Geode.Core.Model;
 namespace Geode.Core.ViewModel.Profiles.Converters.ReceiverConfiguration
 {
     /// <summary>
-    /// Maps a set of talkers onto the receiver's single talker choice in configuration 9. On load
-    /// the set is GP alone, GP plus QZ, or empty.
+    /// Maps a set of talkers onto the receiver's talker checkboxes in configuration 9 (GP and GN);
+    /// on load the set holds the checked talkers.
     /// </summary>
     public class NmeaTalkersProfileConverter : IProfileConverter
     {
@@ -26,30 +26,19 @@ namespace Geode.Core.ViewModel.Profiles.Converters.ReceiverConfiguration
             if (profile.EnabledNmeaTalkers is null)
                 return;
 
-            // QZ takes priority over GP. For example, the set {GP, QZ} selects QZ. A set with
-            // neither talker clears the selection.
-            NmeaTalker? selectedTalker = null;
-            if (profile.EnabledNmeaTalkers.Contains(NmeaTalker.QZ))
-            {
-                selectedTalker = NmeaTalker.QZ;
-            }
-            else if (profile.EnabledNmeaTalkers.Contains(NmeaTalker.GP))
-            {
-                selectedTalker = NmeaTalker.GP;
-            }
-
             var configuration = _receiverHost.Current.GetConfiguration(9);
 
-            var nmeaTalkerParameter = configuration.Parameters.OfType<NmeaTalkerParameter>().FirstOrDefault();
+            var nmeaTalkerParameters = configuration.Parameters.OfType<NmeaTalkerParameter>().ToList();
             // Receivers without a talker parameter are skipped without saving.
-            if (nmeaTalkerParameter is null)
+            if (nmeaTalkerParameters.Count == 0)
                 return;
 
-            // If the receiver does not offer the chosen talker, FirstOrDefault gives null and the
-            // selection is cleared.
-            nmeaTalkerParameter.SelectedItem = selectedTalker is not null
-                ? nmeaTalkerParameter.AvailableItems.FirstOrDefault(i => (NmeaTalker)i.Item == selectedTalker)
-                : null;
+            // The receiver offers one checkbox per talker (GP, GN). Every talker the profile does
+            // not list is unchecked, so the receiver ends up with exactly the profile's talkers.
+            foreach (var nmeaTalkerParameter in nmeaTalkerParameters)
+            {
+                nmeaTalkerParameter.IsChecked = profile.EnabledNmeaTalkers.Contains(nmeaTalkerParameter.Value);
+            }
 
             configuration.Save(_receiverHost.Current);
         }
@@ -65,21 +54,11 @@ namespace Geode.Core.ViewModel.Profiles.Converters.ReceiverConfiguration
             var configuration = _receiverHost.Current.GetConfiguration(9);
             configuration.Refresh(_receiverHost.Current);
 
-            var nmeaTalkerParameter = configuration.Parameters
+            // Only checked talkers are stored; a missing parameter gives an empty set.
+            profile.EnabledNmeaTalkers = new HashSet<NmeaTalker>(configuration.Parameters
                 .OfType<NmeaTalkerParameter>()
-                .FirstOrDefault();
-
-            // A missing parameter or an empty selection both yield null here, and so an empty set.
-            var selectedTalker = (NmeaTalker?)(nmeaTalkerParameter as PickListConfigurationParameter)?.SelectedItem?.Item;
-
-            // QZ is stored as {GP, QZ} so that applying the set again picks QZ, and the round trip
-            // is stable.
-            profile.EnabledNmeaTalkers = selectedTalker switch
-            {
-                NmeaTalker.GP => new HashSet<NmeaTalker> { NmeaTalker.GP },
-                NmeaTalker.QZ => new HashSet<NmeaTalker> { NmeaTalker.GP, NmeaTalker.QZ },
-                _ => new HashSet<NmeaTalker>(),
-            };
+                .Where(checkbox => checkbox.IsChecked)
+                .Select(checkbox => checkbox.Value));
         }
     }
 }

@@ -60,7 +60,7 @@ namespace Geode.Core.ViewModel.Profiles.Converters.ReceiverConfiguration
             configuration.Refresh(_receiverHost.Current);
             var parameter = configuration.Parameters.OfType<EnumPickListConfigurationParameter<SBAS>>().First();
             // A receiver with nothing selected is recorded as SBAS Off.
-            profile.Sbas = parameter.SelectedItem is null ? SBAS.Off : (SBAS)parameter.SelectedItem.Item;
+            profile.Sbas = parameter.SelectedItem is null ? SBAS.None : (SBAS)parameter.SelectedItem.Item;
         }
     }
 }

@@ -23,11 +23,10 @@ namespace Geode.Core.ViewModel.Profiles.Converters.ReceiverConfiguration
         {
             // Null, Unknown and AutoDetect carry no concrete rate, so the receiver is left as it
             // is.
-            if (profile.UpdateRate is null or ReceiverUpdateRates.Unknown or
-                ReceiverUpdateRates.AutoDetect) return;
+            if (profile.UpdateRate is null or ReceiverUpdateRates.Zero) return;
 
             var configuration = _receiverHost.Current.GetConfiguration(
-                GARRINIX.Devices.Configurations.ReceiverConfiguration.ConfigurationKey);
+                HemisphereConfigurations.UpdateRate);
             // Assumes the receiver configuration holds exactly one update-rate pick list; First
             // throws if there is none.
             var updateRateParameter = configuration.Parameters
@@ -42,8 +41,7 @@ namespace Geode.Core.ViewModel.Profiles.Converters.ReceiverConfiguration
 
         public bool IsCompatible(ConfigurationProfileModel profile, out string incompatibleReason)
         {
-            if (profile.UpdateRate is null or ReceiverUpdateRates.Unknown or
-                ReceiverUpdateRates.AutoDetect)
+            if (profile.UpdateRate is null or ReceiverUpdateRates.Zero)
             {
                 incompatibleReason = null;
                 return true;
@@ -73,7 +71,7 @@ namespace Geode.Core.ViewModel.Profiles.Converters.ReceiverConfiguration
         public void LoadIntoProfile(ConfigurationProfileModel profile)
         {
             var configuration = _receiverHost.Current.GetConfiguration(
-                GARRINIX.Devices.Configurations.ReceiverConfiguration.ConfigurationKey);
+                HemisphereConfigurations.UpdateRate);
             // Refreshed first so the profile reads the rate the receiver holds now, not a cached
             // one.
             configuration.Refresh(_receiverHost.Current);
@@ -82,7 +80,7 @@ namespace Geode.Core.ViewModel.Profiles.Converters.ReceiverConfiguration
 
             // An unselected rate is saved as 1 Hz so the profile always holds a concrete value.
             profile.UpdateRate = updateRateParameter.SelectedItem is null
-                ? ReceiverUpdateRates.Hz1
+                ? ReceiverUpdateRates.One
                 : (ReceiverUpdateRates)updateRateParameter.SelectedItem.Item;
         }
     }

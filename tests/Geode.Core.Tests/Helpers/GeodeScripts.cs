@@ -1,0 +1,64 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using GARRINIX.Tests.Helpers;
+
+namespace Geode.Core.Tests.Helpers
+{
+    /// <summary>
+    /// Test helper: scripts a <see cref="TestSerialPort"/> to answer as a Geode does, and writes the
+    /// NMEA sentences a Geode sends.
+    /// </summary>
+    public static class GeodeScripts
+    {
+        /// <summary>
+        /// Answers what a Geode is asked while detected and polled (see
+        /// <see cref="ReceiverScripts.AnswerAsHemisphere"/>), and the $JI receiver information the
+        /// device manager asks for once connected.
+        /// </summary>
+        public static TestSerialPort AnswerAsGeode(this TestSerialPort port)
+        {
+            port.AnswerAsHemisphere();
+            port.AnswerWith("$JI", "$>JI,1234567,1,4.0,25122020,01/01/2020,01/01/2030,1.0Aa01,1.0\r\n");
+            return port;
+        }
+
+        /// <summary>
+        /// Gives the sentence with its $, checksum and line end.
+        /// </summary>
+        public static string Sentence(string body)
+        {
+            var checksum = body.Aggregate(0, (sum, c) => sum ^ c);
+            return $"${body}*{checksum:X2}\r\n";
+        }
+
+        /// <summary>
+        /// Gives one epoch's GGA (GPS fix, 8 satellites) and RMC at the given time and place.
+        /// </summary>
+        public static string Epoch(DateTime time, double latitude, double longitude, double altitude)
+        {
+            var clock = time.ToString("HHmmss.ff", CultureInfo.InvariantCulture);
+            var lat = Angle(latitude, 2) + (latitude < 0 ? ",S" : ",N");
+            var lon = Angle(longitude, 3) + (longitude < 0 ? ",W" : ",E");
+            var builder = new StringBuilder();
+            builder.Append(Sentence(string.Format(CultureInfo.InvariantCulture,
+                "GPGGA,{0},{1},{2},1,08,0.9,{3:0.0},M,46.9,M,,", clock, lat, lon, altitude)));
+            builder.Append(Sentence(string.Format(CultureInfo.InvariantCulture,
+                "GPRMC,{0},A,{1},{2},000.0,000.0,{3},003.1,W", clock, lat, lon, time.ToString("ddMMyy", CultureInfo.InvariantCulture))));
+            return builder.ToString();
+        }
+
+        /// <summary>
+        /// Writes degrees as NMEA's (d)ddmm.mmmm, without the sign.
+        /// </summary>
+        private static string Angle(double degrees, int degreeDigits)
+        {
+            degrees = Math.Abs(degrees);
+            var whole = Math.Floor(degrees);
+            var minutes = (degrees - whole) * 60;
+            return whole.ToString(new string('0', degreeDigits), CultureInfo.InvariantCulture) +
+                   minutes.ToString("00.0000", CultureInfo.InvariantCulture);
+        }
+    }
+}

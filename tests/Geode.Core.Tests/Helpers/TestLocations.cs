@@ -1,0 +1,46 @@
+using System;
+using System.IO;
+using Geode.Core.Model;
+
+namespace Geode.Core.Tests.Helpers
+{
+    /// <summary>
+    /// Test helper: the app's folders (<see cref="ILocations"/>, which the platform gives in the
+    /// app) under a new temporary folder, deleted on dispose.
+    /// </summary>
+    public sealed class TestLocations : ILocations, IDisposable
+    {
+        public TestLocations()
+        {
+            Root = Path.Combine(Path.GetTempPath(), "GeodeCoreTests-" + Guid.NewGuid().ToString("N"));
+            CaptureInputDataFolder = Directory.CreateDirectory(Path.Combine(Root, "Capture")).FullName;
+            ExportFilesFolder = Directory.CreateDirectory(Path.Combine(Root, "Export")).FullName;
+            LocalAppDataFolder = Directory.CreateDirectory(Path.Combine(Root, "Local")).FullName;
+            SharedAppDataFolder = Directory.CreateDirectory(Path.Combine(Root, "Shared")).FullName;
+        }
+
+        /// <summary>
+        /// The temporary folder holding the others.
+        /// </summary>
+        public string Root { get; }
+
+        public string CaptureInputDataFolder { get; }
+
+        public string ExportFilesFolder { get; }
+
+        public string LocalAppDataFolder { get; }
+
+        public string SharedAppDataFolder { get; }
+
+        public void Dispose()
+        {
+            try
+            {
+                Directory.Delete(Root, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+    }
+}
