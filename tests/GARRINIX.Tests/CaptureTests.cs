@@ -1,5 +1,6 @@
 using System.Collections.Concurrent;
 using System.IO;
+using System.Threading.Tasks;
 using GARRINIX.Devices.Hemisphere;
 using GARRINIX.Tests.Helpers;
 using Xunit;
@@ -12,7 +13,7 @@ namespace GARRINIX.Tests
     public class CaptureTests
     {
         [Fact]
-        public void NmeaCaptureWritesReceivedSentencesToAFile()
+        public async Task NmeaCaptureWritesReceivedSentencesToAFile()
         {
             const string gga = "$GPGGA,123519.00,4807.0380,N,01131.0000,E,1,08,0.9,545.4,M,46.9,M,,*69";
             var port = new TestSerialPort().AnswerAsHemisphere();
@@ -25,10 +26,12 @@ namespace GARRINIX.Tests
                 var processed = new BlockingCollection<string>();
                 receiver.DataProcessed += (sender, e) => processed.Add(e.Message);
 
-                receiver.CaptureDataStream.EnableNmea();
+                // Enabling starts a 3 s no-data check (async void); started off the test's
+                // synchronisation context the test does not wait it out.
+                await Task.Run(() => receiver.CaptureDataStream.EnableNmea());
                 port.Push(gga + "\r\n");
                 Assert.True(processed.TryTake(out _, 2000));
-                var fileName = receiver.CaptureDataStream.DisableDataCapture().Result;
+                var fileName = await receiver.CaptureDataStream.DisableDataCapture();
 
                 Assert.Equal(new[] { gga }, File.ReadAllLines(Path.Combine(folder, fileName)));
             }

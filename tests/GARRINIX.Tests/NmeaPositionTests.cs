@@ -45,7 +45,7 @@ namespace GARRINIX.Tests
         }
 
         [Fact]
-        public void SentenceWithBadChecksumIsNotTaken()
+        public void SentencesWithBadChecksumsAreNotTaken()
         {
             using (var host = ReceiverScripts.Connect(_port))
             {
@@ -53,15 +53,19 @@ namespace GARRINIX.Tests
                 var failed = new BlockingCollection<NmeaEventArgs>();
                 host.Current.NmeaChecksumFailed += (sender, e) => failed.Add(e);
 
-                // The first GGA lost a digit on the way (4807.0380 became 4807.9380).
-                _port.Push("$GPGGA,123519.00,4807.9380,N,01131.0000,E,1,08,0.9,545.4,M,46.9,M,,*69\r\n" +
-                           "$GPGGA,123520.00,4807.0400,N,01131.0000,E,1,08,0.9,545.4,M,46.9,M,,*6C\r\n" +
-                           "$GPGGA,123521.00,4807.0420,N,01131.0000,E,1,08,0.9,545.4,M,46.9,M,,*6F\r\n");
+                // Line by line, as the receiver sends them: the first GGA lost a digit on the way
+                // (4807.0380 became 4807.9380), the second its checksum (6C became 6G).
+                _port.Push("$GPGGA,123519.00,4807.9380,N,01131.0000,E,1,08,0.9,545.4,M,46.9,M,,*69\r\n");
+                _port.Push("$GPGGA,123520.00,4807.0400,N,01131.0000,E,1,08,0.9,545.4,M,46.9,M,,*6G\r\n");
+                _port.Push("$GPGGA,123521.00,4807.0420,N,01131.0000,E,1,08,0.9,545.4,M,46.9,M,,*6F\r\n");
+                _port.Push("$GPGGA,123522.00,4807.0440,N,01131.0000,E,1,08,0.9,545.4,M,46.9,M,,*6A\r\n");
 
                 Assert.True(positions.TryTake(out var position, 2000));
-                Assert.Equal(48.1173333, position.Latitude, 7);
-                Assert.True(failed.TryTake(out var failure, 2000));
-                Assert.Contains("4807.9380", failure.NmeaStrings[0]);
+                Assert.Equal(48.1173667, position.Latitude, 7);
+                Assert.True(failed.TryTake(out var first, 2000));
+                Assert.EndsWith("*69", first.NmeaStrings[0]);
+                Assert.True(failed.TryTake(out var second, 2000));
+                Assert.EndsWith("*6G", second.NmeaStrings[0]);
             }
         }
 

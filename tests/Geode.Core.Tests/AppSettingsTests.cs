@@ -19,6 +19,7 @@ namespace Geode.Core.Tests
         private readonly AppFixture _app;
         private readonly UnitSystem _units;
         private readonly string _positionFormat;
+        private readonly AppSettingsMessage _message = new AppSettingsMessage();
         private readonly AppSettingsViewModel _screen;
 
         public AppSettingsTests(AppFixture app)
@@ -27,7 +28,7 @@ namespace Geode.Core.Tests
             _app.Notifications.Clear();
             _units = _app.Settings.CurrentUnits;
             _positionFormat = _app.Settings.GnssSettings.PositionStringFormat;
-            new AppSettingsMessage().Show();
+            _message.Show();
             _screen = Assert.IsType<AppSettingsViewModel>(_app.CurrentViewModel);
         }
 
@@ -70,9 +71,9 @@ namespace Geode.Core.Tests
 
         public void Dispose()
         {
-            if (ReferenceEquals(_screen, _app.CurrentViewModel))
+            if (_message.IsShowing)
             {
-                _app.ViewHost.NavigateHome();
+                _message.Hide();
             }
 
             _app.Settings.CurrentUnits = _units;

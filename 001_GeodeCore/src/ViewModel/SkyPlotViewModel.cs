@@ -101,7 +101,7 @@ namespace Geode.Core.ViewModel
 			_jGeoRequestNeedsUpdating = false;
 
 			// Query for Atlas-unique satellite data
-			var jGeoCommand = new JGeoCommand(true);
+			var jGeoCommand = new JGeoCommand { FailSilently = true };
 			var result = _receiver.SendCommand(jGeoCommand, true);
 
 			if (result.CompletedSuccessfully)

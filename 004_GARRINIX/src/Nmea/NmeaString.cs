@@ -108,11 +108,11 @@ namespace GARRINIX.Nmea
 		{
 			int checksum;
 
-            // Takes the last two characters as a hex checksum, so trailing whitespace or line
-            // endings make parsing fail and throw.
+            // Takes the last two characters as a hex checksum; one that does not parse (trailing
+            // whitespace, a garbled digit) is not valid.
             if (!int.TryParse($"{ nmeaString.Substring(nmeaString.Length - 2, 2)}", NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out checksum))
 			{
-				throw new ArgumentException(Properties.Resources.NmeaString_ChecksumCannotBeParsed);
+				return false;
 			}
 
 			if (CalculateChecksum(nmeaString) != checksum)

@@ -8,7 +8,7 @@ namespace GARRINIX.Devices.Hemisphere
     /// A checkbox bound to one NMEA sentence type, whose label and description are set from that
     /// type.
     /// </summary>
-    internal class HemisphereNmeaSentenceParameter : CheckboxConfigurationParameter
+    public class HemisphereNmeaSentenceParameter : CheckboxConfigurationParameter
     {
         private readonly HemisphereNmeaSentences _message;
 

@@ -10,7 +10,7 @@ namespace GARRINIX.Devices.Hemisphere
     /// <summary>
     /// A checkbox entry for one receiver mode, with a localized name and description.
     /// </summary>
-    internal class JModeParameter : CheckboxConfigurationParameter
+    public class JModeParameter : CheckboxConfigurationParameter
     {
         private readonly JMode _value;
 
@@ -18,7 +18,7 @@ namespace GARRINIX.Devices.Hemisphere
         /// Every JMode value needs a case below, because an unlisted one throws while the page is
         /// being built.
         /// </summary>
-        public JModeParameter(ModeConfiguration parent, JMode value) : base(parent, null, false)
+        internal JModeParameter(ModeConfiguration parent, JMode value) : base(parent, null, false)
         {
             this._value = value;
 
