@@ -128,30 +128,6 @@ namespace GARRINIX.Tests.Helpers
             Push(Encoding.ASCII.GetBytes(text));
         }
 
-        /// <summary>
-        /// Waits until a written block's text satisfies <paramref name="match"/>.
-        /// </summary>
-        /// <returns><c>true</c> if one was written within the timeout.</returns>
-        public bool WaitForWrite(Func<string, bool> match, int timeoutMilliseconds)
-        {
-            lock (_lock)
-            {
-                var deadline = DateTime.UtcNow.AddMilliseconds(timeoutMilliseconds);
-                while (!_writes.Select(Encoding.ASCII.GetString).Any(match))
-                {
-                    var left = deadline - DateTime.UtcNow;
-                    if (left <= TimeSpan.Zero)
-                    {
-                        return false;
-                    }
-
-                    Monitor.Wait(_lock, left);
-                }
-
-                return true;
-            }
-        }
-
         public void Dispose()
         {
             IsOpen = false;
@@ -162,7 +138,6 @@ namespace GARRINIX.Tests.Helpers
             lock (_lock)
             {
                 _writes.Add(data);
-                Monitor.PulseAll(_lock);
 
                 var answer = _answers.FirstOrDefault(a => a.Item1(data));
                 if (answer != null)
