@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using GARRINIX.Tests.Helpers;
 using Geode.Core.Tests.Helpers;
 using Geode.Core.ViewModel;
 using Xunit;
@@ -13,7 +14,7 @@ namespace Geode.Core.Tests
     public sealed class SkyPlotTests : IDisposable
     {
         private readonly AppFixture _app;
-        private readonly GARRINIX.Tests.Helpers.TestSerialPort _port;
+        private readonly TestSerialPort _port;
         private readonly SkyPlotViewModel _skyPlot;
 
         public SkyPlotTests(AppFixture app)
@@ -36,9 +37,15 @@ namespace Geode.Core.Tests
                        GeodeScripts.Sentence("GPGGA,091501.00,4145.0000,N,11130.0000,W,1,03,0.9,100.0,M,46.9,M,,"));
 
             Assert.True(Poll.Until(() => _skyPlot.Satellites != null));
-            foreach (var s in _skyPlot.Satellites)
-                Console.WriteLine($"{s.Id} {s.DisplayNumber} {s.Elevation} {s.Azimuth} {s.UsedInFix} {s.IsTracking} {s.SatelliteConstellation} {s.XPositionFromCanvasLeft} {s.YPositionFromCanvasTop}");
-            Console.WriteLine(_skyPlot.Data);
+            Assert.Equal(new[] { "4", "5", "9", "12", "24" }, _skyPlot.Satellites.Select(s => s.Id));
+            Assert.Equal(new[] { "4", "9", "12" }, _skyPlot.Satellites.Where(s => s.UsedInFix == true).Select(s => s.Id));
+            Assert.Equal("5", _skyPlot.Data);
+
+            // The zenith is the middle of the canvas; 5, at 45° azimuth, is up and to the right.
+            var zenith = _skyPlot.Satellites.Single(s => s.Id == "24");
+            Assert.Equal((300d, 300d), (zenith.XPositionFromCanvasLeft, zenith.YPositionFromCanvasTop));
+            var northEast = _skyPlot.Satellites.Single(s => s.Id == "5");
+            Assert.True(northEast.XPositionFromCanvasLeft > 300 && northEast.YPositionFromCanvasTop < 300);
         }
 
         public void Dispose()
