@@ -36,14 +36,16 @@ namespace Geode.Core.Tests
             _app.Settings.CurrentUnits = UnitSystem.Metric;
             var latitude = Item<LatitudeLocationItem>();
             var altitude = Item<AltitudeLocationItem>();
+            var fix = Item<FixQualityLocationItem>();
 
             Assert.NotNull(_app.PushFix(41.75, -111.5, 1234.5));
 
-            Assert.True(Poll.Until(() => latitude.Data == "41.7500° N"), latitude.Data);
+            // The items take the position in their order, the fix item after the others.
+            Assert.True(Poll.Until(() => fix.Data == Resources.GPS), fix.Data);
+            Assert.Equal("41.7500° N", latitude.Data);
             Assert.Equal("111.5000° W", Item<LongitudeLocationItem>().Data);
             Assert.Equal("1234.50", altitude.Data);
             Assert.Equal("meters", altitude.Units);
-            Assert.Equal(Resources.GPS, Item<FixQualityLocationItem>().Data);
 
             // A change of units shows the last fix again, without waiting for the next.
             _app.Settings.CurrentUnits = UnitSystem.Imperial;

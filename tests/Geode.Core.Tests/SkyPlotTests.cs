@@ -22,6 +22,7 @@ namespace Geode.Core.Tests
             _app = app;
             _port = _app.Connect();
             _skyPlot = _app.Container.Get<SkyPlotViewModel>();
+            // The plot's view gives the canvas size.
             _skyPlot.CanvasSize = 600;
         }
 
@@ -36,7 +37,7 @@ namespace Geode.Core.Tests
                        GeodeScripts.Sentence("GPGSV,2,2,05,24,90,000,") +
                        GeodeScripts.Sentence("GPGGA,091501.00,4145.0000,N,11130.0000,W,1,03,0.9,100.0,M,46.9,M,,"));
 
-            Assert.True(Poll.Until(() => _skyPlot.Satellites != null));
+            Assert.True(Poll.Until(() => _skyPlot.Satellites?.Count == 5));
             Assert.Equal(new[] { "4", "5", "9", "12", "24" }, _skyPlot.Satellites.Select(s => s.Id));
             Assert.Equal(new[] { "4", "9", "12" }, _skyPlot.Satellites.Where(s => s.UsedInFix == true).Select(s => s.Id));
             Assert.Equal("5", _skyPlot.Data);

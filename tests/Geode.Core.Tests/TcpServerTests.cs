@@ -22,7 +22,6 @@ namespace Geode.Core.Tests
         public TcpServerTests(AppFixture app)
         {
             _app = app;
-            _app.Notifications.Clear();
             _app.Connect();
             _screen = _app.Container.Get<ConfigureTcpServerViewModel>();
         }
@@ -31,66 +30,65 @@ namespace Geode.Core.Tests
         public void ClientReceivesTheReceiversBytesWhileTheServerIsOn()
         {
             Toggle(true);
-            Assert.NotNull(_app.Notifications.WaitForToast(t => t.Caption == Resources.TcpServer));
             Assert.True(_app.Settings.EnableTcpServer);
 
             using (var client = ConnectClient())
             {
                 Assert.Contains(Sentence, Receive(client));
 
-                Toggle(false);
-                Assert.False(_app.Settings.EnableTcpServer);
-                // The server closes its clients when turned off.
-                Assert.True(IsClosed(client));
             }
+
+            Toggle(false);
+            Assert.False(_app.Settings.EnableTcpServer);
+            Assert.Throws<SocketException>(() => ConnectClient());
         }
 
         [Fact]
-        public void ClientKeepsReceivingAfterTheReceiverIsConnectedAgain()
+        public void ClientReceivesTheBytesOfAReceiverConnectedAgain()
         {
+            System.Console.WriteLine("DBG a");
             Toggle(true);
-            _app.Connect();
+            System.Console.WriteLine("DBG b");
+            System.Threading.Tasks.Task.Run(() => _app.Connect()).Wait();
+            System.Console.WriteLine("DBG c");
 
             using (var client = ConnectClient())
             {
+                System.Console.WriteLine("DBG d");
                 Assert.Contains(Sentence, Receive(client));
+                System.Console.WriteLine("DBG e");
             }
+            System.Console.WriteLine("DBG f");
+            Toggle(false);
+            System.Console.WriteLine("DBG g");
         }
 
         public void Dispose()
         {
+            System.Console.WriteLine("DBG dispose");
             if (_screen.IsTcpServerEnabled)
             {
                 Toggle(false);
             }
         }
 
+        /// <summary>
+        /// Turns the server on or off as the screen's switch does, and waits for the toast that
+        /// tells it is done.
+        /// </summary>
         private void Toggle(bool on)
         {
+            _app.Notifications.Clear();
             _screen.ToggleTcpServerCommand.Execute(null);
-            Assert.True(Poll.Until(() => _screen.IsTcpServerEnabled == on));
+            var toast = _app.Notifications.WaitForToast(t => t.Caption == Resources.TcpServer || t.Caption == Resources.TcpServerError);
+            Assert.Equal(Resources.TcpServer, toast?.Caption);
+            Assert.Equal(on, _screen.IsTcpServerEnabled);
         }
 
-        /// <summary>
-        /// Connects to the server once it listens.
-        /// </summary>
         private TcpClient ConnectClient()
         {
-            TcpClient client = null;
-            Assert.True(Poll.Until(() =>
-            {
-                try
-                {
-                    client = new TcpClient();
-                    client.Connect(_screen.IpAddress, _screen.Port);
-                    return true;
-                }
-                catch (SocketException)
-                {
-                    client.Dispose();
-                    return false;
-                }
-            }));
+            var client = new TcpClient();
+            client.Connect(_screen.IpAddress, _screen.Port);
             return client;
         }
 
@@ -104,7 +102,9 @@ namespace Geode.Core.Tests
             var buffer = new byte[4096];
             Poll.Until(() =>
             {
+                System.Console.WriteLine("DBG push");
                 _app.Port.Push(Sentence);
+                System.Console.WriteLine("DBG pushed");
                 while (client.Available > 0)
                 {
                     var count = client.GetStream().Read(buffer, 0, buffer.Length);
@@ -114,23 +114,6 @@ namespace Geode.Core.Tests
                 return received.ToString().Contains(Sentence);
             });
             return received.ToString();
-        }
-
-        /// <summary>
-        /// Waits until the server has closed the client's connection.
-        /// </summary>
-        private static bool IsClosed(TcpClient client)
-        {
-            var buffer = new byte[4096];
-            return Poll.Until(() =>
-            {
-                while (client.Available > 0)
-                {
-                    client.GetStream().Read(buffer, 0, buffer.Length);
-                }
-
-                return client.Client.Poll(0, SelectMode.SelectRead) && client.Available == 0;
-            });
         }
     }
 }

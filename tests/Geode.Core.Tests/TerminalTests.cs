@@ -32,22 +32,30 @@ namespace Geode.Core.Tests
         [Fact]
         public void TypedCommandIsWrittenToThePortAndTheReplyShown()
         {
-            _terminal.SendText = "$JI";
+            _port.AnswerWith("$JAPP", "$>JAPP,WEB,2\r\n");
+
+            _terminal.SendText = "$JAPP";
             _terminal.SendCommand.Execute(null);
 
-            Assert.True(Poll.Until(() => _port.Written.Contains("$JI\r\n")));
-            Assert.True(Poll.Until(() => _textBox.Text.Contains("$>JI,1234567")), _textBox.Text);
-            Assert.Contains(">> $JI", _textBox.Text);
+            Assert.True(Poll.Until(() => _port.Written.Contains("$JAPP\r\n")));
+            Assert.True(Poll.Until(() => _textBox.Text.Contains("$>JAPP,WEB,2")), _textBox.Text);
+            Assert.Contains(">> $JAPP", _textBox.Text);
             Assert.Null(_terminal.SendText);
         }
 
         [Fact]
-        public void SendingWithNothingTypedWarnsAndSendsNothing()
+        public void NothingIsSentWithoutACommandOrAnOpenConnection()
         {
             _terminal.SendCommand.Execute(null);
 
             Assert.NotNull(_app.Notifications.WaitForToast(toast => toast.Message == Resources.TheCommandWasEmptyWarning));
-            Assert.DoesNotContain("\r\n", _port.Written);
+
+            _app.DeviceManager.CloseConnection();
+            _terminal.SendText = "$JAPP";
+            _terminal.SendCommand.Execute(null);
+
+            Assert.NotNull(_app.Notifications.WaitForToast(toast => toast.Caption == Resources.FailedToSendCommand));
+            Assert.DoesNotContain("$JAPP\r\n", _port.Written);
             Assert.DoesNotContain(">>", _textBox.Text);
         }
 

@@ -79,10 +79,7 @@ namespace Geode.Core.Services
             {
                 // Unhooks from the old provider while the field still points at it; otherwise the
                 // handler would stay attached.
-                if (_deviceManager.CurrentGnssDataProvider == null)
-                {
-                    StopTcpServer();
-                }
+                StopTcpServer();
 
                 _currentDataProvider = _deviceManager.CurrentGnssDataProvider;
 
