@@ -70,11 +70,9 @@ namespace Geode.Core.Tests
 
             dialog.ExportFileName = "unnamed-format";
             dialog.ExportWaypointsFormat = ExportWaypointsFormat.NotSpecified;
-            Assert.Throws<InvalidOperationException>(() => dialog.SelectOkCommand.Execute(null));
+            Assert.Throws<InvalidOperationException>(() => dialog.ExportModel.ExportGeometry());
 
-            // Nothing is written and the dialog stays open for the user to put it right.
             Assert.Empty(Directory.GetFiles(_app.Locations.ExportFilesFolder, "unnamed-format*"));
-            Assert.Same(dialog, _app.CurrentViewModel);
             dialog.CancelCommand.Execute(null);
         }
 

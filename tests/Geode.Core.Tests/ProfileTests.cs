@@ -45,7 +45,7 @@ namespace Geode.Core.Tests
             _app.FilePicker.NextFile = file;
             _screen.ImportProfileCommand.Execute(null);
 
-            Assert.True(Poll.Until(() => _screen.ConfigurationProfiles.Count == 2 && _screen.SelectedProfile != created, 20000));
+            Assert.True(Poll.Until(() => _screen.ConfigurationProfiles.Count == 2 && _screen.SelectedProfile != created));
             var imported = _screen.ConfigurationProfiles.Last();
             Assert.Equal("Survey", imported.ProfileName);
             Assert.True(imported.Matches(created));
@@ -61,9 +61,8 @@ namespace Geode.Core.Tests
 
             _screen.SelectedProfile = first;
 
-            Assert.True(Poll.Until(() => _app.Settings.CurrentUnits == _units, 20000));
-            var stored = new StorageManager(_app.Locations, NullLogger.Instance).Local.GetAppSettings();
-            Assert.Equal(_units, stored.CurrentUnits);
+            Assert.True(Poll.Until(() => _app.Settings.CurrentUnits == _units));
+            Assert.True(Poll.Until(() => Stored()?.CurrentUnits == _units));
         }
 
         public void Dispose()
@@ -75,16 +74,26 @@ namespace Geode.Core.Tests
         }
 
         /// <summary>
-        /// Creates a profile of the current settings, as the profile name dialog does.
+        /// Creates a profile of the current settings, as the create profile dialog does.
         /// </summary>
         private ConfigurationProfileModel Create(string name)
         {
             _screen.CreateProfileCommand.Execute(name);
             ConfigurationProfileModel profile = null;
-            Assert.True(Poll.Until(() => (profile = _screen.ConfigurationProfiles.FirstOrDefault(p => p.ProfileName == name)) != null, 20000));
+            Assert.True(Poll.Until(() => (profile = _screen.ConfigurationProfiles.FirstOrDefault(p => p.ProfileName == name)) != null));
+            Assert.True(Poll.Until(() => Stored()?.ConfigurationProfiles.Any(p => p.ProfileName == name) == true));
             Assert.Same(profile, _screen.SelectedProfile);
             Assert.Equal(_app.Settings.CurrentUnits, profile.ApplicationUnits);
             return profile;
+        }
+
+        /// <summary>
+        /// Reads the app settings back from storage, as the app does when it starts; null while
+        /// the file is being written.
+        /// </summary>
+        private AppSettings Stored()
+        {
+            return new StorageManager(_app.Locations, NullLogger.Instance).Local.GetAppSettings();
         }
     }
 }

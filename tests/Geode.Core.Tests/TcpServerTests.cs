@@ -46,26 +46,17 @@ namespace Geode.Core.Tests
         [Fact]
         public void ClientReceivesTheBytesOfAReceiverConnectedAgain()
         {
-            System.Console.WriteLine("DBG a");
             Toggle(true);
-            System.Console.WriteLine("DBG b");
-            System.Threading.Tasks.Task.Run(() => _app.Connect()).Wait();
-            System.Console.WriteLine("DBG c");
+            _app.Connect();
 
             using (var client = ConnectClient())
             {
-                System.Console.WriteLine("DBG d");
                 Assert.Contains(Sentence, Receive(client));
-                System.Console.WriteLine("DBG e");
             }
-            System.Console.WriteLine("DBG f");
-            Toggle(false);
-            System.Console.WriteLine("DBG g");
         }
 
         public void Dispose()
         {
-            System.Console.WriteLine("DBG dispose");
             if (_screen.IsTcpServerEnabled)
             {
                 Toggle(false);
@@ -102,9 +93,7 @@ namespace Geode.Core.Tests
             var buffer = new byte[4096];
             Poll.Until(() =>
             {
-                System.Console.WriteLine("DBG push");
                 _app.Port.Push(Sentence);
-                System.Console.WriteLine("DBG pushed");
                 while (client.Available > 0)
                 {
                     var count = client.GetStream().Read(buffer, 0, buffer.Length);

@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using GARRINIX.Devices;
 using GARRINIX.Positioning;
 using GARRINIX.Tests.Helpers;
@@ -8,7 +9,6 @@ using Geode.Core.Services;
 using Geode.Core.ViewModel;
 using Geode.Core.ViewModel.Profiles;
 using Mvvm.Core;
-using SELVEREN.Common;
 using SELVEREN.Common.IO.Ports;
 using SELVEREN.Common.Logging;
 using Xunit;
@@ -27,6 +27,9 @@ namespace Geode.Core.Tests.Helpers
     {
         private readonly ViewModelLocator _locator;
         private readonly TestPortProvider _ports = new TestPortProvider();
+        private readonly TestPresenter _presenter = new TestPresenter();
+        private readonly GnssReceiverHost _receiverHost;
+        private readonly TcpServerService _tcpServer;
         private DateTime _clock = new DateTime(2024, 3, 7, 9, 5, 0, DateTimeKind.Utc);
 
         public AppFixture()
@@ -34,31 +37,29 @@ namespace Geode.Core.Tests.Helpers
             Locations = new TestLocations();
             Storage = new StorageManager(Locations, NullLogger.Instance);
             Settings = AppSettings.Get(Storage);
-            ReceiverHost = new GnssReceiverHost(new TestServiceProvider(), NullLogger.Instance);
-            DeviceManager = new TestDeviceManager(_ports, ReceiverHost, NullLogger.Instance, Settings);
-            TcpServer = new TcpServerService(Settings, Storage, DeviceManager, NullLogger.Instance);
-            FileExport = new TestFileExportService(Locations);
-            FilePicker = new TestFilePickerService();
+            _receiverHost = new GnssReceiverHost(new TestServiceProvider(), NullLogger.Instance);
+            DeviceManager = new TestDeviceManager(_ports, _receiverHost, NullLogger.Instance, Settings);
+            _tcpServer = new TcpServerService(Settings, Storage, DeviceManager, NullLogger.Instance);
             Notifications = new NotificationRecorder();
 
             Container = new TestContainer();
-            Application = new TestApplication(Container);
-            System.Mvvm.Current = Application;
+            var application = new TestApplication(Container);
+            System.Mvvm.Current = application;
 
             var log = NullLogger.Instance.ToMvvmLogger();
-            Container.Register<IApplication>(Application);
+            Container.Register<IApplication>(application);
             Container.Register<ILogger>(NullLogger.Instance);
             Container.Register<ILog>(log);
             Container.Register<ILocations>(Locations);
             Container.Register<IStorageManager>(Storage);
             Container.Register<IDataStorage>(Storage.Local);
             Container.Register<AppSettings>(Settings);
-            Container.Register<IGnssReceiverHost>(ReceiverHost);
+            Container.Register<IGnssReceiverHost>(_receiverHost);
             Container.Register<ISmartSerialPortProvider>(_ports);
             Container.Register<IDeviceManager>(DeviceManager);
-            Container.Register<ITcpServerService>(TcpServer);
+            Container.Register<ITcpServerService>(_tcpServer);
             Container.Register<IAnalytics>(new DebugAnalytics());
-            Container.Register<IFileExportService>(FileExport);
+            Container.Register<IFileExportService>(new TestFileExportService(Locations));
             Container.Register<IFilePickerService>(FilePicker);
             Container.Register<ICommandManager>(new DefaultCommandManager());
             Container.RegisterSingle<MenuService>();
@@ -68,19 +69,15 @@ namespace Geode.Core.Tests.Helpers
 
             _locator = new ViewModelLocator(Container);
             Container.Register<IViewModelLocator>(_locator);
-            ViewHost = new ViewHost(new TestViewFactory(), Presenter, _locator, log);
+            ViewHost = new ViewHost(new TestViewFactory(), _presenter, _locator, log);
             Container.Register<IViewNavigation>(ViewHost);
         }
-
-        public TestApplication Application { get; }
 
         public TestContainer Container { get; }
 
         public TestDeviceManager DeviceManager { get; }
 
-        public TestFileExportService FileExport { get; }
-
-        public TestFilePickerService FilePicker { get; }
+        public TestFilePickerService FilePicker { get; } = new TestFilePickerService();
 
         public TestLocations Locations { get; }
 
@@ -91,38 +88,40 @@ namespace Geode.Core.Tests.Helpers
         /// </summary>
         public TestSerialPort Port => _ports.Port;
 
-        public TestPresenter Presenter { get; } = new TestPresenter();
-
-        public GnssReceiverHost ReceiverHost { get; }
-
         public AppSettings Settings { get; }
 
         public StorageManager Storage { get; }
-
-        public TcpServerService TcpServer { get; }
 
         public ViewHost ViewHost { get; }
 
         /// <summary>
         /// The view model of the screen the view host is showing, or null when none is.
         /// </summary>
-        public object CurrentViewModel => (Presenter.Content as IView)?.DataContext;
-
-        /// <summary>
-        /// The view model of the dialog the view host is showing, or null when none is.
-        /// </summary>
-        public object CurrentDialogViewModel => (Presenter.DialogContent as IView)?.DataContext;
+        public object CurrentViewModel => (_presenter.Content as IView)?.DataContext;
 
         /// <summary>
         /// Connects the Geode on a new test port, as the app does when the user picks the device
-        /// (<see cref="DeviceManagerBase.OpenConnection"/>), replacing any current connection.
+        /// (<see cref="DeviceManagerBase.OpenConnection"/>), replacing any current connection. It
+        /// connects outside the test's synchronization context, as the app connects off its UI
+        /// thread: the receiver's polling loops started there run on after the test, and xunit
+        /// waits for those a test's context starts.
         /// </summary>
         /// <returns>The new port, answering as a Geode.</returns>
         public TestSerialPort Connect()
         {
             var port = new TestSerialPort().AnswerAsGeode();
             _ports.Port = port;
-            DeviceManager.OpenConnection(new TestDevice());
+            var context = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(null);
+            try
+            {
+                DeviceManager.OpenConnection(new TestDevice());
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(context);
+            }
+
             return port;
         }
 
@@ -139,7 +138,7 @@ namespace Geode.Core.Tests.Helpers
                       GeodeScripts.Epoch(time.AddSeconds(1), latitude, longitude, altitude));
 
             GnssPosition position = null;
-            var reported = Poll.Until(() => (position = ReceiverHost.Current?.Position) != null &&
+            var reported = Poll.Until(() => (position = _receiverHost.Current?.Position) != null &&
                                             Math.Abs(position.Latitude - latitude) < 1e-5 &&
                                             Math.Abs(position.Longitude - longitude) < 1e-5);
             return reported ? position : null;
@@ -148,7 +147,7 @@ namespace Geode.Core.Tests.Helpers
         public void Dispose()
         {
             DeviceManager.CloseConnection();
-            TcpServer.Dispose();
+            _tcpServer.Dispose();
             Notifications.Dispose();
             _locator.Dispose();
             System.Mvvm.Current = null;

@@ -13,14 +13,37 @@ namespace Geode.Core.Tests.Helpers
     public static class GeodeScripts
     {
         /// <summary>
-        /// Answers what a Geode is asked while detected and polled (see
-        /// <see cref="ReceiverScripts.AnswerAsHemisphere"/>), and the $JI receiver information the
-        /// device manager asks for once connected.
+        /// Settings commands, which a Geode acknowledges with "$&gt;".
+        /// </summary>
+        private static readonly string[] Settings =
+        {
+            "$JASC,", "$JDIFF,", "$JDIFFX,", "$JMASK,", "$JMODE,", "$JNMEA,PRECISION,", "$JSIGNAL,", "$JWAASPRN,"
+        };
+
+        /// <summary>
+        /// Answers as a Geode that outputs GGA and RMC once a second on the connected port and
+        /// takes SBAS corrections: what it is asked while detected and polled (see
+        /// <see cref="ReceiverScripts.AnswerAsHemisphere"/>), the $JI receiver information the device
+        /// manager asks for once connected, the queries the receiver settings read, and the
+        /// settings commands they send and save.
         /// </summary>
         public static TestSerialPort AnswerAsGeode(this TestSerialPort port)
         {
-            port.AnswerAsHemisphere();
+            // The queries come first, as the first matching answer wins and their settings
+            // commands start alike.
+            port.AnswerWith(Exactly("$JDIFFX,INCLUDE"), Encoding.ASCII.GetBytes("$>JDIFFX,INCLUDE,SBAS\r\n"));
+            port.AnswerWith(Exactly("$JNMEA,PRECISION"), Encoding.ASCII.GetBytes("$>JNMEA,PRECISION,8\r\n"));
+            port.AnswerWith(Exactly("$JWAASPRN"), Encoding.ASCII.GetBytes("$>JWAASPRN,AUTO\r\n"));
+            port.AnswerWith("$JSHOW", "$>JSHOW,BAUD,115200\r\n$>JSHOW,MASK,5\r\n$>JSHOW,THISPORT,PORTA\r\n" +
+                                      "$>JSHOW,ASC,GPGGA,1.0\r\n$>JSHOW,ASC,GPRMC,1.0\r\n$>JK,01/01/2030,0\r\n");
+            port.AnswerWith("$JSAVE", "$> Saving Configuration. Please Wait...\r\n$> Save Complete\r\n");
             port.AnswerWith("$JI", "$>JI,1234567,1,4.0,25122020,01/01/2020,01/01/2030,1.0Aa01,1.0\r\n");
+            foreach (var setting in Settings)
+            {
+                port.AnswerWith(setting, "$>\r\n");
+            }
+
+            port.AnswerAsHemisphere();
             return port;
         }
 
@@ -47,6 +70,15 @@ namespace Geode.Core.Tests.Helpers
             builder.Append(Sentence(string.Format(CultureInfo.InvariantCulture,
                 "GPRMC,{0},A,{1},{2},000.0,000.0,{3},003.1,W", clock, lat, lon, time.ToString("ddMMyy", CultureInfo.InvariantCulture))));
             return builder.ToString();
+        }
+
+        /// <summary>
+        /// Matches a written command of exactly this text (a query, without the fields its
+        /// settings command adds).
+        /// </summary>
+        private static Func<byte[], bool> Exactly(string command)
+        {
+            return data => Encoding.ASCII.GetString(data).Trim() == command;
         }
 
         /// <summary>

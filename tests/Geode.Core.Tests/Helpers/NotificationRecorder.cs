@@ -22,13 +22,21 @@ namespace Geode.Core.Tests.Helpers
         }
 
         /// <summary>
-        /// Forgets the notifications kept so far.
+        /// Forgets the notifications kept so far, dismissing the user notifications still open as
+        /// the user would (an open one hides the screen beneath and blocks back navigation).
         /// </summary>
         public void Clear()
         {
+            List<UserNotification> open;
             lock (_lock)
             {
+                open = _notifications.OfType<UserNotification>().Where(n => !n.IsDismissed).ToList();
                 _notifications.Clear();
+            }
+
+            foreach (var notification in open)
+            {
+                notification.Dismiss();
             }
         }
 

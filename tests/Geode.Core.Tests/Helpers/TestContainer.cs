@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Mvvm.Core;
-using SELVEREN.Common;
 
 namespace Geode.Core.Tests.Helpers
 {
@@ -12,7 +11,7 @@ namespace Geode.Core.Tests.Helpers
     /// concrete type is built through its widest public constructor, its parameters resolved the
     /// same way; an interface nobody registered resolves to null.
     /// </summary>
-    public class TestContainer : IAppServiceContainer, IAppServiceProvider
+    public class TestContainer : IAppServiceContainer
     {
         private readonly object _lock = new object();
         private readonly Dictionary<Type, Func<object>> _registrations = new Dictionary<Type, Func<object>>();

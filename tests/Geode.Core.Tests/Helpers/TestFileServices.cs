@@ -20,16 +20,10 @@ namespace Geode.Core.Tests.Helpers
             _locations = locations;
         }
 
-        /// <summary>
-        /// The file last saved, or null.
-        /// </summary>
-        public string LastFile { get; private set; }
-
         public Task ExportFile(string suggestedFileName, byte[] contents, params FilePickerFilter[] filters)
         {
             var file = Path.Combine(_locations.ExportFilesFolder, suggestedFileName + "." + filters.First().Extensions.First());
             File.WriteAllBytes(file, contents);
-            LastFile = file;
             return Task.CompletedTask;
         }
     }

@@ -10,19 +10,19 @@ namespace Geode.Core.Tests.Helpers
     /// </summary>
     public sealed class TestLocations : ILocations, IDisposable
     {
-        public TestLocations()
-        {
-            Root = Path.Combine(Path.GetTempPath(), "GeodeCoreTests-" + Guid.NewGuid().ToString("N"));
-            CaptureInputDataFolder = Directory.CreateDirectory(Path.Combine(Root, "Capture")).FullName;
-            ExportFilesFolder = Directory.CreateDirectory(Path.Combine(Root, "Export")).FullName;
-            LocalAppDataFolder = Directory.CreateDirectory(Path.Combine(Root, "Local")).FullName;
-            SharedAppDataFolder = Directory.CreateDirectory(Path.Combine(Root, "Shared")).FullName;
-        }
-
         /// <summary>
         /// The temporary folder holding the others.
         /// </summary>
-        public string Root { get; }
+        private readonly string _root;
+
+        public TestLocations()
+        {
+            _root = Path.Combine(Path.GetTempPath(), "GeodeCoreTests-" + Guid.NewGuid().ToString("N"));
+            CaptureInputDataFolder = Directory.CreateDirectory(Path.Combine(_root, "Capture")).FullName;
+            ExportFilesFolder = Directory.CreateDirectory(Path.Combine(_root, "Export")).FullName;
+            LocalAppDataFolder = Directory.CreateDirectory(Path.Combine(_root, "Local")).FullName;
+            SharedAppDataFolder = Directory.CreateDirectory(Path.Combine(_root, "Shared")).FullName;
+        }
 
         public string CaptureInputDataFolder { get; }
 
@@ -36,7 +36,7 @@ namespace Geode.Core.Tests.Helpers
         {
             try
             {
-                Directory.Delete(Root, true);
+                Directory.Delete(_root, true);
             }
             catch (IOException)
             {
