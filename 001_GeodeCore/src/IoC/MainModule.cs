@@ -1,12 +1,15 @@
+using System;
 using Geode.Core.Model;
 using Geode.Core.Services;
 using Geode.Core.ViewModel;
 using Geode.Core.ViewModel.Profiles;
 using SELVEREN.Common;
 using SELVEREN.Common.Logging;
+using GARRINIX;
 using GARRINIX.Devices;
 using GARRINIX.Devices.Configurations;
 using Mvvm.Core;
+using Mvvm.Core.Notification;
 using SimpleInjector;
 
 namespace Geode.Core.IoC
@@ -39,6 +42,11 @@ namespace Geode.Core.IoC
             // View models raise their changes through it, so it is set before any is created.
             System.Mvvm.Current = platform.App;
 
+            // GARRINIX's toasts and user notices reach the user through Mvvm.Core's hub.
+            NotificationHelper.SendToast = (sender, e) => ToastNotification.Send(e.Message, e.Caption, ToSeverity(e.Severity));
+            NotificationHelper.SendUser = (sender, e) =>
+                UserNotification.Send(e.Message, e.Caption, ToSeverity(e.Severity), NotificationPriority.Normal);
+
             RegisterServices(container, ioc, platform);
 
             // Registrations close with the first resolve, so the platform registers first.
@@ -51,6 +59,14 @@ namespace Geode.Core.IoC
             container.GetInstance<IAnalytics>().Initialize();
 
             return ioc;
+        }
+
+        /// <summary>
+        /// GARRINIX's severities bear the names of Mvvm.Core's, at other values.
+        /// </summary>
+        private static NotificationSeverity ToSeverity(Severity severity)
+        {
+            return (NotificationSeverity) Enum.Parse(typeof(NotificationSeverity), severity.ToString());
         }
 
         /// <summary>

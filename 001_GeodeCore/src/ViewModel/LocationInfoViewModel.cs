@@ -227,7 +227,7 @@ namespace Geode.Core.ViewModel
                 {
                     _logger.Debug("Exiting location items watch dog");
                 }
-            }, _cancellationToken);
+            });
         }
 
         private void UpdateGpsImage(GnssPositionStatus status)

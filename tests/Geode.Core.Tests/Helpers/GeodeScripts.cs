@@ -57,16 +57,17 @@ namespace Geode.Core.Tests.Helpers
         }
 
         /// <summary>
-        /// Gives one epoch's GGA (GPS fix, 8 satellites) and RMC at the given time and place.
+        /// Gives one epoch's GGA (a fix of the given GGA quality, 8 satellites) and RMC at the given
+        /// time and place.
         /// </summary>
-        public static string Epoch(DateTime time, double latitude, double longitude, double altitude)
+        public static string Epoch(DateTime time, double latitude, double longitude, double altitude, int fixQuality)
         {
             var clock = time.ToString("HHmmss.ff", CultureInfo.InvariantCulture);
             var lat = Angle(latitude, 2) + (latitude < 0 ? ",S" : ",N");
             var lon = Angle(longitude, 3) + (longitude < 0 ? ",W" : ",E");
             var builder = new StringBuilder();
             builder.Append(Sentence(string.Format(CultureInfo.InvariantCulture,
-                "GPGGA,{0},{1},{2},1,08,0.9,{3:0.0},M,46.9,M,,", clock, lat, lon, altitude)));
+                "GPGGA,{0},{1},{2},{3},08,0.9,{4:0.0},M,46.9,M,,", clock, lat, lon, fixQuality, altitude)));
             builder.Append(Sentence(string.Format(CultureInfo.InvariantCulture,
                 "GPRMC,{0},A,{1},{2},000.0,000.0,{3},003.1,W", clock, lat, lon, time.ToString("ddMMyy", CultureInfo.InvariantCulture))));
             return builder.ToString();

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Geode.Core.Model;
 using GARRINIX.Devices;
-using GARRINIX.Devices.Hemisphere;
 using GARRINIX.Tests.Helpers;
 using SELVEREN.Common.IO.Ports;
 using SELVEREN.Common.Logging;
@@ -11,79 +10,44 @@ using SELVEREN.Common.Logging;
 namespace Geode.Core.Tests.Helpers
 {
     /// <summary>
-    /// Test helper: the platform device manager (DroidDeviceManager in the app) over a
-    /// <see cref="TestSerialPort"/>. Connecting goes through <see cref="DeviceManagerBase"/>, as the
-    /// app's does; there is no discovery or pairing, only the one <see cref="TestDevice"/>. The check
-    /// for Geode upgrades after connecting asks a web service, which the tests do not reach, so it
-    /// is skipped.
+    /// Test helper: the platform device manager (DroidDeviceManager in the app), resolved by the
+    /// container as the app resolves its own. Connecting, and the check for Geode upgrades that
+    /// follows, go through <see cref="DeviceManagerBase"/> as in the app; there is no discovery or
+    /// pairing, so the tests connect the one <see cref="TestDevice"/> directly.
     /// </summary>
     public class TestDeviceManager : DeviceManagerBase
     {
-        private readonly TestPortProvider _ports;
-
-        public TestDeviceManager(TestPortProvider ports, IGnssReceiverHost receiverHost, ILogger logger, AppSettings settings)
+        public TestDeviceManager(ISmartSerialPortProvider ports, IGnssReceiverHost receiverHost, ILogger logger, AppSettings settings)
             : base(ports, receiverHost, logger, settings)
         {
-            _ports = ports;
         }
 
         public override void AbortPendingDiscoveries()
         {
         }
 
-        public override string ConfigureBluetoothSerialPort(IConnectedDevice device)
-        {
-            return device.LastPortName;
-        }
+        public override string ConfigureBluetoothSerialPort(IConnectedDevice device) => throw new NotSupportedException();
 
-        public override Task<IList<IConnectedDevice>> DiscoverBluetoothDevices()
-        {
-            return Task.FromResult<IList<IConnectedDevice>>(new List<IConnectedDevice> { new TestDevice() });
-        }
+        public override Task<IList<IConnectedDevice>> DiscoverBluetoothDevices() => throw new NotSupportedException();
 
-        public override IList<IConnectedDevice> DiscoverSerialDevices()
-        {
-            return new List<IConnectedDevice>();
-        }
+        public override IList<IConnectedDevice> DiscoverSerialDevices() => throw new NotSupportedException();
 
-        public override IList<string> GetSerialPortNames()
-        {
-            return new List<string> { _ports.Port?.PortName };
-        }
+        public override IList<string> GetSerialPortNames() => throw new NotSupportedException();
 
-        public override bool? IsBluetoothSerial(string portName)
-        {
-            return true;
-        }
+        public override bool? IsBluetoothSerial(string portName) => throw new NotSupportedException();
 
-        public override bool PairDevice(IConnectedDevice device, string pin)
-        {
-            return true;
-        }
+        public override bool PairDevice(IConnectedDevice device, string pin) => throw new NotSupportedException();
 
-        public override IDeviceInfo Repair(IConnectedDevice deviceInfo)
-        {
-            return deviceInfo;
-        }
+        public override IDeviceInfo Repair(IConnectedDevice deviceInfo) => throw new NotSupportedException();
 
-        public override void SetupConnectedDevice(IConnectedDevice device)
-        {
-        }
+        public override void SetupConnectedDevice(IConnectedDevice device) => throw new NotSupportedException();
 
-        public override bool Unpair(IConnectedDevice device, bool removePort = false)
-        {
-            return true;
-        }
-
-        protected override Task BeginCheckForGeodeUpgrades(HemisphereReceiver hemisphereReceiver, IConnectedDevice device)
-        {
-            return Task.CompletedTask;
-        }
+        public override bool Unpair(IConnectedDevice device, bool removePort = false) => throw new NotSupportedException();
     }
 
     /// <summary>
-    /// Test helper: the serial port provider of <see cref="TestDeviceManager"/>; every port name
-    /// gives the port the test set.
+    /// Test helper: the platform's serial port provider (SmartSerialPortProvider in the app); every
+    /// port name gives the port the test set.
     /// </summary>
     public class TestPortProvider : ISmartSerialPortProvider
     {
