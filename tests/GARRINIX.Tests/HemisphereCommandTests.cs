@@ -47,10 +47,11 @@ namespace GARRINIX.Tests
                 var result = receiver.SendCommand(mask, true);
 
                 Assert.Contains("$JMASK,10\r\n", _port.Written);
+                // The receiver's timeout check may come after SendCommand's own wait ends.
+                Assert.True(timedOut.TryTake(out var timedOutCommand, 5000));
+                Assert.Same(mask, timedOutCommand);
                 Assert.False(result.CompletedSuccessfully);
                 Assert.IsType<TimeoutException>(result.Exception);
-                Assert.True(timedOut.TryTake(out var timedOutCommand, 1000));
-                Assert.Same(mask, timedOutCommand);
             }
         }
     }
