@@ -6,6 +6,7 @@ using Geode.Core.IoC;
 using Geode.Core.Model;
 using Geode.Core.Services;
 using Mvvm.Core;
+using Mvvm.Core.Tests.Helpers;
 using SELVEREN.Common.Core.IO;
 using SELVEREN.Common.IO.Ports;
 using SELVEREN.Common.Logging;
@@ -16,7 +17,7 @@ namespace Geode.Core.Tests.Helpers
     /// Test helper: the platform MainModule starts the app on (DroidPlatformServices in the app). It
     /// gives the <see cref="TestDeviceManager"/> over the <see cref="TestPortProvider"/>, folders
     /// under a temporary folder, silent loggers and loopback sockets, and registers a view host
-    /// showing into a <see cref="TestPresenter"/> and the test file services. The UI thread is
+    /// showing into a <see cref="Presenter"/> and the test file services. The UI thread is
     /// whichever thread asks, so UI work runs inline before the call returns.
     /// </summary>
     public class TestPlatformServices : IGeodePlatformServices, ILoggerProvider
@@ -42,7 +43,7 @@ namespace Geode.Core.Tests.Helpers
         /// <summary>
         /// The presenter the view host shows its views into.
         /// </summary>
-        public TestPresenter Presenter { get; } = new TestPresenter();
+        public Presenter Presenter { get; } = new Presenter();
 
         public ISmartSerialPortProvider SerialPortProvider => Ports;
         public ISocketProvider SocketProvider => new LoopbackSocketProvider();
