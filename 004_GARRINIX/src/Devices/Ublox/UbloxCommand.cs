@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using SELVEREN.Common;
 using SELVEREN.Common.Logging;
 using GARRINIX.Devices.Commands;
 
@@ -256,7 +257,8 @@ namespace GARRINIX.Devices.Ublox
         /// </summary>
         private static byte[] CreateFrame(byte msgClass, byte msgId, ushort length, byte[] payload)
         {
-            var frame = new List<byte> { SyncChar1, SyncChar2, msgClass, msgId, (byte)(length & 0xFF), (byte)(length >> 8) };
+            var frame = new List<byte> { SyncChar1, SyncChar2, msgClass, msgId };
+            frame.AddRange(EndianAwareBitConverter.GetBytes(length, Endianness.LittleEndian));
             frame.AddRange(payload);
             frame.AddRange(CalculateChecksum(frame.ToArray(), 2, frame.Count - 2));
             return frame.ToArray();
