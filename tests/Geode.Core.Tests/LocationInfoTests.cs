@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using GARRINIX.Tests.Helpers;
 using Geode.Core.Model;
 using Geode.Core.Properties;
 using Geode.Core.Tests.Helpers;

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using GARRINIX.Devices.Configurations;
 using GARRINIX.Ntrip;
+using GARRINIX.Tests.Helpers;
 using Geode.Core.Tests.Helpers;
 using Geode.Core.ViewModel;
 using Mvvm.Core.Notification;

@@ -1,6 +1,7 @@
 using System;
 using System.Net.Sockets;
 using System.Text;
+using GARRINIX.Tests.Helpers;
 using Geode.Core.Properties;
 using Geode.Core.Tests.Helpers;
 using Geode.Core.ViewModel;

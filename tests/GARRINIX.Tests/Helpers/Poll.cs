@@ -1,10 +1,10 @@
 using System;
 using System.Threading;
 
-namespace Geode.Core.Tests.Helpers
+namespace GARRINIX.Tests.Helpers
 {
     /// <summary>
-    /// Test helper: waits, with a deadline, for work the view models start on other threads.
+    /// Test helper: waits, with a deadline, for work started on other threads.
     /// </summary>
     public static class Poll
     {

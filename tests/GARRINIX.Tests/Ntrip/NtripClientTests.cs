@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Threading;
 using System.Threading.Tasks;
 using GARRINIX.Devices;
 using GARRINIX.Devices.Hemisphere;
@@ -68,13 +67,13 @@ namespace GARRINIX.Tests.Ntrip
         {
             var controller = await ConnectAsync();
 
-            Assert.True(WaitUntil(() => CorrectionsWritten().Take(_corrections.Length).SequenceEqual(_corrections)));
+            Assert.True(Poll.Until(() => CorrectionsWritten().Take(_corrections.Length).SequenceEqual(_corrections)));
             Assert.Contains(Gga(1).TrimEnd(), _caster.GgaSentences);
             Assert.Equal(NtripState.Connecting, controller.State);
 
             _port.Push(Gga(4));
 
-            Assert.True(WaitUntil(() => controller.State == NtripState.CorrectionsApplied));
+            Assert.True(Poll.Until(() => controller.State == NtripState.CorrectionsApplied));
         }
 
         [Fact]
@@ -94,11 +93,11 @@ namespace GARRINIX.Tests.Ntrip
         {
             var controller = await ConnectAsync();
             // The GGA of the request and the first of the ten-second GGA loop; the next one is the reconnect's.
-            Assert.True(WaitUntil(() => _caster.GgaSentences.Count == 2));
+            Assert.True(Poll.Until(() => _caster.GgaSentences.Count == 2));
 
             _caster.DropConnections();
 
-            Assert.True(WaitUntil(() => _caster.GgaSentences.Count > 2));
+            Assert.True(Poll.Until(() => _caster.GgaSentences.Count > 2));
             lock (controller.StatusLog)
             {
                 Assert.Contains(controller.StatusLog, entry => entry.Item2 == LogLevel.Warn);
@@ -116,7 +115,7 @@ namespace GARRINIX.Tests.Ntrip
             // An orderly close; the caster does not come back, so the controller's reconnects fail.
             _caster.Dispose();
 
-            Assert.True(WaitUntil(() => lost));
+            Assert.True(Poll.Until(() => lost));
             Assert.False(controller.Connected);
         }
 
@@ -161,20 +160,6 @@ namespace GARRINIX.Tests.Ntrip
             var body = $"GPGGA,123519.00,4807.0380,N,01131.0000,E,{fixQuality},08,0.9,545.4,M,46.9,M,,";
             var checksum = body.Aggregate(0, (sum, c) => sum ^ c);
             return $"${body}*{checksum:X2}\r\n";
-        }
-
-        private static bool WaitUntil(Func<bool> condition)
-        {
-            var deadline = DateTime.UtcNow.AddSeconds(5);
-            while (!condition())
-            {
-                if (DateTime.UtcNow > deadline)
-                {
-                    return false;
-                }
-                Thread.Sleep(20);
-            }
-            return true;
         }
     }
 }
