@@ -9,6 +9,7 @@ using System.Diagnostics;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Linq;
+using Activity = Android.App.Activity;
 
 namespace SELVEREN.Common.Android
 {

@@ -8,6 +8,7 @@ using Android.OS;
 using SELVEREN.Common.Logging;
 using Microsoft.Maui.ApplicationModel;
 
+using Activity = Android.App.Activity;
 using Intent = Android.Content.Intent;
 using System.Diagnostics;
 
