@@ -105,7 +105,7 @@ namespace Geode.Droid
                     var title = Android.App.Application.Context.GetString(Resource.String.connection_lost) + " " + gnssReceiverName;
                     var message = Android.App.Application.Context.GetString(Resource.String.trying_to_recover);
 
-                    UserNotification.SendError(title, message);
+                    UserNotification.SendError(message, title);
                 }
             }
         }

@@ -8,7 +8,7 @@ namespace Geode.Droid.Utilities
         /// Disables descendants rather than the group itself, and dims to half opacity as a visual
         /// cue.
         /// </summary>
-        public static void SetEnabledAndOpacity(ViewGroup viewGroup, bool isEnabled)
+        public static void SetEnabledAndOpacity(this ViewGroup viewGroup, bool isEnabled)
         {
             SetEnabled(viewGroup, isEnabled);
 

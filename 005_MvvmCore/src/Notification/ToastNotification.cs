@@ -52,7 +52,7 @@ namespace Mvvm.Core.Notification
             return Send(message, caption, NotificationSeverity.Error);
         }
 
-        public static ToastNotification SendNormal(string message, string caption)
+        public static ToastNotification SendNormal(string message, string caption = null)
         {
             // Only the normal variant sets an explicit colour; the others leave Color null for the
             // view to choose.
