@@ -21,9 +21,9 @@ namespace Android.OS
 
         private readonly BlockingCollection<Action> _queue = new BlockingCollection<Action>();
 
-        private Looper()
+        private Looper(System.Threading.Thread thread)
         {
-            Thread = System.Threading.Thread.CurrentThread;
+            Thread = thread;
         }
 
         /// <summary>
@@ -37,16 +37,13 @@ namespace Android.OS
                 {
                     if (_mainLooper == null)
                     {
-                        using (var prepared = new ManualResetEventSlim())
+                        var thread = new System.Threading.Thread(() =>
                         {
-                            new System.Threading.Thread(() =>
-                            {
-                                PrepareMainLooper();
-                                prepared.Set();
-                                Loop();
-                            }) { IsBackground = true, Name = "main" }.Start();
-                            prepared.Wait();
-                        }
+                            _myLooper = _mainLooper;
+                            Loop();
+                        }) { IsBackground = true, Name = "main" };
+                        _mainLooper = new Looper(thread);
+                        thread.Start();
                     }
 
                     return _mainLooper;
@@ -81,7 +78,7 @@ namespace Android.OS
                     throw new InvalidOperationException("The main Looper has already been prepared.");
                 }
 
-                _myLooper = _mainLooper = new Looper();
+                _myLooper = _mainLooper = new Looper(System.Threading.Thread.CurrentThread);
             }
         }
 
