@@ -5,7 +5,6 @@ using AndroidX.RecyclerView.Widget;
 using Geode.Core.Model;
 using Geode.Core.ViewModel;
 using Geode.Droid.Fragments;
-using GeodeDroid;
 using System;
 using System.Collections.Generic;
 

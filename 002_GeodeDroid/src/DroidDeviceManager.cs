@@ -3,7 +3,6 @@ using Android.Content;
 using Geode.Core;
 using Geode.Core.IoC;
 using Geode.Core.Model;
-using Geode.Core.Model.Exceptions;
 using Geode.Core.Properties;
 using Geode.Core.ViewModel;
 using Geode.Droid.GeodeService;

@@ -1,4 +1,3 @@
-using Com.Microsoft.Appcenter.Crashes;
 using Geode.Core.IoC;
 using Geode.Core.Model;
 using Geode.Core.Services;

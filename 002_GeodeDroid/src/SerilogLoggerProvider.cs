@@ -4,6 +4,7 @@ using Serilog;
 using Serilog.Core;
 using System;
 using System.IO;
+using ILogger = SELVEREN.Common.Logging.ILogger;
 
 namespace Geode.Droid
 {

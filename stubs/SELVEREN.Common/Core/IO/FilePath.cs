@@ -1,5 +1,7 @@
 // Part of the replacement for the maker's SELVEREN.Common library, which can't be had (not in the
 // repository, and no registry serves it). Written from its callers in the project parts.
+using System.IO;
+
 namespace SELVEREN.Common.Core.IO
 {
     /// <summary>
@@ -13,6 +15,11 @@ namespace SELVEREN.Common.Core.IO
         {
             _path = path;
         }
+
+        /// <summary>
+        /// Gets the path of the folder that holds the file.
+        /// </summary>
+        public DirectoryPath Parent => new DirectoryPath(Path.GetDirectoryName(_path));
 
         public static implicit operator string(FilePath filePath)
         {
