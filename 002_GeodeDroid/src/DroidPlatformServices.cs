@@ -6,6 +6,7 @@ using Geode.Droid.Services;
 using Geode.Droid.ViewModels;
 using SELVEREN.Common.Android.IO.Ports;
 using SELVEREN.Common.Core.IO;
+using SELVEREN.Common.IO.Ports;
 using SELVEREN.Common.Logging;
 using GARRINIX;
 using Microsoft.Maui.ApplicationModel;

@@ -34,6 +34,11 @@ namespace Android.Content
         /// </summary>
         public virtual Java.Lang.Object GetSystemService(string name)
         {
+            if (name == InputMethodService)
+            {
+                return Android.Views.InputMethods.InputMethodManager.Instance;
+            }
+
             return name == BluetoothService ? BluetoothManager.Instance : null;
         }
 
