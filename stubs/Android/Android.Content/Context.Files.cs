@@ -1,6 +1,6 @@
 // Part of the plain stand-in for Android, which can't be had here: the app's private folders. The app's data lives
 // in the folder the setting ANDROID_APP_DATA (an environment variable) names, or else in "appdata" beside the
-// program; files/ and cache/ are made in it on first use.
+// program; files/, cache/ and the external storage's external/files/ are made in it on first use.
 using System;
 using System.IO;
 
@@ -16,6 +16,15 @@ namespace Android.Content
         public virtual Java.IO.File FilesDir => AppFolder("files");
 
         public virtual Java.IO.File CacheDir => AppFolder("cache");
+
+        /// <summary>
+        /// Gets the app's folder on external storage, or its subfolder of the given type (null: the folder itself).
+        /// </summary>
+        public virtual Java.IO.File GetExternalFilesDir(string type)
+        {
+            var folder = Path.Combine("external", "files");
+            return AppFolder(type == null ? folder : Path.Combine(folder, type));
+        }
 
         private static Java.IO.File AppFolder(string name)
         {

@@ -1,0 +1,25 @@
+using AndroidX.Fragment.App;
+
+using Mvvm.Core;
+
+namespace Geode.Droid.Fragments
+{
+    /// <summary>
+    /// Base for screens driven by a screen-change message; subclasses cast Message to their own type and give the
+    /// screen's title.
+    /// </summary>
+    public abstract class FragmentBase : Fragment, IDroidViewControl
+    {
+        public ScreenChangeMessage Message { get; set; }
+
+        /// <summary>
+        /// Gets the title of the screen.
+        /// </summary>
+        protected abstract string Title { get; }
+
+        public virtual void LoadViewModel(ScreenChangeMessage msg)
+        {
+            Message = msg;
+        }
+    }
+}
