@@ -100,7 +100,7 @@ namespace Geode.Droid
                 // An alert is shown only for an unexpected loss, not when the user disconnects.
                 if (args.IsUnexpected)
                 {
-                    var gnssReceiverName = ReceiverHost.Current?.ReceiverName ?? Resources.Unknown;
+                    var gnssReceiverName = ReceiverHost.Current?.ReceiverName ?? Geode.Core.Properties.Resources.Unknown;
                     var title = Android.App.Application.Context.GetString(Resource.String.connection_lost) + " " + gnssReceiverName;
                     var message = Android.App.Application.Context.GetString(Resource.String.trying_to_recover);
 

@@ -19,7 +19,7 @@ namespace Geode.Core.ViewModel
             StringParameter.SelectableItemsChanged += OnSelectableItemsChanged;
         }
 
-        public IEnumerable SelectableItems => StringParameter.SelectableItems;
+        public IList<string> SelectableItems => StringParameter.SelectableItems;
 
         public override void Cleanup()
         {

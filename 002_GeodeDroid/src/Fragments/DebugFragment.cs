@@ -169,7 +169,7 @@ namespace Geode.Droid.Fragments
 				}
 			}, null, 0, 20);
 
-			msg.Show();
+			((ScreenChangeMessage)msg).Show();
 		}
 
 		void SendToast()

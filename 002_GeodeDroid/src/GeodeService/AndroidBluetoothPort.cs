@@ -153,11 +153,11 @@ namespace Geode.Droid.GeodeService
 					_portOpen = true;
 					PortChanged?.Invoke(this, new SerialPortChangedEventArgs(this, SerialPortChangedEventType.Connected));
 					break;
-				case BluetoothState.Disconnected:
+				case BluetoothState.None:
 					_portOpen = false;
 					PortChanged?.Invoke(this, new SerialPortChangedEventArgs(this, SerialPortChangedEventType.Connected));
 					break;
-				case BluetoothState.Error:
+				case BluetoothState.Failed:
 					_portOpen = false;
 					PortChanged?.Invoke(this, new SerialPortChangedEventArgs(this, SerialPortChangedEventType.Connected, true));
 					break;

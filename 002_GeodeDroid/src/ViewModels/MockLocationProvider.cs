@@ -13,11 +13,13 @@ using GARRINIX;
 using GARRINIX.Devices;
 using GARRINIX.Nmea;
 using GARRINIX.Positioning;
+using GARRINIX.Units;
 using Mvvm.Core.Notification;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Environment = System.Environment;
+using Resource = Geode.Droid.Resource;
 
 /// <summary>
 /// Publishes the current receiver's fixes as the phone's GPS test provider, so other apps read them
@@ -177,7 +179,7 @@ public class MockLocationProvider : IMockLocationProvider
             Altitude = position.SeaLevelAltitude
         };
 
-        if (position.Speed.HasValue && position.Speed.Value is Velocity speed)
+        if (position.Speed.HasValue && position.Speed.Value is Speed speed)
         {
             location.Speed = Convert.ToSingle(speed.MetersPerSecond);
         }

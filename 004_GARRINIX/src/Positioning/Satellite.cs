@@ -59,6 +59,20 @@ namespace GARRINIX.Positioning
         /// </summary>
         public string Talker { get; }
 
+        /// <summary>
+        /// Gets the NMEA GNSS system ID of the satellite's constellation (1 GPS, 2 GLONASS, 3 Galileo,
+        /// 4 BeiDou, 5 QZSS), from its talker; null where the talker names none (GN).
+        /// </summary>
+        public int? Gsid => Talker switch
+        {
+            "GP" => 1,
+            "GL" => 2,
+            "GA" => 3,
+            "GB" or "BD" => 4,
+            "GQ" => 5,
+            _ => null
+        };
+
         private bool Equals(Satellite other)
         {
             // Different talkers mean different satellites unless either talker is null or "GN".

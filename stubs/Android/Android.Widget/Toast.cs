@@ -43,6 +43,7 @@ namespace Android.Widget
 
     public enum ToastLength
     {
-        Short = 0
+        Short = 0,
+        Long = 1
     }
 }

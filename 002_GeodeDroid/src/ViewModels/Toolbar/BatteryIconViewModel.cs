@@ -69,7 +69,7 @@ public class BatteryIconViewModel : IDisposable
         {
             switch (e.PropertyName)
             {
-                case nameof(ConnectedDeviceViewModel.BatteryInfo):
+                case nameof(ConfiguredDeviceViewModel.BatteryInfo):
                     UpdateBattery();
                     break;
             }
@@ -133,18 +133,14 @@ public class BatteryIconViewModel : IDisposable
         switch (_batteryInfo.Status)
         {
             // Unknown leaves the flash and background layers as they were last drawn.
-            case BatteryStatus.Unknown:
+            case BatteryState.Unknown:
                 break;
-            case BatteryStatus.Full:
-                DrawableSetVisible(flashDrawable, visible: false);
-                DrawableSetVisible(hollowDrawable, visible: false);
-                break;
-            case BatteryStatus.Charging:
+            case BatteryState.OnCharge:
                 DrawableSetVisible(flashDrawable, visible: false);
                 DrawableSetVisible(hollowDrawable, visible: true);
                 break;
-            case BatteryStatus.NoBattery:
-            case BatteryStatus.Discharging:
+            case BatteryState.Fault:
+            case BatteryState.Normal:
                 DrawableSetVisible(flashDrawable, visible: true);
                 DrawableSetVisible(hollowDrawable, visible: false);
                 break;

@@ -15,6 +15,15 @@ namespace GARRINIX.Devices.Configurations
         Email,
         DecimalPad,
         Password,
-        AsciiNumPad
+        AsciiNumPad,
+        AlphanumericHalfWidth,
+        AlphanumericFullWidth,
+        FilterFormat,
+        Formatted,
+        Alphanumeric = Ascii,
+        Digits = NumberPad,
+        EmailSmtpAddress = Email,
+        NumericPassword = Password,
+        TelephoneNumber = PhonePad
     }
 }

@@ -1,0 +1,124 @@
+using System;
+using System.Collections.Generic;
+using AndroidX.AppCompat.App;
+using AndroidX.Fragment.App;
+using GalaSoft.MvvmLight;
+using Geode.Core.ViewModel;
+using Geode.Droid.Fragments;
+using Geode.Droid.Fragments.Dialogs;
+using Geode.Droid.Fragments.Dialogs.LocationSaveFragment;
+using Microsoft.Maui.ApplicationModel;
+using Mvvm.Core;
+using Mvvm.Core.ViewModel;
+
+namespace Geode.Droid
+{
+    /// <summary>
+    /// Mvvm.Core's view host on Android: each screen's view model maps to its fragment or dialog
+    /// fragment. A page replaces the fragment container's content on the back stack; a dialog is
+    /// shown over it; hiding a screen pops it or dismisses it.
+    /// </summary>
+    public class ViewNavigation : ViewHost
+    {
+        public ViewNavigation(IViewModelLocator locator, ILog logger)
+            : base(new Factory(), new Presenter(), locator, logger)
+        {
+        }
+
+        /// <summary>
+        /// The fragment of each screen's view model.
+        /// </summary>
+        private static readonly Dictionary<Type, Type> Fragments = new Dictionary<Type, Type>
+        {
+            { typeof(AppSettingsViewModel), typeof(AppSettingsFragment) },
+            { typeof(ConfigureReceiverViewModel), typeof(ConfigurationFragment) },
+            { typeof(CapturedInputDataViewModel), typeof(CapturedInputDataFragment) },
+            { typeof(ExportWaypointsViewModel), typeof(ExportWaypointDialogFragment) },
+            { typeof(ProgressViewModel), typeof(ProgressDialogFragment) }
+        };
+
+        /// <summary>
+        /// A screen's fragment, before the presenter pairs it with its request.
+        /// </summary>
+        private sealed class FragmentView : IView
+        {
+            public FragmentView(IDroidViewControl control)
+            {
+                Control = control;
+            }
+
+            public IDroidViewControl Control { get; }
+
+            public object DataContext { get; set; }
+        }
+
+        private sealed class Factory : IViewFactory
+        {
+            public IView GetView<TOut>() where TOut : IView => GetView(typeof(TOut));
+
+            public IView GetView(Type viewType) =>
+                viewType == null ? null : new FragmentView((IDroidViewControl)Activator.CreateInstance(viewType));
+
+            public IView GetView(ICleanup viewModel) => GetView(GetViewType(viewModel));
+
+            public IView GetViewForViewModel<TViewModel>() where TViewModel : ICleanup =>
+                GetView(Fragments.GetValueOrDefault(typeof(TViewModel)));
+
+            public void Register<TViewModel, TView>() where TViewModel : ICleanup where TView : IView =>
+                Fragments[typeof(TViewModel)] = typeof(TView);
+
+            public Type GetViewType(ICleanup viewModel) => Fragments.GetValueOrDefault(viewModel.GetType());
+        }
+
+        private sealed class Presenter : IViewPresenter
+        {
+            public object Content { get; private set; }
+
+            public object DialogContent { get; private set; }
+
+            public object NotificationContent { get; set; }
+
+            public IList<string> ViewAssemblies => null;
+
+            private static FragmentManager Fragments => ((AppCompatActivity)App.CurrentActivity).SupportFragmentManager;
+
+            public void ShowView(object nativeView, ScreenRequest request)
+            {
+                var control = Load(nativeView, request);
+                Content = new DroidView(request, control);
+                MainThread.BeginInvokeOnMainThread(() => Fragments.BeginTransaction()
+                    .Replace(Resource.Id.fragmentContainer, (Fragment)control)
+                    .AddToBackStack(null)
+                    .Commit());
+            }
+
+            public void ShowDialog(object nativeView, ScreenRequest request)
+            {
+                var control = Load(nativeView, request);
+                DialogContent = new DroidView(request, control);
+                MainThread.BeginInvokeOnMainThread(() =>
+                    ((DialogFragment)control).Show(Fragments, request.Message.GetType().Name));
+            }
+
+            public void HideView(ScreenRequest request)
+            {
+                Content = null;
+                MainThread.BeginInvokeOnMainThread(() => Fragments.PopBackStack());
+            }
+
+            public void HideDialog(ScreenRequest request)
+            {
+                var dialog = (DialogFragment)((FragmentView)request.Message.View).Control;
+                DialogContent = null;
+                MainThread.BeginInvokeOnMainThread(dialog.Dismiss);
+            }
+
+            private static IDroidViewControl Load(object nativeView, ScreenRequest request)
+            {
+                var control = ((FragmentView)nativeView).Control;
+                control.LoadViewModel(request.Message);
+                return control;
+            }
+        }
+    }
+}
