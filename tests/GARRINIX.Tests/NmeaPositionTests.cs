@@ -41,6 +41,8 @@ namespace GARRINIX.Tests
                 Assert.Equal(22.4, position.Speed.Value.Knots, 7);
                 Assert.Equal(10, host.Current.SatelliteInfo.NumberOfSatellitesInView);
                 Assert.Equal(8, host.Current.SatelliteInfo.SatellitesInFix.Count);
+                // GP satellites are GPS (NMEA system ID 1), as the mock location's satellite types give them.
+                Assert.All(host.Current.SatelliteInfo.Satellites, s => Assert.Equal(1, s.Gsid));
             }
         }
 
