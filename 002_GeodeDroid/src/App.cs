@@ -4,7 +4,9 @@ using Android.Content;
 using Android.OS;
 using Android.Runtime;
 using AsyncAwaitBestPractices;
+using Geode.Core;
 using Geode.Core.IoC;
+using Geode.Core.ViewModel;
 using Geode.Droid.ViewModels;
 using SELVEREN.Common.Logging;
 using Mvvm.Core;
@@ -39,6 +41,7 @@ namespace Geode.Droid
         {
             // Geode.Core initialization
             IoC = MainModule.Initialize(new DroidPlatformServices());
+            RegisterMenu(IoC.Get<IMenuService>());
             _logger = IoC.Get<ILogger>();
 
             // Setup global error handling
@@ -51,6 +54,17 @@ namespace Geode.Droid
 
             // Initialize Mock Location Provider
             _mockLocationProvider = IoC.Get<IMockLocationProvider>();
+        }
+
+        /// <summary>
+        /// The screens the app shows from its menu.
+        /// </summary>
+        private void RegisterMenu(IMenuService menu)
+        {
+            menu.RegisterMenuItem(_ => new ConfigureReceiverMessage(), nameof(ConfigureReceiverMessage),
+                GetString(Resource.String.menu_receiver_settings), GeodeIcon.Receiver);
+            menu.RegisterMenuItem(_ => new AppSettingsMessage(), nameof(AppSettingsMessage),
+                GetString(Resource.String.menu_app_settings), GeodeIcon.Settings);
         }
 
         public void OnActivityCreated(Activity activity, Bundle savedInstanceState)

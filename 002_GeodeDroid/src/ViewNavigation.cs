@@ -56,8 +56,12 @@ namespace Geode.Droid
         {
             public IView GetView<TOut>() where TOut : IView => GetView(typeof(TOut));
 
+            /// <summary>
+            /// The view host's notification overlay, which has no fragment, gets a view without one: on
+            /// Android, user notifications are the dialogs DroidNotificationCenter shows.
+            /// </summary>
             public IView GetView(Type viewType) =>
-                viewType == null ? null : new FragmentView((IDroidViewControl)Activator.CreateInstance(viewType));
+                new FragmentView(viewType == null ? null : (IDroidViewControl)Activator.CreateInstance(viewType));
 
             public IView GetView(ICleanup viewModel) => GetView(GetViewType(viewModel));
 

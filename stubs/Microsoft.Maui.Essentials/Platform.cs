@@ -1,6 +1,5 @@
 // Part of the stand-in for Microsoft.Maui.Essentials (whose net10.0 build throws here): the app's current activity.
-// MAUI learns it from activity lifecycle callbacks that Platform.Init registers; the app never calls Init, so the
-// stand-in registers its own callbacks with the application the first time CurrentActivity is read.
+// As in MAUI, Platform.Init registers activity lifecycle callbacks with the application, from which it learns it.
 using Android.App;
 using Android.OS;
 
@@ -12,24 +11,26 @@ namespace Microsoft.Maui.ApplicationModel
         private static ActivityTracker _tracker;
 
         /// <summary>
-        /// Gets the activity most recently created, started or resumed, or null when there is none or it has been
-        /// destroyed. Activities are only seen from the first read on (that read registers the callbacks), so one
-        /// already running then is not known until it resumes again.
+        /// Gets the activity most recently created, started or resumed since Init, or null when there is none or
+        /// it has been destroyed.
         /// </summary>
-        public static Activity CurrentActivity
-        {
-            get
-            {
-                lock (_lock)
-                {
-                    if (_tracker == null)
-                    {
-                        _tracker = new ActivityTracker();
-                        ((Application)Application.Context).RegisterActivityLifecycleCallbacks(_tracker);
-                    }
+        public static Activity CurrentActivity => _tracker?.Current;
 
-                    return _tracker.Current;
+        /// <summary>
+        /// Follows the application's activities from the given one on (the app calls this in its activity's
+        /// OnCreate); once only.
+        /// </summary>
+        public static void Init(Activity activity, Bundle bundle)
+        {
+            lock (_lock)
+            {
+                if (_tracker == null)
+                {
+                    _tracker = new ActivityTracker();
+                    ((Application)Application.Context).RegisterActivityLifecycleCallbacks(_tracker);
                 }
+
+                _tracker.OnActivityCreated(activity, bundle);
             }
         }
 

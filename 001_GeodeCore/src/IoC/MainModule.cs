@@ -52,10 +52,8 @@ namespace Geode.Core.IoC
             // Registrations close with the first resolve, so the platform registers first.
             platform.Load(ioc);
 
-            // The locator answers screen requests from its construction on, and the TCP server
-            // follows the receiver from the start.
+            // The locator answers screen requests from its construction on.
             container.GetInstance<IViewModelLocator>();
-            container.GetInstance<ITcpServerService>();
             container.GetInstance<IAnalytics>().Initialize();
 
             return ioc;
@@ -120,6 +118,9 @@ namespace Geode.Core.IoC
             // ConfigureReceiverViewModel subscribes to the profiles' ProfileApplied, so there is
             // one of each; every other view model is created anew.
             container.Register<MainViewModel>(Lifestyle.Singleton);
+            // The TCP server follows the receiver from the main screen on: the device manager it
+            // needs can only be made then (on Android, it needs the activity).
+            container.RegisterInitializer<MainViewModel>(_ => container.GetInstance<ITcpServerService>());
             container.Register<ManageProfilesViewModel>(Lifestyle.Singleton);
         }
     }

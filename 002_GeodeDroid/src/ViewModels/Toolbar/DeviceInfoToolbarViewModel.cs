@@ -104,8 +104,7 @@ namespace Geode.Droid.ViewModels.Toolbar
             // Menu item IDs are assigned as index + 1 in UpdateMenu, so ID 1 maps to
             // _menuItems[0].
             int tabPosition = e.Item.ItemId - 1;
-            // IDs beyond the built items fall through to the debug item check. _debugMenuItem is
-            // never assigned here, so that branch only runs if it is set elsewhere.
+            // IDs beyond the built items fall through to the debug item, which Debug builds add.
             if (tabPosition < _menuItems.Count)
             {
                 _menuItems[tabPosition].IsSelected = true;
@@ -140,6 +139,9 @@ namespace Geode.Droid.ViewModels.Toolbar
                 // Group 0, order 0; ordering relies on insertion order.
                 _toolbar.Menu.Add(0, 1 + i, 0, item.Text);
             }
+#if DEBUG
+            _debugMenuItem = _toolbar.Menu.Add(0, 1 + _menuItems.Count, 0, _context.GetString(Resource.String.debug));
+#endif
         }
 
         /// <summary>

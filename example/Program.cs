@@ -1,0 +1,10 @@
+namespace Geode.Example
+{
+    public static class Program
+    {
+        public static void Main()
+        {
+            Launcher.Run();
+        }
+    }
+}
