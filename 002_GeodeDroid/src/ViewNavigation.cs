@@ -33,6 +33,7 @@ namespace Geode.Droid
             { typeof(AppSettingsViewModel), typeof(AppSettingsFragment) },
             { typeof(ConfigureReceiverViewModel), typeof(ConfigurationFragment) },
             { typeof(CapturedInputDataViewModel), typeof(CapturedInputDataFragment) },
+            { typeof(DeviceConnectionViewModel), typeof(DeviceConnectionFragment) },
             { typeof(ExportWaypointsViewModel), typeof(ExportWaypointDialogFragment) },
             { typeof(ProgressViewModel), typeof(ProgressDialogFragment) }
         };

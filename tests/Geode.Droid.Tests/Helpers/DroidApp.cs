@@ -2,18 +2,24 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using Android.App;
 using Android.Bluetooth;
 using Android.Content;
 using Android.Views;
 using Android.Widget;
 using AndroidX.Fragment.App;
+using AndroidX.RecyclerView.Widget;
+using GARRINIX.Devices;
 using GARRINIX.Tests.Helpers;
+using Geode.Core.ViewModel;
 using Geode.Droid;
 using Geode.Droid.Fragments;
 using Geode.Example;
 using Microsoft.Maui.ApplicationModel;
 using Stubs.Geode;
 using Xunit;
+
+using CoreResources = Geode.Core.Properties.Resources;
 
 namespace Geode.Droid.Tests.Helpers
 {
@@ -99,6 +105,107 @@ namespace Geode.Droid.Tests.Helpers
                     .First(i => menu.GetChildAt(i).FindViewById<TextView>(Resource.Id.menu_item_title_text).Text == text);
                 menu.PerformItemClick(menu.GetChildAt(position), position, position);
             });
+        }
+
+        /// <summary>
+        /// Gets the app's hub, which holds the configured device.
+        /// </summary>
+        public MainViewModel Main => App.IoC.Get<MainViewModel>();
+
+        /// <summary>
+        /// Gets the app's receiver host, whose Current is the receiver detected on the connection.
+        /// </summary>
+        public IGnssReceiverHost ReceiverHost => App.IoC.Get<IGnssReceiverHost>();
+
+        /// <summary>
+        /// Makes sure the PairedGeode is configured and connected, as a user does: chosen on the
+        /// device setup screen unless it is the configured device, connected with the toolbar's
+        /// connect button; then goes home. Returns at once when it already is.
+        /// </summary>
+        public void ConnectGeode()
+        {
+            if (OnMain(() => Main.ConfiguredDeviceInfo?.DeviceName == PairedGeode && Main.ConfiguredDeviceInfo.IsConnected) &&
+                ReceiverHost.Current != null)
+            {
+                return;
+            }
+
+            GoHome();
+            if (OnMain(() => Main.ConfiguredDeviceInfo?.DeviceName) != PairedGeode)
+            {
+                ChooseDevice(PairedGeode);
+            }
+
+            if (!OnMain(() => Main.ConfiguredDeviceInfo.IsConnected))
+            {
+                TapConnectButton();
+            }
+
+            Assert.True(Poll.Until(() => OnMain(() => Main.ConfiguredDeviceInfo.IsConnected) && ReceiverHost.Current != null, 30000),
+                $"{PairedGeode} did not connect");
+            GoHome();
+        }
+
+        /// <summary>
+        /// Disconnects the configured device when it is connected, opens the device setup screen (the
+        /// toolbar's connect button opens it while no device is configured; once one is, the app only
+        /// opens it from its main view model) and chooses the device with the name, then waits until
+        /// the screen has closed on it as the configured device.
+        /// </summary>
+        public void ChooseDevice(string name)
+        {
+            if (OnMain(() => Main.ConfiguredDeviceInfo?.IsConnected == true))
+            {
+                TapConnectButton();
+                Assert.True(Poll.Until(() => OnMain(() => !Main.ConfiguredDeviceInfo.IsConnected), 10000), "The device did not disconnect");
+            }
+
+            if (OnMain(() => Main.ConfiguredDeviceInfo) == null)
+            {
+                TapConnectButton();
+            }
+            else
+            {
+                OnMain(() => Main.ShowDeviceSetupScreen(false));
+            }
+
+            var setup = WaitForScreen<DeviceConnectionFragment>();
+            DeviceListAdapter.DeviceViewHolder row = null;
+            Assert.True(Poll.Until(() => (row = OnMain(() => DeviceRows(setup).FirstOrDefault(r => r.IdView.Text == name))) != null, 10000),
+                $"{name} was not listed");
+            OnMain(() => row.View.PerformClick());
+
+            // A paired device listed before the scan saw it is offered as maybe out of range: connect anyway.
+            AlertDialog notActive = null;
+            Assert.True(Poll.Until(() => OnMain(() =>
+                (notActive = Dialog.Shown.OfType<AlertDialog>().FirstOrDefault(d => d.Title == CoreResources.DeviceNotActiveQuestion)) != null ||
+                Screen is HomeFragment), 10000), $"Choosing {name} did nothing");
+            if (notActive != null)
+            {
+                OnMain(() => notActive.GetButton((int)DialogButtonType.Positive).PerformClick());
+            }
+
+            Assert.True(Poll.Until(() => OnMain(() => Screen is HomeFragment && Main.ConfiguredDeviceInfo?.DeviceName == name), 10000),
+                $"{name} was not set up");
+        }
+
+        /// <summary>
+        /// Gets the rows the device setup screen shows.
+        /// </summary>
+        public DeviceListAdapter.DeviceViewHolder[] DeviceRows(DeviceConnectionFragment setup)
+        {
+            var list = (RecyclerView)setup.View;
+            return Enumerable.Range(0, list.ChildCount)
+                .Select(i => (DeviceListAdapter.DeviceViewHolder)list.FindViewHolderForAdapterPosition(i))
+                .ToArray();
+        }
+
+        /// <summary>
+        /// Taps the toolbar's connect button.
+        /// </summary>
+        public void TapConnectButton()
+        {
+            OnMain(() => Activity.FindViewById<ImageButton>(Resource.Id.connectedButton).PerformClick());
         }
     }
 
