@@ -49,7 +49,8 @@ namespace Stubs.Geode
         /// <summary>
         /// The shipped geode.nmea, next to this assembly (and so in the output of a project that
         /// references this one): 20 epochs of a GPS fix with SBAS corrections near 45.4215 N,
-        /// 75.6972 W, 80 m, going 3 m/s north-east and back, with GGA, RMC, GSA and GSV.
+        /// 75.6972 W, 80 m, going 3 m/s north-east and back, with GGA, RMC, GSA and GSV, and the
+        /// battery report (PJSI: 85 %, running on the battery) that a Geode sends once a second.
         /// </summary>
         public static string DefaultNmeaFile => Path.Combine(AssemblyDirectory, "geode.nmea");
 

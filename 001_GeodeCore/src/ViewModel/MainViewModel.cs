@@ -395,6 +395,7 @@ namespace Geode.Core.ViewModel
 
         private void WhenDataProviderIsEnabledChanges(object sender, bool e)
         {
+            RaisePropertyChanged(nameof(ConfiguredDeviceInfo));
             UpdateCorrectionIndicator();
         }
 

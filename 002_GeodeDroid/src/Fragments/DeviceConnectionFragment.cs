@@ -11,7 +11,7 @@ using View = Android.Views.View;
 namespace Geode.Droid.Fragments
 {
     /// <summary>
-    /// Device setup: lists the devices discovery finds and connects the one chosen.
+    /// Device setup: lists the devices discovery finds and sets up the one chosen.
     /// </summary>
     public class DeviceConnectionFragment : FragmentBase, IDeviceListInterface
     {

@@ -46,7 +46,8 @@ namespace Geode.Droid.Tests.Helpers
                 $"{PairedGeode}|00:07:80:00:10:01|{Receiver.Port}|bonded;{UnpairedGeode}|00:07:80:00:10:02|{Receiver.Port}|unbonded;" +
                 $"{SilentGeode}|00:07:80:00:10:03||bonded;Headset|00:1A:7D:00:00:01||bonded");
             new Thread(Launcher.Run) { IsBackground = true }.Start();
-            Assert.True(Poll.Until(() => OnMain(() => Screen) is HomeFragment, 20000), "The app did not start");
+            // The launcher thread makes itself the main thread: nothing may reach the main thread before it has.
+            Assert.True(Poll.Until(() => App.CurrentActivity != null && OnMain(() => Screen) is HomeFragment, 20000), "The app did not start");
         }
 
         /// <summary>
@@ -147,12 +148,17 @@ namespace Geode.Droid.Tests.Helpers
         }
 
         /// <summary>
-        /// Disconnects the configured device when it is connected, opens the device setup screen (the
-        /// toolbar's connect button opens it while no device is configured; once one is, the app only
-        /// opens it from its main view model) and chooses the device with the name, then waits until
-        /// the screen has closed on it as the configured device.
+        /// Opens the device setup screen and chooses the device with the name (see
+        /// <see cref="OpenDeviceSetup"/> and <see cref="PickDevice"/>).
         /// </summary>
-        public void ChooseDevice(string name)
+        public void ChooseDevice(string name) => PickDevice(OpenDeviceSetup(), name);
+
+        /// <summary>
+        /// Disconnects the configured device when it is connected, then opens the device setup
+        /// screen: the toolbar's connect button opens it while no device is configured; once one
+        /// is, the app only opens it from its main view model.
+        /// </summary>
+        public DeviceConnectionFragment OpenDeviceSetup()
         {
             if (OnMain(() => Main.ConfiguredDeviceInfo?.IsConnected == true))
             {
@@ -169,13 +175,21 @@ namespace Geode.Droid.Tests.Helpers
                 OnMain(() => Main.ShowDeviceSetupScreen(false));
             }
 
-            var setup = WaitForScreen<DeviceConnectionFragment>();
+            return WaitForScreen<DeviceConnectionFragment>();
+        }
+
+        /// <summary>
+        /// Taps the setup screen's row of the device with the name (confirming a paired device
+        /// that the scan had not yet seen when listed), then waits until the screen has closed on
+        /// it as the configured device.
+        /// </summary>
+        public void PickDevice(DeviceConnectionFragment setup, string name)
+        {
             DeviceListAdapter.DeviceViewHolder row = null;
             Assert.True(Poll.Until(() => (row = OnMain(() => DeviceRows(setup).FirstOrDefault(r => r.IdView.Text == name))) != null, 10000),
                 $"{name} was not listed");
             OnMain(() => row.View.PerformClick());
 
-            // A paired device listed before the scan saw it is offered as maybe out of range: connect anyway.
             AlertDialog notActive = null;
             Assert.True(Poll.Until(() => OnMain(() =>
                 (notActive = Dialog.Shown.OfType<AlertDialog>().FirstOrDefault(d => d.Title == CoreResources.DeviceNotActiveQuestion)) != null ||
