@@ -32,9 +32,9 @@ namespace Geode.Droid.Tests
         [Fact]
         public void Start_ShowsChooseConnection_AndTheMenusEntries()
         {
+            Assert.Equal("Choose connection", _app.StartTitle);
             _app.OnMain(() =>
             {
-                Assert.Equal("Choose connection", Toolbar.FindViewById<TextView>(Resource.Id.toolbarTitle).Text);
 
                 var home = (ListView)_app.Screen.View;
                 var rows = Enumerable.Range(0, home.ChildCount)

@@ -48,12 +48,18 @@ namespace Geode.Droid.Tests.Helpers
             new Thread(Launcher.Run) { IsBackground = true }.Start();
             // The launcher thread makes itself the main thread: nothing may reach the main thread before it has.
             Assert.True(Poll.Until(() => App.CurrentActivity != null && OnMain(() => Screen) is HomeFragment, 20000), "The app did not start");
+            StartTitle = OnMain(() => Activity.FindViewById<TextView>(Resource.Id.toolbarTitle).Text);
         }
 
         /// <summary>
         /// Gets the receiver stand-in that answers for the Geodes.
         /// </summary>
         public GeodeReceiver Receiver { get; }
+
+        /// <summary>
+        /// Gets the toolbar's title as the start showed it, before any test chose a device.
+        /// </summary>
+        public string StartTitle { get; }
 
         public MainActivity Activity => (MainActivity)App.CurrentActivity;
 
