@@ -123,7 +123,7 @@ namespace Geode.Core.ViewModel
 
         private void CheckScreenItems()
         {
-            foreach (var item in LocationItems)
+            foreach (var item in LocationItems.ToArray())
             {
                 // A reading not updated for over 3.5 s is shown as NoData. With a 3 s check
                 // interval, a reading that stops is blanked after 3.5 to about 6.5 s.

@@ -86,8 +86,8 @@ namespace Geode.Core.ViewModel
 
         private void AppendLog(Tuple<DateTime, LogLevel, string> item, bool lagAppend = true)
         {
-            // Debug entries never reach the console, so the Debug colour in ToColor is not used
-            // from here.
+            // Debug entries never reach the console; the Debug colour in ToColor is that of the
+            // AdvancedDebug entries, such as the bytes received.
             if (item.Item2 == LogLevel.Debug)
             {
                 return;
@@ -300,6 +300,7 @@ namespace Geode.Core.ViewModel
                 case LogLevel.Fatal:
                     return "#FF0000";
 
+                case LogLevel.AdvancedDebug:
                 case LogLevel.Debug:
                     return "#2F4F4F";
             }
@@ -317,13 +318,13 @@ namespace Geode.Core.ViewModel
             if (_ntripDevice != null)
             {
                 var msg = ProgressMessage.Show();
-                await Task.Run(() =>
+                await Task.Run(async () =>
                 {
                     try
                     {
                         // If the parameter has no actions, First throws, and the catch below
                         // reports it like any other failure.
-                        _ntripDevice.NtripController.StartNtripConfiguration.StartButtonParameter.Actions.First().Action(_ntripDevice as IGnssReceiver);
+                        await _ntripDevice.NtripController.StartNtripConfiguration.StartButtonParameter.Actions.First().Action(_ntripDevice as IGnssReceiver);
                     }
                     catch (Exception ex)
                     {

@@ -292,10 +292,14 @@ namespace Mvvm.Core.ViewModel {
         }
 
         private UserNotification GetNextMessage(NotificationPriority priority) {
-            if (_notifications[priority].Count > 0) {
+            while (_notifications[priority].Count > 0) {
                 var next = _notifications[priority][0];
                 _notifications[priority].RemoveAt(0);
-                return next;
+                // One dismissed while it waited (on Android, each has its own dialog at once) is
+                // dropped.
+                if (!next.IsDismissed)
+                    return next;
+                _notificationCount.Remove(next);
             }
             return null;
         }

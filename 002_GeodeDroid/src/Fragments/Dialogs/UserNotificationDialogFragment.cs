@@ -45,6 +45,7 @@ public class UserNotificationDialogFragment : DialogFragmentBase
             // action throws.
             _logger.Info($"User selected '{action.ActionMessage}' on message '{_userNotification.Message}'");
             action.Action.Execute(null);
+            _userNotification.Dismiss();
         });
     }
 
