@@ -3,10 +3,12 @@ using Android.App;
 using Android.Content;
 using Android.OS;
 using Android.Runtime;
+using AndroidX.AppCompat.App;
 using AsyncAwaitBestPractices;
 using Geode.Core;
 using Geode.Core.IoC;
 using Geode.Core.ViewModel;
+using Geode.Droid.Fragments;
 using Geode.Droid.ViewModels;
 using SELVEREN.Common.Logging;
 using Mvvm.Core;
@@ -65,6 +67,23 @@ namespace Geode.Droid
                 GetString(Resource.String.menu_receiver_settings), GeodeIcon.Receiver);
             menu.RegisterMenuItem(_ => new AppSettingsMessage(), nameof(AppSettingsMessage),
                 GetString(Resource.String.menu_app_settings), GeodeIcon.Settings);
+            menu.RegisterMenuItem(_ => ShowFragment(new LocationInfoFragment()), nameof(LocationInfoFragment),
+                GetString(Resource.String.menu_location_info), GeodeIcon.CpsSingle);
+            menu.RegisterMenuItem(_ => ShowFragment(new SkyplotFragment()), nameof(SkyplotFragment),
+                GetString(Resource.String.menu_skyplot), GeodeIcon.Gnss);
+        }
+
+        /// <summary>
+        /// Shows a screen whose view model has no screen message for the view host: its fragment replaces the
+        /// fragment container's content on the back stack, so back pops it. There is no message to show.
+        /// </summary>
+        private static ScreenChangeMessage ShowFragment(AndroidX.Fragment.App.Fragment fragment)
+        {
+            ((AppCompatActivity)CurrentActivity).SupportFragmentManager.BeginTransaction()
+                .Replace(Resource.Id.fragmentContainer, fragment)
+                .AddToBackStack(null)
+                .Commit();
+            return null;
         }
 
         public void OnActivityCreated(Activity activity, Bundle savedInstanceState)

@@ -35,6 +35,7 @@ namespace Geode.Droid
             { typeof(CapturedInputDataViewModel), typeof(CapturedInputDataFragment) },
             { typeof(DeviceConnectionViewModel), typeof(DeviceConnectionFragment) },
             { typeof(ExportWaypointsViewModel), typeof(ExportWaypointDialogFragment) },
+            { typeof(NtripInfoViewModel), typeof(NtripInfoFragment) },
             { typeof(ProgressViewModel), typeof(ProgressDialogFragment) }
         };
 

@@ -1,9 +1,10 @@
 // Part of the plain stand-in for Android, which can't be had here: drag and swipe of a RecyclerView's items. The user
 // drags; as on Android, each step of a drag over another item is the callback's OnMove(recyclerView, dragged,
-// target), so a test moves an item by calling the callback's OnMove with the holders at the two positions.
+// target), so a test moves an item by calling the callback's OnMove with the holders at the two positions. As on
+// Android, the helper attaches to its list as one of the list's item decorations.
 namespace AndroidX.RecyclerView.Widget
 {
-    public class ItemTouchHelper : Java.Lang.Object
+    public class ItemTouchHelper : RecyclerView.ItemDecoration
     {
         public const int Up = 1;
         public const int Down = 2;
@@ -21,6 +22,7 @@ namespace AndroidX.RecyclerView.Widget
         public void AttachToRecyclerView(RecyclerView recyclerView)
         {
             _recyclerView = recyclerView;
+            recyclerView.AddItemDecoration(this);
         }
 
         /// <summary>

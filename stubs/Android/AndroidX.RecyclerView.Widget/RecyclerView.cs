@@ -14,6 +14,7 @@ namespace AndroidX.RecyclerView.Widget
     public class RecyclerView : ViewGroup
     {
         private readonly List<ViewHolder> _holders = new List<ViewHolder>();
+        private readonly List<ItemDecoration> _itemDecorations = new List<ItemDecoration>();
         private Adapter _adapter;
         private LayoutManager _layoutManager;
         private bool _layoutRequested;
@@ -44,6 +45,10 @@ namespace AndroidX.RecyclerView.Widget
         }
 
         public LayoutManager GetLayoutManager() => _layoutManager;
+
+        public void AddItemDecoration(ItemDecoration decor) => _itemDecorations.Add(decor);
+
+        public ItemDecoration GetItemDecorationAt(int index) => _itemDecorations[index];
 
         /// <summary>
         /// Gets the holder shown for the adapter position, or null.
@@ -160,6 +165,13 @@ namespace AndroidX.RecyclerView.Widget
             public int ItemViewType { get; internal set; }
 
             internal Adapter Adapter { get; set; }
+        }
+
+        /// <summary>
+        /// Adds to the drawing of the list's items (an ItemTouchHelper is one); with no drawing, it only is there.
+        /// </summary>
+        public abstract class ItemDecoration : Java.Lang.Object
+        {
         }
 
         /// <summary>
