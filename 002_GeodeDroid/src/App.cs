@@ -71,6 +71,10 @@ namespace Geode.Droid
                 GetString(Resource.String.menu_location_info), GeodeIcon.CpsSingle);
             menu.RegisterMenuItem(_ => ShowFragment(new SkyplotFragment()), nameof(SkyplotFragment),
                 GetString(Resource.String.menu_skyplot), GeodeIcon.Gnss);
+            menu.RegisterMenuItem(_ => ShowFragment(new WaypointsFragment()), nameof(WaypointsFragment),
+                GetString(Resource.String.menu_waypoints), GeodeIcon.Task);
+            menu.RegisterMenuItem(_ => ShowFragment(new ConsoleFragment()), nameof(ConsoleFragment),
+                GetString(Resource.String.menu_terminal), GeodeIcon.Receiver);
         }
 
         /// <summary>

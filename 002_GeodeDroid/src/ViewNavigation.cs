@@ -4,12 +4,14 @@ using AndroidX.AppCompat.App;
 using AndroidX.Fragment.App;
 using GalaSoft.MvvmLight;
 using Geode.Core.ViewModel;
+using Geode.Core.ViewModel.Profiles;
 using Geode.Droid.Fragments;
 using Geode.Droid.Fragments.Dialogs;
 using Geode.Droid.Fragments.Dialogs.LocationSaveFragment;
 using Microsoft.Maui.ApplicationModel;
 using Mvvm.Core;
 using Mvvm.Core.ViewModel;
+using Mvvm.Core.ViewModel.FormOverlay;
 
 namespace Geode.Droid
 {
@@ -35,6 +37,8 @@ namespace Geode.Droid
             { typeof(CapturedInputDataViewModel), typeof(CapturedInputDataFragment) },
             { typeof(DeviceConnectionViewModel), typeof(DeviceConnectionFragment) },
             { typeof(ExportWaypointsViewModel), typeof(ExportWaypointDialogFragment) },
+            { typeof(FormOverlayViewModel), typeof(FormOverlayDialogFragment) },
+            { typeof(ManageProfilesViewModel), typeof(ManageProfilesFragment) },
             { typeof(NtripInfoViewModel), typeof(NtripInfoFragment) },
             { typeof(ProgressViewModel), typeof(ProgressDialogFragment) }
         };

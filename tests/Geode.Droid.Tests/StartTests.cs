@@ -39,10 +39,10 @@ namespace Geode.Droid.Tests
                 var home = (ListView)_app.Screen.View;
                 var rows = Enumerable.Range(0, home.ChildCount)
                     .Select(i => home.GetChildAt(i).FindViewById<TextView>(Resource.Id.menu_item_title_text).Text);
-                Assert.Equal(new[] { "Receiver settings", "App settings", "Location info", "Skyplot" }, rows);
+                Assert.Equal(new[] { "Receiver settings", "App settings", "Location info", "Skyplot", "Waypoints", "Terminal" }, rows);
 
                 var toolbarMenu = Enumerable.Range(0, Toolbar.Menu.Size()).Select(i => Toolbar.Menu.GetItem(i).Title);
-                Assert.Equal(new[] { "Receiver settings", "App settings", "Location info", "Skyplot", "Debug" }, toolbarMenu);
+                Assert.Equal(new[] { "Receiver settings", "App settings", "Location info", "Skyplot", "Waypoints", "Terminal", "Debug" }, toolbarMenu);
             });
         }
 

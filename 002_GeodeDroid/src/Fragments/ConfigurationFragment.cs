@@ -59,7 +59,7 @@ namespace Geode.Droid.Fragments
 
 		void CreateConfigurationViews()
 		{
-			if (_viewModel == null)
+			if (_viewModel == null || View == null)
 			{
 				return;
 			}
