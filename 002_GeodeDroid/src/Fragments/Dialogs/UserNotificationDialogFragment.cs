@@ -45,6 +45,9 @@ public class UserNotificationDialogFragment : DialogFragmentBase
             // action throws.
             _logger.Info($"User selected '{action.ActionMessage}' on message '{_userNotification.Message}'");
             action.Action.Execute(null);
+            // The view host's notification overlay hears that the notification is closed, and no
+            // longer blocks back navigation.
+            _userNotification.Dismiss();
         });
     }
 
@@ -58,10 +61,7 @@ public class UserNotificationDialogFragment : DialogFragmentBase
         // With no actions a plain OK button is shown so the user can still dismiss the dialog.
         if (_userNotification.Actions is null || _userNotification.Actions.Count == 0)
         {
-            builder.SetPositiveButton(CoreResources.OK, (_, _) =>
-            {
-                // Do nothing
-            });
+            builder.SetPositiveButton(CoreResources.OK, (_, _) => _userNotification.Dismiss());
         }
         else
         {

@@ -1,0 +1,124 @@
+using System;
+using System.Linq;
+using Android.App;
+using Android.Content;
+using Android.Widget;
+using GARRINIX.Tests.Helpers;
+using Geode.Core.Model;
+using Geode.Droid.Fragments;
+using Geode.Droid.Tests.Helpers;
+using Google.Android.Material.FloatingActionButton;
+using SELVEREN.Common.Core.Units;
+using SELVEREN.Common.Logging;
+using Xunit;
+
+namespace Geode.Droid.Tests
+{
+    /// <summary>
+    /// App settings: units, position format and hemisphere, saved for the next start.
+    /// </summary>
+    [Collection(DroidAppCollection.Name)]
+    public class AppSettingsTests
+    {
+        private readonly DroidApp _app;
+
+        public AppSettingsTests(DroidApp app)
+        {
+            _app = app;
+            _app.GoHome();
+        }
+
+        private static AppSettings Settings => App.IoC.Get<AppSettings>();
+
+        /// <summary>
+        /// The settings the next start reads from the app's storage.
+        /// </summary>
+        private static AppSettings Stored =>
+            new StorageManager(new DroidLocations(), App.IoC.Get<ILogger>()).Local.GetAppSettings();
+
+        private AppSettingsFragment OpenAppSettings()
+        {
+            _app.ChooseFromHome("App settings");
+            return _app.WaitForScreen<AppSettingsFragment>();
+        }
+
+        private void Tap(AppSettingsFragment screen, int id) =>
+            _app.OnMain(() => screen.View.FindViewById(id).PerformClick());
+
+        private static int FormatButton(string format) => format switch
+        {
+            PositionFormat.DecimalDegrees => Resource.Id.decimalDegreesButton,
+            PositionFormat.DegreesMinutesSeconds => Resource.Id.degreesMinSecondsButton,
+            _ => Resource.Id.degreesMinutesButton
+        };
+
+        private void Save(AppSettingsFragment screen)
+        {
+            Assert.True(Poll.Until(() => _app.OnMain(() => screen.View.FindViewById<FloatingActionButton>(Resource.Id.fab_save).Enabled)),
+                "Save was not enabled");
+            Tap(screen, Resource.Id.fab_save);
+        }
+
+        [Fact]
+        public void ChangingUnitsFormatAndHemisphere_AndSaving_KeepsThemForTheNextStart()
+        {
+            var units = Settings.CurrentUnits;
+            var format = Settings.GnssSettings.PositionStringFormat;
+            var hemisphere = Settings.GnssSettings.ShowHemisphere;
+            var screen = OpenAppSettings();
+            try
+            {
+                Tap(screen, units == UnitSystem.Metric ? Resource.Id.unitsFeetButton : Resource.Id.unitsMetricButton);
+                Tap(screen, FormatButton(format == PositionFormat.DegreesMinutesSeconds ? PositionFormat.DecimalDegrees : PositionFormat.DegreesMinutesSeconds));
+                Tap(screen, Resource.Id.showHemisphereCheckbox);
+                Assert.True(_app.OnMain(() => screen.View.FindViewById<CheckBox>(Resource.Id.showHemisphereCheckbox).Checked) != hemisphere);
+                Save(screen);
+
+                Assert.True(Poll.Until(() => Stored.CurrentUnits != units));
+                var stored = Stored;
+                Assert.NotEqual(format, stored.GnssSettings.PositionStringFormat);
+                Assert.NotEqual(hemisphere, stored.GnssSettings.ShowHemisphere);
+                Assert.NotEqual(units, Settings.CurrentUnits);
+            }
+            finally
+            {
+                Tap(screen, units == UnitSystem.Metric ? Resource.Id.unitsMetricButton : Resource.Id.unitsFeetButton);
+                Tap(screen, FormatButton(format));
+                Tap(screen, Resource.Id.showHemisphereCheckbox);
+                Save(screen);
+                Assert.True(Poll.Until(() => Stored.CurrentUnits == units && Stored.GnssSettings.ShowHemisphere == hemisphere
+                    && Stored.GnssSettings.PositionStringFormat == format));
+            }
+        }
+
+        [Fact]
+        public void Back_WithUnsavedChanges_Asks_CancelStays_AndNoLeavesWithoutSaving()
+        {
+            var units = Settings.CurrentUnits;
+            var screen = OpenAppSettings();
+            Tap(screen, units == UnitSystem.Metric ? Resource.Id.unitsFeetButton : Resource.Id.unitsMetricButton);
+
+            Back(DialogButtonType.Neutral);
+            Assert.Same(screen, _app.OnMain(() => _app.Screen));
+
+            Back(DialogButtonType.Negative);
+            _app.WaitForScreen<HomeFragment>();
+            Assert.Equal(units, Settings.CurrentUnits);
+            Assert.Equal(units, Stored.CurrentUnits);
+        }
+
+        /// <summary>
+        /// Presses back, which asks whether to save the changes, and answers with the button.
+        /// </summary>
+        private void Back(DialogButtonType answer)
+        {
+            _app.OnMain(() => _app.Activity.OnBackPressed());
+            AlertDialog prompt = null;
+            Assert.True(Poll.Until(() => (prompt = _app.OnMain(() =>
+                Dialog.Shown.OfType<AlertDialog>().FirstOrDefault(d => d.Title == "Unsaved Changes"))) != null),
+                "Back did not ask to save the changes");
+            _app.OnMain(() => prompt.GetButton((int)answer).PerformClick());
+            Assert.True(Poll.Until(() => _app.OnMain(() => !Dialog.Shown.Contains(prompt))));
+        }
+    }
+}

@@ -1,0 +1,85 @@
+using System;
+using System.Linq;
+using Android.App;
+using Android.Content;
+using Android.Widget;
+using GARRINIX.Tests.Helpers;
+using Geode.Droid.Fragments;
+using Geode.Droid.Tests.Helpers;
+using Geode.Droid.ViewModels;
+using Xunit;
+using Settings = Android.Provider.Settings;
+
+namespace Geode.Droid.Tests
+{
+    /// <summary>
+    /// Mock location, the app settings' toggle: what happens when the app is not the chosen mock location app.
+    /// </summary>
+    [Collection(DroidAppCollection.Name)]
+    public class MockLocationTests
+    {
+        private readonly DroidApp _app;
+
+        public MockLocationTests(DroidApp app)
+        {
+            _app = app;
+            _app.GoHome();
+        }
+
+        private static IMockLocationProvider MockLocation => App.IoC.Get<IMockLocationProvider>();
+
+        private AlertDialog WaitForWarning()
+        {
+            AlertDialog warning = null;
+            Assert.True(Poll.Until(() => (warning = _app.OnMain(() =>
+                Dialog.Shown.OfType<AlertDialog>().FirstOrDefault(d => d.Title == "Mock locations"))) != null),
+                "The mock location warning was not shown");
+            return warning;
+        }
+
+        private void Press(AlertDialog dialog, DialogButtonType button)
+        {
+            _app.OnMain(() => dialog.GetButton((int)button).PerformClick());
+            Assert.True(Poll.Until(() => _app.OnMain(() => !Dialog.Shown.Contains(dialog))));
+        }
+
+        [Fact]
+        public void Toggle_WhenAnotherAppMocksLocations_WarnsAndOpensDeveloperSettings_OrStaysOffOnCancel()
+        {
+            _app.ChooseFromHome("App settings");
+            var screen = _app.WaitForScreen<AppSettingsFragment>();
+            var toggle = _app.OnMain(() => screen.View.FindViewById<CheckBox>(Resource.Id.mockLocationCheckbox));
+            Assert.True(_app.OnMain(() => toggle.Checked));
+            Environment.SetEnvironmentVariable(AppOpsManager.MockLocationAppSetting, "com.example.othermock");
+            try
+            {
+                _app.OnMain(() => toggle.PerformClick());
+                var warning = WaitForWarning();
+                Assert.Contains("choose this app as the mock location app", _app.OnMain(() => warning.Message));
+                var started = Context.StartedOutsideApp.Count;
+                Press(warning, DialogButtonType.Positive);
+                Assert.Equal(Settings.ActionApplicationDevelopmentSettings, Context.StartedOutsideApp.Skip(started).Single().Action);
+                Assert.False(MockLocation.IsEnabled);
+
+                _app.OnMain(() => toggle.PerformClick());
+                Press(WaitForWarning(), DialogButtonType.Negative);
+                Assert.True(Poll.Until(() => _app.OnMain(() => !toggle.Checked)));
+                Assert.False(MockLocation.IsEnabled);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable(AppOpsManager.MockLocationAppSetting, null);
+                _app.OnMain(() =>
+                {
+                    if (toggle.Checked)
+                    {
+                        toggle.PerformClick();
+                    }
+
+                    toggle.PerformClick();
+                });
+                Assert.True(MockLocation.IsEnabled);
+            }
+        }
+    }
+}
