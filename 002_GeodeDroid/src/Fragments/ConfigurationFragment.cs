@@ -77,8 +77,6 @@ namespace Geode.Droid.Fragments
 					configGroupButton.FindViewById<TextView>(Resource.Id.TextViewSettingGroup).Text = configurationGroupViewModel.DisplayName;
 					configGroupButton.Click += (sender, args) => { configurationGroupViewModel.ShowGroupCommand.Execute(null); };
 
-					// Card creation can run on a background task, so adding to the layout is
-					// posted to the main thread.
 					MainThread.BeginInvokeOnMainThread(() => wrapper.AddView(configGroupButton));
 				}
 				else if (configuration is ReceiverConfigurationViewModel receiverConfigurationViewModel)
@@ -304,9 +302,9 @@ namespace Geode.Droid.Fragments
 		{
 			base.OnViewCreated(view, savedInstanceState);
 
-			// Building the cards runs off the main thread; failures are shown as an error toast
-			// instead of crashing the app.
-			Task.Run(() =>
+			// The cards are built on the main thread, as LoadViewModel builds them, so the two never
+			// fill the list at once; failures are shown as an error toast instead of crashing the app.
+			MainThread.BeginInvokeOnMainThread(() =>
 			{
 				try
 				{

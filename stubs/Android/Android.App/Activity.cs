@@ -164,6 +164,11 @@ namespace Android.App
                 }
 
                 DispatchStateToFragments();
+                if (State == ActivityState.Resumed && _content != null && !_content.IsAttachedToWindow)
+                {
+                    // The window shows its content from the first resume until the activity is destroyed.
+                    _content.DispatchAttachedToWindow();
+                }
             }
 
             while (State > target)
@@ -180,6 +185,11 @@ namespace Android.App
                         OnStop();
                         break;
                     default:
+                        if (_content != null && _content.IsAttachedToWindow)
+                        {
+                            _content.DispatchDetachedFromWindow();
+                        }
+
                         OnDestroy();
                         break;
                 }

@@ -20,6 +20,7 @@ namespace Android.App
         public Dialog(Context context)
         {
             Context = context;
+            Window = new Window(() => _content);
         }
 
         /// <summary>
@@ -51,6 +52,11 @@ namespace Android.App
         public bool IsShowing { get; private set; }
 
         /// <summary>
+        /// Gets the dialog's window, whose decor view holds what the dialog shows.
+        /// </summary>
+        public Window Window { get; }
+
+        /// <summary>
         /// Shows the dialog; the first time, OnCreate builds it.
         /// </summary>
         public virtual void Show()
@@ -71,6 +77,8 @@ namespace Android.App
             {
                 ShownDialogs.Add(this);
             }
+
+            _content?.DispatchAttachedToWindow();
         }
 
         /// <summary>
@@ -87,6 +95,11 @@ namespace Android.App
             lock (ShownDialogs)
             {
                 ShownDialogs.Remove(this);
+            }
+
+            if (_content != null && _content.IsAttachedToWindow)
+            {
+                _content.DispatchDetachedFromWindow();
             }
 
             DismissEvent?.Invoke(this, EventArgs.Empty);
