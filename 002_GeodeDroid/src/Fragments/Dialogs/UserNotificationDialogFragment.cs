@@ -45,8 +45,6 @@ public class UserNotificationDialogFragment : DialogFragmentBase
             // action throws.
             _logger.Info($"User selected '{action.ActionMessage}' on message '{_userNotification.Message}'");
             action.Action.Execute(null);
-            // The view host's notification overlay hears that the notification is closed, and no
-            // longer blocks back navigation.
             _userNotification.Dismiss();
         });
     }
