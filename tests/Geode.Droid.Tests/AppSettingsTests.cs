@@ -1,8 +1,10 @@
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Android.App;
 using Android.Content;
 using Android.Widget;
+using AndroidX.RecyclerView.Widget;
 using GARRINIX.Tests.Helpers;
 using Geode.Core.Model;
 using Geode.Droid.Fragments;
@@ -59,17 +61,33 @@ namespace Geode.Droid.Tests
             Tap(screen, Resource.Id.fab_save);
         }
 
-        [Fact]
-        public void ChangingUnitsFormatAndHemisphere_AndSaving_KeepsThemForTheNextStart()
+        /// <summary>
+        /// The location info screen's rows: caption, data and units.
+        /// </summary>
+        private (string Caption, string Data, string Units)[] LocationInfo(LocationInfoFragment screen) => _app.OnMain(() =>
         {
+            var list = (RecyclerView)screen.View;
+            return Enumerable.Range(0, list.ChildCount).Select(list.GetChildAt)
+                .Select(row => (row.FindViewById<TextView>(Resource.Id.locationinfo_item_view_caption).Text,
+                                row.FindViewById<TextView>(Resource.Id.locationinfo_item_view_data).Text,
+                                row.FindViewById<TextView>(Resource.Id.locationinfo_item_view_units).Text))
+                .ToArray();
+        });
+
+        [Fact]
+        public void ChangingUnitsFormatAndHemisphere_AndSaving_ChangeWhatLocationInfoShows_AndKeepThemForTheNextStart()
+        {
+            _app.ConnectGeode();
             var units = Settings.CurrentUnits;
             var format = Settings.GnssSettings.PositionStringFormat;
             var hemisphere = Settings.GnssSettings.ShowHemisphere;
-            var screen = OpenAppSettings();
+            var imperial = units == UnitSystem.Metric;
+            var degreesMinutesSeconds = format != PositionFormat.DegreesMinutesSeconds;
             try
             {
-                Tap(screen, units == UnitSystem.Metric ? Resource.Id.unitsFeetButton : Resource.Id.unitsMetricButton);
-                Tap(screen, FormatButton(format == PositionFormat.DegreesMinutesSeconds ? PositionFormat.DecimalDegrees : PositionFormat.DegreesMinutesSeconds));
+                var screen = OpenAppSettings();
+                Tap(screen, imperial ? Resource.Id.unitsFeetButton : Resource.Id.unitsMetricButton);
+                Tap(screen, FormatButton(degreesMinutesSeconds ? PositionFormat.DegreesMinutesSeconds : PositionFormat.DecimalDegrees));
                 Tap(screen, Resource.Id.showHemisphereCheckbox);
                 Assert.True(_app.OnMain(() => screen.View.FindViewById<CheckBox>(Resource.Id.showHemisphereCheckbox).Checked) != hemisphere);
                 Save(screen);
@@ -78,10 +96,24 @@ namespace Geode.Droid.Tests
                 var stored = Stored;
                 Assert.NotEqual(format, stored.GnssSettings.PositionStringFormat);
                 Assert.NotEqual(hemisphere, stored.GnssSettings.ShowHemisphere);
-                Assert.NotEqual(units, Settings.CurrentUnits);
+
+                // The receiver stand-in's position: 45° 25.29' N, 75° 41.83' W, about 80 m (262 feet).
+                _app.GoHome();
+                _app.ChooseFromHome("Location info");
+                var location = _app.WaitForScreen<LocationInfoFragment>();
+                var latitude = degreesMinutesSeconds ? @"^45° 25' \d\d\.\d+""$" : @"^45\.42\d+°?$";
+                var longitude = hemisphere ? @"^-75[^W]*$" : @"^75.*W$";
+                Assert.True(Poll.Until(() => LocationInfo(location) is var rows &&
+                                             rows.Any(r => r.Caption == "Latitude" && Regex.IsMatch(r.Data.Replace(" N", ""), latitude)) &&
+                                             rows.Any(r => r.Caption == "Longitude" && Regex.IsMatch(r.Data.Trim(), longitude)) &&
+                                             rows.Any(r => r.Caption == "Altitude" && r.Units == (imperial ? "feet" : "meters") &&
+                                                           (imperial ? r.Data.StartsWith("26") : r.Data.StartsWith("80."))), 10000),
+                    string.Join(", ", LocationInfo(location).Select(r => $"{r.Caption} {r.Data} {r.Units}")));
             }
             finally
             {
+                _app.GoHome();
+                var screen = OpenAppSettings();
                 Tap(screen, units == UnitSystem.Metric ? Resource.Id.unitsMetricButton : Resource.Id.unitsFeetButton);
                 Tap(screen, FormatButton(format));
                 Tap(screen, Resource.Id.showHemisphereCheckbox);

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Android.App;
 using Android.Content;
 using Android.Views;
@@ -9,6 +10,7 @@ using AndroidX.RecyclerView.Widget;
 using GARRINIX.Tests.Helpers;
 using Geode.Core.Model;
 using Geode.Core.ViewModel;
+using GARRINIX.Devices.Hemisphere;
 using Geode.Droid.Fragments;
 using Geode.Droid.Tests.Helpers;
 using Xunit;
@@ -33,11 +35,13 @@ namespace Geode.Droid.Tests
         private static string CaptureFolder => App.IoC.Get<ILocations>().CaptureInputDataFolder;
 
         /// <summary>
-        /// Opens the captured data page as the waypoints screen's command does.
+        /// Opens the captured data page as the waypoints screen's command does (MapViewModel.OpenFilesPage; that screen
+        /// has no fragment yet): the message names the file a running capture writes, which the page leaves out.
         /// </summary>
         private CapturedInputDataFragment OpenCapturedData()
         {
-            _app.OnMain(() => App.IoC.Get<MapViewModel>().OpenFilesPageCommand.Execute(null));
+            var capturing = (_app.ReceiverHost.Current as HemisphereReceiver)?.CaptureDataStream?.CapturingFileName;
+            _app.OnMain(() => new CapturedInputDataMessage(App.IoC.Get<ILocations>(), capturing ?? string.Empty).Show());
             return _app.WaitForScreen<CapturedInputDataFragment>();
         }
 
@@ -67,21 +71,52 @@ namespace Geode.Droid.Tests
             _app.OnMain(() => PopupMenu.Shown.Menu.PerformIdentifierAction(itemId, MenuPerformFlags.None));
         }
 
-        private string WriteCapture()
+        /// <summary>
+        /// Starts capturing the connected Geode's NMEA as the console screen does (a CaptureDataStream on the receiver,
+        /// writing to the captured data folder), and gives the capture once it has written the receiver's data.
+        /// </summary>
+        private CaptureDataStream StartCapture()
         {
-            var path = Path.Combine(CaptureFolder, $"Nmea_{Guid.NewGuid():N}.txt");
-            File.WriteAllText(path, "$GPGGA,\r\n");
+            _app.ConnectGeode();
+            // After a reconnection ConnectGeode may return before the receiver is detected again.
+            Assert.True(Poll.Until(() => _app.ReceiverHost.Current?.IsEnabled == true, 10000), "The Geode was not detected");
+            var receiver = (HemisphereReceiver)_app.ReceiverHost.Current;
+            var capture = receiver.CaptureDataStream = new CaptureDataStream(_app.ReceiverHost, CaptureFolder);
+            var written = 0;
+            capture.WriteDataFromInput += (sender, e) => Interlocked.Increment(ref written);
+            capture.UpdateReceiver();
+            capture.EnableNmea();
+            Assert.True(Poll.Until(() => Volatile.Read(ref written) > 1, 10000), "The capture got no data");
+            return capture;
+        }
+
+        /// <summary>
+        /// Stops the capture, and gives the path of the file it wrote.
+        /// </summary>
+        private string StopCapture(CaptureDataStream capture)
+        {
+            var path = Path.Combine(CaptureFolder, capture.DisableDataCapture().GetAwaiter().GetResult());
+            ((HemisphereReceiver)_app.ReceiverHost.Current).CaptureDataStream = null;
+            Assert.StartsWith("$GP", File.ReadAllText(path));
             return path;
         }
 
         [Fact]
-        public void CapturedFile_IsListedWithItsDate_AndItsMenuSharesIt()
+        public void CapturedFile_IsListedWithItsDate_OnceTheCaptureEnds_AndItsMenuSharesIt()
         {
-            var path = WriteCapture();
+            var capture = StartCapture();
+            var name = capture.CapturingFileName;
+            var path = Path.Combine(CaptureFolder, name);
             try
             {
                 var screen = OpenCapturedData();
-                var row = Row(screen, Path.GetFileName(path));
+                Assert.True(File.Exists(path));
+                Assert.Null(FindRow(screen, name));
+                _app.GoHome();
+
+                StopCapture(capture);
+                screen = OpenCapturedData();
+                var row = Row(screen, name);
                 Assert.Equal(File.GetLastWriteTime(path).ToString(),
                     _app.OnMain(() => row.FindViewById<TextView>(Resource.Id.textSavedFileCreationDate).Text));
 
@@ -95,6 +130,11 @@ namespace Geode.Droid.Tests
             }
             finally
             {
+                if (capture.IsAttemptingToLogData)
+                {
+                    StopCapture(capture);
+                }
+
                 File.Delete(path);
             }
         }
@@ -102,7 +142,7 @@ namespace Geode.Droid.Tests
         [Fact]
         public void Delete_AfterTheUserConfirms_RemovesTheFile_AndCancelKeepsIt()
         {
-            var path = WriteCapture();
+            var path = StopCapture(StartCapture());
             try
             {
                 var screen = OpenCapturedData();

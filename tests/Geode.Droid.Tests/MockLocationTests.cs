@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Android.App;
 using Android.Content;
+using Android.Locations;
 using Android.Widget;
 using GARRINIX.Tests.Helpers;
 using Geode.Droid.Fragments;
@@ -41,6 +42,36 @@ namespace Geode.Droid.Tests
         {
             _app.OnMain(() => dialog.GetButton((int)button).PerformClick());
             Assert.True(Poll.Until(() => _app.OnMain(() => !Dialog.Shown.Contains(dialog))));
+        }
+
+        private static Location LastGpsLocation =>
+            ((LocationManager)Application.Context.GetSystemService(Context.LocationService)).GetLastKnownLocation(LocationManager.GpsProvider);
+
+        /// <summary>
+        /// Whether the phone's GPS gives the receiver stand-in's position (45.42 N, 75.70 W).
+        /// </summary>
+        private static bool GpsGivesTheReceiversPosition() =>
+            LastGpsLocation is { } location && Math.Abs(location.Latitude - 45.4215) < 0.001 &&
+            Math.Abs(location.Longitude + 75.6972) < 0.001;
+
+        [Fact]
+        public void WhileOn_TheReceiversPositionsReachTheGpsTestProvider_AndOffStopsThem()
+        {
+            _app.ConnectGeode();
+            Assert.True(Poll.Until(() => GpsGivesTheReceiversPosition(), 10000), "The receiver's position did not reach the GPS provider");
+            var extras = LastGpsLocation.Extras;
+            Assert.Equal("GeodeConnect", extras.GetString("mockProvider"));
+
+            _app.ChooseFromHome("App settings");
+            var screen = _app.WaitForScreen<AppSettingsFragment>();
+            var toggle = _app.OnMain(() => screen.View.FindViewById<CheckBox>(Resource.Id.mockLocationCheckbox));
+            _app.OnMain(() => toggle.PerformClick());
+            Assert.False(MockLocation.IsEnabled);
+            Assert.Null(LastGpsLocation);
+
+            _app.OnMain(() => toggle.PerformClick());
+            Assert.True(MockLocation.IsEnabled);
+            Assert.True(Poll.Until(() => GpsGivesTheReceiversPosition(), 10000), "Turned on again, the position did not reach the GPS provider");
         }
 
         [Fact]

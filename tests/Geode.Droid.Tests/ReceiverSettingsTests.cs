@@ -266,7 +266,8 @@ namespace Geode.Droid.Tests
             if (_app.OnMain(() => _app.Main.ConfiguredDeviceInfo?.IsConnected == true))
             {
                 _app.TapConnectButton();
-                Assert.True(Poll.Until(() => _app.OnMain(() => !_app.Main.ConfiguredDeviceInfo.IsConnected), 10000));
+                Assert.True(Poll.Until(() => _app.OnMain(() => !_app.Main.ConfiguredDeviceInfo.IsConnected) &&
+                                             _app.ReceiverHost.Current?.IsEnabled != true, 10000));
             }
 
             _app.ChooseFromHome("Receiver settings");
