@@ -88,24 +88,6 @@ namespace Geode.Droid.Tests
             return dialog;
         }
 
-        [Fact]
-        public void ReceiverSettings_ShowTheGroupsAsCards_WithTheReceiversValues()
-        {
-            var screen = OpenReceiverSettings();
-
-            Assert.Equal(new[] { "NMEA Talker ID", "NMEA Sentences", "Update Rate", "Advanced", "Manage Subscriptions", "NTRIP" },
-                Titles(screen));
-            var sentences = Card(screen, "NMEA Sentences");
-            Assert.Equal(new[] { "GGA", "RMC" }, Checked(sentences));
-            Assert.Contains("GSA", _app.OnMain(() => CheckBoxes(sentences).Select(c => c.Text).ToArray()));
-
-            var description = _app.OnMain(() => sentences.FindViewById<TableLayout>(Resource.Id.descriptionTable));
-            _app.OnMain(() => sentences.FindViewById<TextView>(Resource.Id.more).PerformClick());
-            Assert.Equal(ViewStates.Visible, _app.OnMain(() => description.Visibility));
-            Assert.Equal("NMEA sentences output by the receiver",
-                _app.OnMain(() => description.FindViewById<TextView>(Resource.Id.defaultText).Text));
-        }
-
         private CheckBoxConfigurationView CheckBox(ConfigurationContainerView card, string label) =>
             _app.OnMain(() => CheckBoxes(card).Single(c => c.Text == label));
 
@@ -136,6 +118,53 @@ namespace Geode.Droid.Tests
             Assert.True(Poll.Until(() => ProfilesEnabled(page) && Titles(page).FirstOrDefault() == firstCard, 10000),
                 $"The {group} page did not show its settings");
             return page;
+        }
+
+        /// <summary>
+        /// The views the card holds for its parameters.
+        /// </summary>
+        private View[] Parameters(ConfigurationContainerView card) => _app.OnMain(() =>
+        {
+            var content = card.FindViewById<LinearLayout>(Resource.Id.configContainerContent);
+            return Enumerable.Range(0, content.ChildCount).Select(content.GetChildAt).ToArray();
+        });
+
+        /// <summary>
+        /// The text the pick list shows for its selected item.
+        /// </summary>
+        private string Selected(PickListConfigurationView pickList) => _app.OnMain(() =>
+            ((TextView)pickList.Adapter.GetView(pickList.SelectedItemPosition, null, pickList)).Text);
+
+        private void Back(ConfigurationFragment root)
+        {
+            _app.OnMain(() => _app.Activity.OnBackPressed());
+            Assert.True(Poll.Until(() => _app.OnMain(() => _app.Screen) == root && Titles(root).Contains("Advanced")));
+        }
+
+        private static T Find<T>(View view) where T : View =>
+            view as T ?? (view is ViewGroup group
+                ? Enumerable.Range(0, group.ChildCount).Select(i => Find<T>(group.GetChildAt(i))).FirstOrDefault(v => v != null)
+                : null);
+
+        private string PortButtonText(ConfigurationFragment screen) =>
+            _app.OnMain(() => screen.View.FindViewById<Button>(Resource.Id.config_fragment_port_config).Text);
+
+        [Fact]
+        public void ReceiverSettings_ShowTheGroupsAsCards_WithTheReceiversValues()
+        {
+            var screen = OpenReceiverSettings();
+
+            Assert.Equal(new[] { "NMEA Talker ID", "NMEA Sentences", "Update Rate", "Advanced", "Manage Subscriptions", "NTRIP" },
+                Titles(screen));
+            var sentences = Card(screen, "NMEA Sentences");
+            Assert.Equal(new[] { "GGA", "RMC" }, Checked(sentences));
+            Assert.Contains("GSA", _app.OnMain(() => CheckBoxes(sentences).Select(c => c.Text).ToArray()));
+
+            var description = _app.OnMain(() => sentences.FindViewById<TableLayout>(Resource.Id.descriptionTable));
+            _app.OnMain(() => sentences.FindViewById<TextView>(Resource.Id.more).PerformClick());
+            Assert.Equal(ViewStates.Visible, _app.OnMain(() => description.Visibility));
+            Assert.Equal("NMEA sentences output by the receiver",
+                _app.OnMain(() => description.FindViewById<TextView>(Resource.Id.defaultText).Text));
         }
 
         [Fact]
@@ -173,27 +202,6 @@ namespace Geode.Droid.Tests
             Assert.True(Poll.Until(() => !_app.OnMain(() => SaveButton(screen).Enabled)));
         }
 
-        /// <summary>
-        /// The views the card holds for its parameters.
-        /// </summary>
-        private View[] Parameters(ConfigurationContainerView card) => _app.OnMain(() =>
-        {
-            var content = card.FindViewById<LinearLayout>(Resource.Id.configContainerContent);
-            return Enumerable.Range(0, content.ChildCount).Select(content.GetChildAt).ToArray();
-        });
-
-        /// <summary>
-        /// The text the pick list shows for its selected item.
-        /// </summary>
-        private string Selected(PickListConfigurationView pickList) => _app.OnMain(() =>
-            ((TextView)pickList.Adapter.GetView(pickList.SelectedItemPosition, null, pickList)).Text);
-
-        private void Back(ConfigurationFragment root)
-        {
-            _app.OnMain(() => _app.Activity.OnBackPressed());
-            Assert.True(Poll.Until(() => _app.OnMain(() => _app.Screen) == root && Titles(root).Contains("Advanced")));
-        }
-
         [Fact]
         public void GroupCard_OpensTheGroupsOwnPage_WithItsParameterViews()
         {
@@ -228,14 +236,6 @@ namespace Geode.Droid.Tests
             Back(root);
         }
 
-        private static T Find<T>(View view) where T : View =>
-            view as T ?? (view is ViewGroup group
-                ? Enumerable.Range(0, group.ChildCount).Select(i => Find<T>(group.GetChildAt(i))).FirstOrDefault(v => v != null)
-                : null);
-
-        private string PortButtonText(ConfigurationFragment screen) =>
-            _app.OnMain(() => screen.View.FindViewById<Button>(Resource.Id.config_fragment_port_config).Text);
-
         [Fact]
         public void PortDialog_ChoosesThePortTheSettingsGoTo()
         {
@@ -261,6 +261,23 @@ namespace Geode.Droid.Tests
         }
 
         [Fact]
+        public void Back_WithAnUnsavedChange_AsksToSave_AndNoLeavesWithoutSending()
+        {
+            var screen = OpenReceiverSettings();
+            _app.OnMain(() => CheckBox(Card(screen, "NMEA Sentences"), "GSA").PerformClick());
+            Assert.True(Poll.Until(() => _app.OnMain(() => SaveButton(screen).Enabled)), "Save was not enabled");
+            var sent = _app.Receiver.Commands.Count;
+
+            _app.OnMain(() => _app.Activity.OnBackPressed());
+            var prompt = WaitForDialog("Unsaved Changes");
+            Assert.Same(screen, _app.OnMain(() => _app.Screen));
+            _app.OnMain(() => prompt.GetButton((int)DialogButtonType.Negative).PerformClick());
+
+            _app.WaitForScreen<HomeFragment>();
+            Assert.DoesNotContain(_app.Receiver.Commands.Skip(sent), c => c.StartsWith("$JASC") || c == "$JSAVE");
+        }
+
+        [Fact]
         public void ReceiverSettings_WithNoReceiver_WarnAndClose()
         {
             if (_app.OnMain(() => _app.Main.ConfiguredDeviceInfo?.IsConnected == true))
@@ -270,13 +287,18 @@ namespace Geode.Droid.Tests
                                              _app.ReceiverHost.Current?.IsEnabled != true, 10000));
             }
 
-            _app.ChooseFromHome("Receiver settings");
-
-            var warning = WaitForDialog("Receiver Disconnected");
-            _app.OnMain(() => warning.GetButton((int)DialogButtonType.Positive).PerformClick());
-            _app.WaitForScreen<HomeFragment>();
-            Assert.Equal(0, _app.OnMain(() => _app.Activity.SupportFragmentManager.BackStackEntryCount));
-            _app.ConnectGeode();
+            try
+            {
+                _app.ChooseFromHome("Receiver settings");
+                var warning = WaitForDialog("Receiver Disconnected");
+                _app.OnMain(() => warning.GetButton((int)DialogButtonType.Positive).PerformClick());
+                _app.WaitForScreen<HomeFragment>();
+                Assert.Equal(0, _app.OnMain(() => _app.Activity.SupportFragmentManager.BackStackEntryCount));
+            }
+            finally
+            {
+                _app.ConnectGeode();
+            }
         }
     }
 }

@@ -59,7 +59,10 @@ public class UserNotificationDialogFragment : DialogFragmentBase
         // With no actions a plain OK button is shown so the user can still dismiss the dialog.
         if (_userNotification.Actions is null || _userNotification.Actions.Count == 0)
         {
-            builder.SetPositiveButton(CoreResources.OK, (_, _) => _userNotification.Dismiss());
+            builder.SetPositiveButton(CoreResources.OK, (_, _) =>
+            {
+                // Do nothing
+            });
         }
         else
         {
