@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -7,10 +6,10 @@ using Android.Content;
 using Android.Views;
 using Android.Widget;
 using AndroidX.RecyclerView.Widget;
+using GARRINIX.Devices.Hemisphere;
 using GARRINIX.Tests.Helpers;
 using Geode.Core.Model;
 using Geode.Core.ViewModel;
-using GARRINIX.Devices.Hemisphere;
 using Geode.Droid.Fragments;
 using Geode.Droid.Tests.Helpers;
 using Xunit;

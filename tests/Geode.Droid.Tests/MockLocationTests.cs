@@ -14,7 +14,8 @@ using Settings = Android.Provider.Settings;
 namespace Geode.Droid.Tests
 {
     /// <summary>
-    /// Mock location, the app settings' toggle: what happens when the app is not the chosen mock location app.
+    /// Mock location, the app settings' toggle: while it is on, the receiver's positions reach the GPS test provider;
+    /// when the app is not the chosen mock location app, a warning and the developer settings come instead.
     /// </summary>
     [Collection(DroidAppCollection.Name)]
     public class MockLocationTests
