@@ -123,7 +123,7 @@ namespace Geode.Core.ViewModel
 
         private void CheckScreenItems()
         {
-            foreach (var item in LocationItems.ToArray())
+            foreach (var item in LocationItems)
             {
                 // A reading not updated for over 3.5 s is shown as NoData. With a 3 s check
                 // interval, a reading that stops is blanked after 3.5 to about 6.5 s.
@@ -215,7 +215,8 @@ namespace Geode.Core.ViewModel
                 {
                     while (!_cancellationToken.IsCancellationRequested)
                     {
-                        CheckScreenItems();
+                        // The items are checked on the UI thread, where the screen reorders them.
+                        System.Mvvm.Current.InvokeOnUI(CheckScreenItems);
                         // Raised from the worker thread, not the UI thread.
                         WatchdogTick?.Invoke(this, EventArgs.Empty);
                         // Wait takes the token too, so cancellation throws

@@ -132,7 +132,7 @@ namespace Geode.Droid.Tests.Helpers
         public void ConnectGeode()
         {
             if (OnMain(() => Main.ConfiguredDeviceInfo?.DeviceName == PairedGeode && Main.ConfiguredDeviceInfo.IsConnected) &&
-                ReceiverHost.Current != null)
+                ReceiverHost.Current?.IsEnabled == true)
             {
                 return;
             }
@@ -148,7 +148,7 @@ namespace Geode.Droid.Tests.Helpers
                 TapConnectButton();
             }
 
-            Assert.True(Poll.Until(() => OnMain(() => Main.ConfiguredDeviceInfo.IsConnected) && ReceiverHost.Current != null, 30000),
+            Assert.True(Poll.Until(() => OnMain(() => Main.ConfiguredDeviceInfo.IsConnected) && ReceiverHost.Current?.IsEnabled == true, 30000),
                 $"{PairedGeode} did not connect");
             GoHome();
         }
