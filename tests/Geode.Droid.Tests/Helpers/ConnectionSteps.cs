@@ -7,8 +7,10 @@ namespace Geode.Droid.Tests.Helpers
 {
     /// <summary>
     /// Test helper: connecting and disconnecting the paired Geode with the toolbar's button, and
-    /// waiting, as a user does, until the app is done: its progress dialog closed and, connected,
-    /// the Geode's receiver found anew (DroidApp.ConnectGeode returns once the link is up).
+    /// waiting, as a user does, until the app's progress dialog has closed (DroidApp.ConnectGeode
+    /// returns once the Geode is detected, which can be before): a dialog shown while it is open
+    /// takes its place in the view host, which then closes it without dismissing its Android
+    /// dialog, so it stays on screen.
     /// </summary>
     public static class ConnectionSteps
     {
@@ -16,8 +18,7 @@ namespace Geode.Droid.Tests.Helpers
         {
             var shown = app.OnMain(() => Dialog.Shown.ToList());
             app.ConnectGeode();
-            Assert.True(Poll.Until(() => app.ReceiverHost.Current.IsEnabled && app.OnMain(() => !Dialog.Shown.Except(shown).Any()), 15000),
-                "The Geode's receiver was not found");
+            Assert.True(Poll.Until(() => app.OnMain(() => !Dialog.Shown.Except(shown).Any()), 15000), "The connection's progress did not close");
         }
 
         public static void DisconnectGeode(this DroidApp app)
