@@ -92,14 +92,27 @@ namespace Geode.Droid
 
             private static FragmentManager Fragments => ((AppCompatActivity)App.CurrentActivity).SupportFragmentManager;
 
+            /// <summary>
+            /// A dialog fragment stays a dialog when its screen is a page.
+            /// </summary>
             public void ShowView(object nativeView, ScreenRequest request)
             {
                 var control = Load(nativeView, request);
                 Content = new DroidView(request, control);
-                MainThread.BeginInvokeOnMainThread(() => Fragments.BeginTransaction()
-                    .Replace(Resource.Id.fragmentContainer, (Fragment)control)
-                    .AddToBackStack(null)
-                    .Commit());
+                MainThread.BeginInvokeOnMainThread(() =>
+                {
+                    if (control is DialogFragment dialog)
+                    {
+                        dialog.Show(Fragments, request.Message.GetType().Name);
+                    }
+                    else
+                    {
+                        Fragments.BeginTransaction()
+                            .Replace(Resource.Id.fragmentContainer, (Fragment)control)
+                            .AddToBackStack(null)
+                            .Commit();
+                    }
+                });
             }
 
             public void ShowDialog(object nativeView, ScreenRequest request)
@@ -112,8 +125,19 @@ namespace Geode.Droid
 
             public void HideView(ScreenRequest request)
             {
+                var control = ((FragmentView)request.Message.View).Control;
                 Content = null;
-                MainThread.BeginInvokeOnMainThread(() => Fragments.PopBackStack());
+                MainThread.BeginInvokeOnMainThread(() =>
+                {
+                    if (control is DialogFragment dialog)
+                    {
+                        dialog.Dismiss();
+                    }
+                    else
+                    {
+                        Fragments.PopBackStack();
+                    }
+                });
             }
 
             public void HideDialog(ScreenRequest request)
