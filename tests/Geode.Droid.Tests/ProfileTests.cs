@@ -88,8 +88,8 @@ namespace Geode.Droid.Tests
         }
 
         /// <summary>
-        /// Removes the profiles the test made (there is no screen for it yet: the manage profiles screen has no
-        /// fragment).
+        /// Removes the profiles the test made, without the manage profiles screen (ManageProfilesTests covers its
+        /// delete).
         /// </summary>
         private static void RemoveProfiles()
         {
