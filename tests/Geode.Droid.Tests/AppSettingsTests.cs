@@ -9,6 +9,7 @@ using GARRINIX.Tests.Helpers;
 using Geode.Core.Model;
 using Geode.Droid.Fragments;
 using Geode.Droid.Tests.Helpers;
+using static Geode.Droid.Tests.Helpers.DroidApp;
 using Google.Android.Material.FloatingActionButton;
 using SELVEREN.Common.Core.Units;
 using SELVEREN.Common.Logging;
@@ -29,14 +30,6 @@ namespace Geode.Droid.Tests
             _app = app;
             _app.GoHome();
         }
-
-        private static AppSettings Settings => App.IoC.Get<AppSettings>();
-
-        /// <summary>
-        /// The settings the next start reads from the app's storage.
-        /// </summary>
-        private static AppSettings Stored =>
-            new StorageManager(new DroidLocations(), App.IoC.Get<ILogger>()).Local.GetAppSettings();
 
         private AppSettingsFragment OpenAppSettings()
         {

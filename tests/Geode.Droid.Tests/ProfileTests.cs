@@ -7,6 +7,7 @@ using GARRINIX.Tests.Helpers;
 using Geode.Core.Model;
 using Geode.Droid.Fragments;
 using Geode.Droid.Tests.Helpers;
+using static Geode.Droid.Tests.Helpers.DroidApp;
 using SELVEREN.Common.Core.Units;
 using SELVEREN.Common.Logging;
 using Xunit;
@@ -29,19 +30,6 @@ namespace Geode.Droid.Tests
             _app = app;
             _app.GoHome();
         }
-
-        private static AppSettings Settings => App.IoC.Get<AppSettings>();
-
-        /// <summary>
-        /// The settings the next start reads from the app's storage.
-        /// </summary>
-        private static AppSettings Stored =>
-            new StorageManager(new DroidLocations(), App.IoC.Get<ILogger>()).Local.GetAppSettings();
-
-        private static T Find<T>(View view) where T : View =>
-            view as T ?? (view is ViewGroup group
-                ? Enumerable.Range(0, group.ChildCount).Select(i => Find<T>(group.GetChildAt(i))).FirstOrDefault(v => v != null)
-                : null);
 
         private Spinner Profiles(ConfigurationFragment screen) =>
             _app.OnMain(() => screen.View.FindViewById<Spinner>(Resource.Id.profile_spinner));

@@ -6,6 +6,7 @@ using Android.Widget;
 using GARRINIX.Tests.Helpers;
 using Geode.Droid.Fragments;
 using Geode.Droid.Tests.Helpers;
+using static Geode.Droid.Tests.Helpers.DroidApp;
 using Geode.Droid.Views.Configuration;
 using Google.Android.Material.FloatingActionButton;
 using Xunit;
@@ -140,11 +141,6 @@ namespace Geode.Droid.Tests
             _app.OnMain(() => _app.Activity.OnBackPressed());
             Assert.True(Poll.Until(() => _app.OnMain(() => _app.Screen) == root && Titles(root).Contains("Advanced")));
         }
-
-        private static T Find<T>(View view) where T : View =>
-            view as T ?? (view is ViewGroup group
-                ? Enumerable.Range(0, group.ChildCount).Select(i => Find<T>(group.GetChildAt(i))).FirstOrDefault(v => v != null)
-                : null);
 
         private string PortButtonText(ConfigurationFragment screen) =>
             _app.OnMain(() => screen.View.FindViewById<Button>(Resource.Id.config_fragment_port_config).Text);

@@ -11,11 +11,13 @@ using AndroidX.Fragment.App;
 using AndroidX.RecyclerView.Widget;
 using GARRINIX.Devices;
 using GARRINIX.Tests.Helpers;
+using Geode.Core.Model;
 using Geode.Core.ViewModel;
 using Geode.Droid;
 using Geode.Droid.Fragments;
 using Geode.Example;
 using Microsoft.Maui.ApplicationModel;
+using SELVEREN.Common.Logging;
 using Stubs.Geode;
 using Xunit;
 
@@ -60,6 +62,25 @@ namespace Geode.Droid.Tests.Helpers
         /// Gets the toolbar's title as the start showed it, before any test chose a device.
         /// </summary>
         public string StartTitle { get; }
+
+        /// <summary>
+        /// Gets the app's settings.
+        /// </summary>
+        public static AppSettings Settings => App.IoC.Get<AppSettings>();
+
+        /// <summary>
+        /// Gets the settings the next start reads from the app's storage.
+        /// </summary>
+        public static AppSettings Stored =>
+            new StorageManager(new DroidLocations(), App.IoC.Get<ILogger>()).Local.GetAppSettings();
+
+        /// <summary>
+        /// Finds the first view of the type in the view's tree.
+        /// </summary>
+        public static T Find<T>(View view) where T : View =>
+            view as T ?? (view is ViewGroup group
+                ? Enumerable.Range(0, group.ChildCount).Select(i => Find<T>(group.GetChildAt(i))).FirstOrDefault(v => v != null)
+                : null);
 
         public MainActivity Activity => (MainActivity)App.CurrentActivity;
 
