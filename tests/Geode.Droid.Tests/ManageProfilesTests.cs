@@ -30,7 +30,7 @@ namespace Geode.Droid.Tests
         {
             _app = app;
             _app.GoHome();
-            _app.ConnectGeodeAndWait();
+            _app.ConnectGeode();
         }
 
         [Fact]

@@ -128,7 +128,7 @@ namespace Geode.Droid.Tests
         /// </summary>
         private void ConnectGeode()
         {
-            _app.ConnectGeodeAndWait();
+            _app.ConnectGeode();
             Assert.True(Poll.Until(() => _app.ReceiverHost.Current.Position != null, 10000), "No position");
         }
 

@@ -158,6 +158,7 @@ namespace Geode.Droid.Tests.Helpers
                 return;
             }
 
+            var shown = OnMain(() => Dialog.Shown.ToList());
             GoHome();
             if (OnMain(() => Main.ConfiguredDeviceInfo?.DeviceName) != PairedGeode)
             {
@@ -171,7 +172,22 @@ namespace Geode.Droid.Tests.Helpers
 
             Assert.True(Poll.Until(() => OnMain(() => Main.ConfiguredDeviceInfo.IsConnected) && ReceiverHost.Current?.IsEnabled == true, 30000),
                 $"{PairedGeode} did not connect");
+            // As a user waits for the connection's progress to close.
+            Assert.True(Poll.Until(() => OnMain(() => !Dialog.Shown.Except(shown).Any()), 15000), "The connection's progress did not close");
             GoHome();
+        }
+
+        /// <summary>
+        /// Disconnects the paired Geode with the toolbar's button, and waits until the app's
+        /// progress dialog has closed.
+        /// </summary>
+        public void DisconnectGeode()
+        {
+            ConnectGeode();
+            var shown = OnMain(() => Dialog.Shown.ToList());
+            TapConnectButton();
+            Assert.True(Poll.Until(() => OnMain(() => !Main.ConfiguredDeviceInfo.IsConnected && !Dialog.Shown.Except(shown).Any()), 10000),
+                "The Geode did not disconnect");
         }
 
         /// <summary>
