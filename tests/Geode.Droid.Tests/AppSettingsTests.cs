@@ -138,10 +138,7 @@ namespace Geode.Droid.Tests
         private void Back(DialogButtonType answer)
         {
             _app.OnMain(() => _app.Activity.OnBackPressed());
-            AlertDialog prompt = null;
-            Assert.True(Poll.Until(() => (prompt = _app.OnMain(() =>
-                Dialog.Shown.OfType<AlertDialog>().FirstOrDefault(d => d.Title == "Unsaved Changes"))) != null),
-                "Back did not ask to save the changes");
+            var prompt = _app.WaitForDialog("Unsaved Changes");
             _app.OnMain(() => prompt.GetButton((int)answer).PerformClick());
             Assert.True(Poll.Until(() => _app.OnMain(() => !Dialog.Shown.Contains(prompt))));
         }

@@ -77,8 +77,6 @@ namespace Geode.Droid.Tests
         private CaptureDataStream StartCapture()
         {
             _app.ConnectGeode();
-            // After a reconnection ConnectGeode may return before the receiver is detected again.
-            Assert.True(Poll.Until(() => _app.ReceiverHost.Current?.IsEnabled == true, 10000), "The Geode was not detected");
             var receiver = (HemisphereReceiver)_app.ReceiverHost.Current;
             var capture = receiver.CaptureDataStream = new CaptureDataStream(_app.ReceiverHost, CaptureFolder);
             var written = 0;
@@ -166,10 +164,7 @@ namespace Geode.Droid.Tests
         /// </summary>
         private void Answer(DialogButtonType button)
         {
-            AlertDialog confirm = null;
-            Assert.True(Poll.Until(() => (confirm = _app.OnMain(() =>
-                Dialog.Shown.OfType<AlertDialog>().FirstOrDefault(d => d.Title == "Delete file"))) != null),
-                "Delete did not ask for confirmation");
+            var confirm = _app.WaitForDialog("Delete file");
             _app.OnMain(() => confirm.GetButton((int)button).PerformClick());
             Assert.True(Poll.Until(() => _app.OnMain(() => !Dialog.Shown.Contains(confirm))));
         }

@@ -100,9 +100,7 @@ namespace Geode.Droid.Tests
             _app.ChooseDevice(DroidApp.SilentGeode);
 
             _app.TapConnectButton();
-            AlertDialog failed = null;
-            Assert.True(Poll.Until(() => (failed = _app.OnMain(() =>
-                Dialog.Shown.OfType<AlertDialog>().FirstOrDefault(d => d.Title == CoreResources.ConnectionFailed))) != null, 30000));
+            var failed = _app.WaitForDialog(CoreResources.ConnectionFailed, 30000);
             Assert.Contains("socket might closed", _app.OnMain(() => failed.Message));
             _app.OnMain(() => failed.GetButton((int)DialogButtonType.Positive).PerformClick());
 

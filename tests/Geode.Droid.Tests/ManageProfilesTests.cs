@@ -78,7 +78,7 @@ namespace Geode.Droid.Tests
             var screen = OpenManageProfiles("Survey");
 
             Choose(screen, "Survey", Resource.Id.MenuActionDeleteProfile);
-            var confirm = WaitForDialog(CoreResources.DeleteProfile);
+            var confirm = _app.WaitForDialog(CoreResources.DeleteProfile);
             Assert.Equal(string.Format(CoreResources.ConfirmDeleteMessage, "Survey"), confirm.Message);
             _app.OnMain(() => confirm.GetButton((int)DialogButtonType.Negative).PerformClick());
             Assert.True(Poll.Until(() => _app.OnMain(() => !Dialog.Shown.Contains(confirm))));
@@ -123,7 +123,7 @@ namespace Geode.Droid.Tests
             if (profile != null)
             {
                 _app.OnMain(() => settings.View.FindViewById<ImageButton>(Resource.Id.button_create_profile).PerformClick());
-                var name = WaitForDialog(CoreResources.EnterProfileName);
+                var name = _app.WaitForDialog(CoreResources.EnterProfileName);
                 _app.OnMain(() =>
                 {
                     name.FindViewById<EditText>(Resource.Id.profileName).Text = profile;
@@ -144,7 +144,7 @@ namespace Geode.Droid.Tests
         private void Delete(ManageProfilesFragment screen, string profile)
         {
             Choose(screen, profile, Resource.Id.MenuActionDeleteProfile);
-            var confirm = WaitForDialog(CoreResources.DeleteProfile);
+            var confirm = _app.WaitForDialog(CoreResources.DeleteProfile);
             _app.OnMain(() => confirm.GetButton((int)DialogButtonType.Positive).PerformClick());
             Assert.True(Poll.Until(() => !Profiles(screen).Contains(profile)));
         }
@@ -172,13 +172,6 @@ namespace Geode.Droid.Tests
             Assert.True(Poll.Until(() => _app.OnMain(() => !Dialog.Shown.Except(shown).Any()), 15000), "The progress did not close");
         }
 
-        private AlertDialog WaitForDialog(string title)
-        {
-            AlertDialog dialog = null;
-            Assert.True(Poll.Until(() => (dialog = _app.OnMain(() => Dialog.Shown.OfType<AlertDialog>().LastOrDefault(d => d.Title == title))) != null),
-                $"No dialog \"{title}\"");
-            return dialog;
-        }
 
         private string[] Profiles(ManageProfilesFragment screen) =>
             _app.OnMain(() => Profiles(screen.View.FindViewById<ListView>(Resource.Id.profile_list)));

@@ -32,10 +32,7 @@ namespace Geode.Droid.Tests
 
         private AlertDialog WaitForWarning()
         {
-            AlertDialog warning = null;
-            Assert.True(Poll.Until(() => (warning = _app.OnMain(() =>
-                Dialog.Shown.OfType<AlertDialog>().FirstOrDefault(d => d.Title == "Mock locations"))) != null),
-                "The mock location warning was not shown");
+            var warning = _app.WaitForDialog("Mock locations");
             return warning;
         }
 

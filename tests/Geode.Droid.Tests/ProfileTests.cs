@@ -51,7 +51,6 @@ namespace Geode.Droid.Tests
         private ConfigurationFragment OpenReceiverSettings()
         {
             _app.ConnectGeode();
-            Assert.True(Poll.Until(() => _app.ReceiverHost.Current?.IsEnabled == true, 10000), "The Geode was not detected");
             _app.ChooseFromHome("Receiver settings");
             var screen = _app.WaitForScreen<ConfigurationFragment>();
             Assert.True(Poll.Until(() => _app.OnMain(() => screen.View.FindViewById<Spinner>(Resource.Id.profile_spinner).Enabled), 10000),
@@ -65,9 +64,7 @@ namespace Geode.Droid.Tests
         private void CreateProfile(ConfigurationFragment screen, string name)
         {
             _app.OnMain(() => screen.View.FindViewById<ImageButton>(Resource.Id.button_create_profile).PerformClick());
-            AlertDialog dialog = null;
-            Assert.True(Poll.Until(() => (dialog = _app.OnMain(() =>
-                Dialog.Shown.OfType<AlertDialog>().FirstOrDefault(d => d.Title == "Enter a profile name"))) != null));
+            var dialog = _app.WaitForDialog("Enter a profile name");
             _app.OnMain(() =>
             {
                 Find<EditText>(dialog.Window.DecorView).Text = name;

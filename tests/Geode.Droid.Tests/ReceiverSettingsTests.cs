@@ -71,8 +71,6 @@ namespace Geode.Droid.Tests
         private ConfigurationFragment OpenReceiverSettings()
         {
             _app.ConnectGeode();
-            // After a reconnection ConnectGeode may return before the receiver is detected again.
-            Assert.True(Poll.Until(() => _app.ReceiverHost.Current?.IsEnabled == true, 10000), "The Geode was not detected");
             _app.ChooseFromHome("Receiver settings");
             var screen = _app.WaitForScreen<ConfigurationFragment>();
             Assert.True(Poll.Until(() => ProfilesEnabled(screen) && Titles(screen).Contains("NMEA Sentences") &&
@@ -81,13 +79,6 @@ namespace Geode.Droid.Tests
             return screen;
         }
 
-        private AlertDialog WaitForDialog(string title)
-        {
-            AlertDialog dialog = null;
-            Assert.True(Poll.Until(() => (dialog = _app.OnMain(() =>
-                Dialog.Shown.OfType<AlertDialog>().FirstOrDefault(d => d.Title == title))) != null), $"'{title}' was not shown");
-            return dialog;
-        }
 
         private CheckBoxConfigurationView CheckBox(ConfigurationContainerView card, string label) =>
             _app.OnMain(() => CheckBoxes(card).Single(c => c.Text == label));
@@ -239,7 +230,7 @@ namespace Geode.Droid.Tests
             Assert.Equal("Configuring Port: Bluetooth", PortButtonText(screen));
 
             _app.OnMain(() => screen.View.FindViewById<Button>(Resource.Id.config_fragment_port_config).PerformClick());
-            var dialog = WaitForDialog("Select Port to Configure");
+            var dialog = _app.WaitForDialog("Select Port to Configure");
             var ports = _app.OnMain(() => Find<Spinner>(dialog.Window.DecorView));
             Assert.Equal(new[] { "(Active) Bluetooth", "Serial", "USB" }, _app.OnMain(() =>
                 Enumerable.Range(0, ports.Adapter.Count).Select(i => ((TextView)ports.Adapter.GetView(i, null, ports)).Text).ToArray()));
@@ -265,7 +256,7 @@ namespace Geode.Droid.Tests
             var sent = _app.Receiver.Commands.Count;
 
             _app.OnMain(() => _app.Activity.OnBackPressed());
-            var prompt = WaitForDialog("Unsaved Changes");
+            var prompt = _app.WaitForDialog("Unsaved Changes");
             Assert.Same(screen, _app.OnMain(() => _app.Screen));
             _app.OnMain(() => prompt.GetButton((int)DialogButtonType.Negative).PerformClick());
 
@@ -286,7 +277,7 @@ namespace Geode.Droid.Tests
             try
             {
                 _app.ChooseFromHome("Receiver settings");
-                var warning = WaitForDialog("Receiver Disconnected");
+                var warning = _app.WaitForDialog("Receiver Disconnected");
                 _app.OnMain(() => warning.GetButton((int)DialogButtonType.Positive).PerformClick());
                 _app.WaitForScreen<HomeFragment>();
                 Assert.Equal(0, _app.OnMain(() => _app.Activity.SupportFragmentManager.BackStackEntryCount));

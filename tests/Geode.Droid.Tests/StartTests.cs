@@ -75,8 +75,7 @@ namespace Geode.Droid.Tests
                 debug.View.FindViewById<Spinner>(Resource.Id.debug_userNotification_Actions).SetSelection(1);
             });
             _app.OnMain(() => debug.View.FindViewById<Button>(Resource.Id.debug_sendUserNotificationButton).PerformClick());
-            AlertDialog notice = null;
-            Assert.True(Poll.Until(() => (notice = _app.OnMain(() => Dialog.Shown.OfType<AlertDialog>().FirstOrDefault(d => d.Title == "Debug notice"))) != null));
+            var notice = _app.WaitForDialog("Debug notice");
             _app.OnMain(() => notice.GetButton((int)DialogButtonType.Positive).PerformClick());
             Assert.True(Poll.Until(() => Toast.Shown.Any(t => t.Contains("Tapped Action 1"))));
 

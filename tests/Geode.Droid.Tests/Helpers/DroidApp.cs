@@ -105,6 +105,17 @@ namespace Geode.Droid.Tests.Helpers
         }
 
         /// <summary>
+        /// Waits until an alert dialog with the title is on screen, and gives the newest.
+        /// </summary>
+        public AlertDialog WaitForDialog(string title, int timeoutMilliseconds = 5000)
+        {
+            AlertDialog dialog = null;
+            Assert.True(Poll.Until(() => (dialog = OnMain(() => Dialog.Shown.OfType<AlertDialog>().LastOrDefault(d => d.Title == title))) != null,
+                timeoutMilliseconds), $"'{title}' was not shown");
+            return dialog;
+        }
+
+        /// <summary>
         /// Presses back until the home screen shows.
         /// </summary>
         public void GoHome()
