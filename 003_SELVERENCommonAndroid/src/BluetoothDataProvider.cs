@@ -178,6 +178,9 @@ namespace SELVEREN.Common.Android
                 if (_connectionThread != null)
                 {
                     Logger.Info("Disconnecting from bluetooth data provider");
+                    // Closing the socket below ends the read with an IOException; that is this
+                    // disconnect, not a lost link.
+                    _connectionThread.ConnectionLost -= OnConnectionLost;
                     _connectionThread.Cancel();
                     _connectionThread.Dispose();
                     _connectionThread = null;

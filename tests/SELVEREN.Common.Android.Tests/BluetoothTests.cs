@@ -123,6 +123,8 @@ namespace SELVEREN.Common.Android.Tests
 
             provider.Disconnect();
             Assert.Equal(new[] { BluetoothState.Connecting, BluetoothState.Connected, BluetoothState.None }, states.Take(3));
+            // The read that the closed socket ends is not reported as a lost link.
+            Assert.False(Poll.Until(() => provider.State != BluetoothState.None, 500));
         }
 
         [Fact]
