@@ -44,10 +44,11 @@ namespace GARRINIX.Tests
                 var mask = HemisphereCommands.JMask.WithValue(10);
                 mask.Timeout = TimeSpan.FromMilliseconds(100);
 
-                var result = receiver.SendCommand(mask, true);
+                // Not waiting here: a waiting SendCommand disposes the result when its own wait
+                // ends, and a timeout check that starts later (a busy thread pool) then skips it.
+                var result = receiver.SendCommand(mask, false);
 
                 Assert.Contains("$JMASK,10\r\n", _port.Written);
-                // The receiver's timeout check may come after SendCommand's own wait ends.
                 Assert.True(timedOut.TryTake(out var timedOutCommand, 5000));
                 Assert.Same(mask, timedOutCommand);
                 Assert.False(result.CompletedSuccessfully);
