@@ -6,12 +6,10 @@ using System.Linq;
 using Android.App;
 using Android.Content;
 using Android.Widget;
-using GARRINIX.Devices.Configurations;
-using GARRINIX.Ntrip;
 using GARRINIX.Tests.Helpers;
-using Geode.Core.Model;
 using Geode.Droid.Fragments;
 using Geode.Droid.Tests.Helpers;
+using Geode.Droid.Views.Configuration;
 using Mvvm.Core;
 using Stubs.Ntrip;
 using Xunit;
@@ -20,9 +18,9 @@ using GarrinixResources = GARRINIX.Properties.Resources;
 namespace Geode.Droid.Tests
 {
     /// <summary>
-    /// The NTRIP info screen, opened from the toolbar's correction source: it starts NTRIP against the caster
-    /// replacement, shows the corrections' age and the bytes received, stops it, and logs each step; a caster that
-    /// refuses the user is reported.
+    /// The NTRIP info screen, opened from the toolbar's correction source once the caster is saved and its mount point
+    /// downloaded on the receiver settings' NTRIP page: it starts NTRIP against the caster replacement, shows the
+    /// corrections' age and the bytes received, stops it, and logs each step; a caster that refuses the user is reported.
     /// </summary>
     [Collection(DroidAppCollection.Name)]
     public sealed class NtripInfoTests : IDisposable
@@ -111,22 +109,49 @@ namespace Geode.Droid.Tests
         }
 
         /// <summary>
-        /// Saves the caster, its mount point and the user on the receiver's NTRIP settings, with the password given,
-        /// as the receiver settings save them; the settings read them back from storage when shown.
+        /// Saves the caster, the user and the password given on the receiver settings' NTRIP page, as a user does, then
+        /// downloads the caster's mount points there: the field shows the one chosen, as a change to save unless it is
+        /// the one saved already; then goes home.
         /// </summary>
         private void SaveCaster(string password)
         {
-            var storage = App.IoC.Get<IStorageManager>().Local;
-            storage.Save(NtripConfiguration.CasterIpSetting, "127.0.0.1");
-            storage.Save(NtripConfiguration.PortSetting, _caster.Port.ToString(CultureInfo.InvariantCulture));
-            storage.Save(NtripConfiguration.UsernameSetting, "surveyor");
-            storage.Save(NtripConfiguration.PasswordSetting, password);
-            storage.Save(NtripMountPointsConfig.MountPointSetting, MountPoint);
-            foreach (var key in new[] { NtripConfiguration.NtripConfigurationKey, NtripMountPointsConfig.NtripMountPointsKey })
+            _app.ChooseFromHome("Receiver settings");
+            var root = _app.WaitForScreen<ConfigurationFragment>();
+            Assert.True(Poll.Until(() => _app.Titles(root).Contains("NTRIP"), 10000), "The receiver's settings were not shown");
+            var page = _app.OpenGroup(root, "NTRIP", "NTRIP Configuration");
+            var fields = _app.Parameters(_app.Card(page, "NTRIP Configuration")).OfType<StringConfigurationView>().ToArray();
+            _app.OnMain(() =>
             {
-                ((IPersistableConfiguration)_app.ReceiverHost.Current.GetConfiguration(key)).OnRefresh(storage);
+                var values = new[] { "127.0.0.1", _caster.Port.ToString(CultureInfo.InvariantCulture), "surveyor", password };
+                for (var i = 0; i < values.Length; i++)
+                {
+                    fields[i].InnerEntry.Text = values[i];
+                }
+            });
+            Save(page);
+
+            var mountPoints = _app.Card(page, "Mount Points");
+            var saved = _app.OnMain(() => MountPointField(mountPoints).Text) == MountPoint;
+            _app.OnMain(() => ((ButtonConfigurationView)_app.Parameters(mountPoints)[0]).PerformClick());
+            Assert.True(Poll.Until(() => _app.OnMain(() => MountPointField(mountPoints).Text) == MountPoint, 10000), "The mount point was not shown");
+            if (!saved)
+            {
+                Save(page);
             }
+
+            Assert.Equal("Mount Points", _app.OnMain(() => mountPoints.FindViewById<TextView>(Resource.Id.displayName).Text));
+            _app.GoHome();
         }
+
+        private void Save(ConfigurationFragment page)
+        {
+            Assert.True(Poll.Until(() => _app.OnMain(() => _app.SaveButton(page).Enabled)), "Save was not enabled");
+            _app.OnMain(() => _app.SaveButton(page).PerformClick());
+            Assert.True(Poll.Until(() => !_app.OnMain(() => _app.SaveButton(page).Enabled), 10000), "The settings were not saved");
+        }
+
+        private AutoCompleteTextView MountPointField(ConfigurationContainerView mountPoints) =>
+            _app.OnMain(() => ((ComboBoxConfigurationView)_app.Parameters(mountPoints)[1]).AutoCompleteTextView);
 
         private string Text(NtripInfoFragment screen, int id) => _app.OnMain(() => screen.View.FindViewById<TextView>(id).Text ?? string.Empty);
 

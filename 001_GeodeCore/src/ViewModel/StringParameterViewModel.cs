@@ -1,3 +1,4 @@
+using System;
 using Geode.Core.Services;
 using GARRINIX.Devices.Configurations;
 
@@ -5,7 +6,8 @@ namespace Geode.Core.ViewModel
 {
     /// <summary>
     /// Edits a text receiver setting. The edited Value stays apart from the parameter until
-    /// CommitChanges, and Original keeps the last committed text for HasChanges and Undo.
+    /// CommitChanges, and Original keeps the last committed text for HasChanges and Undo. A text that
+    /// the configuration sets on the parameter (RelatedParameterChanged) is shown as an edit.
     /// </summary>
     public class StringParameterViewModel : ConfigurationParameterViewModel
     {
@@ -18,6 +20,8 @@ namespace Geode.Core.ViewModel
             StringParameter = stringParameter;
             Analytics = analytics;
             _value = _original = stringParameter.Value;
+            // Subscribed here and removed in Cleanup.
+            StringParameter.RelatedParameterChanged += OnRelatedParameterChanged;
         }
 
         protected IAnalytics Analytics { get; }
@@ -48,6 +52,12 @@ namespace Geode.Core.ViewModel
             }
         }
 
+        public override void Cleanup()
+        {
+            base.Cleanup();
+            StringParameter.RelatedParameterChanged -= OnRelatedParameterChanged;
+        }
+
         public override void CommitChanges()
         {
             // Only the setting's name is tracked: the text may be a user name or password.
@@ -71,6 +81,17 @@ namespace Geode.Core.ViewModel
         {
             Value = _original;
             RaisePropertyChanged(() => HasChanges);
+        }
+
+        private void OnRelatedParameterChanged(object sender, EventArgs e)
+        {
+            // The configuration changed the parameter itself (a downloaded mount point): the field
+            // follows it, and it counts as a change to save. While the parameter keeps its
+            // committed text, an edit stays.
+            if (StringParameter.Value != _original)
+            {
+                Value = StringParameter.Value;
+            }
         }
     }
 }

@@ -15,7 +15,9 @@ using Geode.Core.Model;
 using Geode.Core.ViewModel;
 using Geode.Droid;
 using Geode.Droid.Fragments;
+using Geode.Droid.Views.Configuration;
 using Geode.Example;
+using Google.Android.Material.FloatingActionButton;
 using Microsoft.Maui.ApplicationModel;
 using SELVEREN.Common.Logging;
 using Stubs.Geode;
@@ -267,6 +269,72 @@ namespace Geode.Droid.Tests.Helpers
                 .Select(i => (DeviceListAdapter.DeviceViewHolder)list.FindViewHolderForAdapterPosition(i))
                 .ToArray();
         }
+
+        /// <summary>
+        /// The titles of the cards the screen lists, in order: settings cards and group cards.
+        /// </summary>
+        public string[] Titles(ConfigurationFragment screen) => OnMain(() =>
+        {
+            var wrapper = screen.View.FindViewById<LinearLayout>(Resource.Id.LinearLayoutScrollView);
+            return Enumerable.Range(0, wrapper.ChildCount).Select(wrapper.GetChildAt)
+                .Select(card => (card.FindViewById<TextView>(Resource.Id.displayName) ??
+                                 card.FindViewById<TextView>(Resource.Id.TextViewSettingGroup)).Text)
+                .ToArray();
+        });
+
+        /// <summary>
+        /// The settings card with the title (a changed card's title ends with a star).
+        /// </summary>
+        public ConfigurationContainerView Card(ConfigurationFragment screen, string title) => OnMain(() =>
+        {
+            var wrapper = screen.View.FindViewById<LinearLayout>(Resource.Id.LinearLayoutScrollView);
+            return Enumerable.Range(0, wrapper.ChildCount).Select(wrapper.GetChildAt).OfType<ConfigurationContainerView>()
+                .Single(card => card.FindViewById<TextView>(Resource.Id.displayName).Text.TrimEnd('*') == title);
+        });
+
+        /// <summary>
+        /// Whether the profiles are enabled, as they are once the settings have been read.
+        /// </summary>
+        public bool ProfilesEnabled(ConfigurationFragment screen) =>
+            OnMain(() => screen.View.FindViewById<Spinner>(Resource.Id.profile_spinner).Enabled);
+
+        public FloatingActionButton SaveButton(ConfigurationFragment screen) =>
+            OnMain(() => screen.View.FindViewById<FloatingActionButton>(Resource.Id.FabSave));
+
+        /// <summary>
+        /// Taps the group's card and waits for the group's own page, once its settings are read. While the screen
+        /// still reads the receiver the group ignores the tap, so the user taps again.
+        /// </summary>
+        public ConfigurationFragment OpenGroup(ConfigurationFragment screen, string group, string firstCard)
+        {
+            ConfigurationFragment page = null;
+            Assert.True(Poll.Until(() =>
+            {
+                if (OnMain(() => Screen) == screen)
+                {
+                    OnMain(() =>
+                    {
+                        var wrapper = screen.View.FindViewById<LinearLayout>(Resource.Id.LinearLayoutScrollView);
+                        Enumerable.Range(0, wrapper.ChildCount).Select(wrapper.GetChildAt)
+                            .Single(card => card.FindViewById<TextView>(Resource.Id.TextViewSettingGroup)?.Text == group).PerformClick();
+                    });
+                }
+
+                return Poll.Until(() => (page = OnMain(() => Screen as ConfigurationFragment)) != screen, 300);
+            }, 10000), $"The {group} page was not shown");
+            Assert.True(Poll.Until(() => ProfilesEnabled(page) && Titles(page).FirstOrDefault() == firstCard, 10000),
+                $"The {group} page did not show its settings");
+            return page;
+        }
+
+        /// <summary>
+        /// The views the card holds for its parameters.
+        /// </summary>
+        public View[] Parameters(ConfigurationContainerView card) => OnMain(() =>
+        {
+            var content = card.FindViewById<LinearLayout>(Resource.Id.configContainerContent);
+            return Enumerable.Range(0, content.ChildCount).Select(content.GetChildAt).ToArray();
+        });
 
         /// <summary>
         /// Taps the toolbar's connect button.

@@ -43,7 +43,11 @@ public sealed class ComboBoxConfigurationView : TextInputLayout
     
     private void OnAfterTextChanged(object sender, AfterTextChangedEventArgs e)
     {
-        _viewModel.Value = AutoCompleteTextView.Text;
+        // An empty field over an empty original keeps the original, as StringConfigurationView
+        // does: a null value, shown as empty text, is not written back as a change.
+        _viewModel.Value = string.IsNullOrEmpty(AutoCompleteTextView.Text) && string.IsNullOrEmpty(_viewModel.Original)
+            ? _viewModel.Original
+            : AutoCompleteTextView.Text;
     }
 
     protected override void OnAttachedToWindow()
