@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Threading;
 using Android.App;
 using Android.Content;
 using Android.Views;
@@ -9,16 +8,16 @@ using AndroidX.RecyclerView.Widget;
 using GARRINIX.Devices.Hemisphere;
 using GARRINIX.Tests.Helpers;
 using Geode.Core.Model;
-using Geode.Core.ViewModel;
 using Geode.Droid.Fragments;
 using Geode.Droid.Tests.Helpers;
 using Xunit;
+using CoreResources = Geode.Core.Properties.Resources;
 
 namespace Geode.Droid.Tests
 {
     /// <summary>
-    /// Captured data: the files the receiver's capture wrote, listed with their dates; each row's menu shares the
-    /// file or deletes it once the user confirms.
+    /// Captured data: the files the receiver's capture (started and stopped from the terminal) wrote, listed with their
+    /// dates on the page the terminal opens; each row's menu shares the file or deletes it once the user confirms.
     /// </summary>
     [Collection(DroidAppCollection.Name)]
     public class CapturedDataTests
@@ -34,14 +33,22 @@ namespace Geode.Droid.Tests
         private static string CaptureFolder => App.IoC.Get<ILocations>().CaptureInputDataFolder;
 
         /// <summary>
-        /// Opens the captured data page as the waypoints screen's command does (MapViewModel.OpenFilesPage; that screen
-        /// has no fragment yet): the message names the file a running capture writes, which the page leaves out.
+        /// Opens the captured data page with the terminal's button.
         /// </summary>
         private CapturedInputDataFragment OpenCapturedData()
         {
-            var capturing = (_app.ReceiverHost.Current as HemisphereReceiver)?.CaptureDataStream?.CapturingFileName;
-            _app.OnMain(() => new CapturedInputDataMessage(App.IoC.Get<ILocations>(), capturing ?? string.Empty).Show());
+            var terminal = _app.WaitForScreen<ConsoleFragment>();
+            _app.OnMain(() => terminal.View.FindViewById<Button>(Resource.Id.console_captured_data).PerformClick());
             return _app.WaitForScreen<CapturedInputDataFragment>();
+        }
+
+        /// <summary>
+        /// Gets the capture box of the terminal on screen.
+        /// </summary>
+        private CheckBox CaptureBox()
+        {
+            var terminal = _app.WaitForScreen<ConsoleFragment>();
+            return _app.OnMain(() => terminal.View.FindViewById<CheckBox>(Resource.Id.console_capture));
         }
 
         /// <summary>
@@ -71,29 +78,29 @@ namespace Geode.Droid.Tests
         }
 
         /// <summary>
-        /// Starts capturing the connected Geode's NMEA as the console screen does (a CaptureDataStream on the receiver,
-        /// writing to the captured data folder), and gives the capture once it has written the receiver's data.
+        /// Opens the terminal with the Geode connected and starts capturing its NMEA with the capture box, which shows
+        /// the capture's duration once the capture has written the receiver's data; gives the path of the new file.
         /// </summary>
-        private CaptureDataStream StartCapture()
+        private string StartCapture()
         {
             _app.ConnectGeode();
-            var receiver = (HemisphereReceiver)_app.ReceiverHost.Current;
-            var capture = receiver.CaptureDataStream = new CaptureDataStream(_app.ReceiverHost, CaptureFolder);
-            var written = 0;
-            capture.WriteDataFromInput += (sender, e) => Interlocked.Increment(ref written);
-            capture.UpdateReceiver();
-            capture.EnableNmea();
-            Assert.True(Poll.Until(() => Volatile.Read(ref written) > 1, 10000), "The capture got no data");
-            return capture;
+            _app.ChooseFromHome("Terminal");
+            var box = CaptureBox();
+            var before = Directory.GetFiles(CaptureFolder);
+            _app.OnMain(() => box.PerformClick());
+            Assert.True(Poll.Until(() => _app.OnMain(() => box.Text) != CoreResources.Terminal_Capture, 10000), "The capture got no data");
+            return Directory.GetFiles(CaptureFolder).Except(before).Single();
         }
 
         /// <summary>
-        /// Stops the capture, and gives the path of the file it wrote.
+        /// Stops the capture with the terminal's capture box, and gives the path of the file, which holds the Geode's
+        /// NMEA.
         /// </summary>
-        private string StopCapture(CaptureDataStream capture)
+        private string StopCapture(string path)
         {
-            var path = Path.Combine(CaptureFolder, capture.DisableDataCapture().GetAwaiter().GetResult());
-            ((HemisphereReceiver)_app.ReceiverHost.Current).CaptureDataStream = null;
+            var box = CaptureBox();
+            _app.OnMain(() => box.PerformClick());
+            Assert.True(Poll.Until(() => _app.OnMain(() => box.Text) == CoreResources.Terminal_Capture, 10000), "The capture did not stop");
             Assert.StartsWith("$GP", File.ReadAllText(path));
             return path;
         }
@@ -101,17 +108,16 @@ namespace Geode.Droid.Tests
         [Fact]
         public void CapturedFile_IsListedWithItsDate_OnceTheCaptureEnds_AndItsMenuSharesIt()
         {
-            var capture = StartCapture();
-            var name = capture.CapturingFileName;
-            var path = Path.Combine(CaptureFolder, name);
+            var path = StartCapture();
+            var name = Path.GetFileName(path);
             try
             {
                 var screen = OpenCapturedData();
                 Assert.True(File.Exists(path));
                 Assert.Null(FindRow(screen, name));
-                _app.GoHome();
+                _app.OnMain(() => _app.Activity.OnBackPressed());
 
-                StopCapture(capture);
+                StopCapture(path);
                 screen = OpenCapturedData();
                 var row = Row(screen, name);
                 Assert.Equal(File.GetLastWriteTime(path).ToString(),
@@ -127,11 +133,7 @@ namespace Geode.Droid.Tests
             }
             finally
             {
-                if (capture.IsAttemptingToLogData)
-                {
-                    StopCapture(capture);
-                }
-
+                (_app.ReceiverHost.Current as HemisphereReceiver)?.CaptureDataStream?.DisableDataCapture().GetAwaiter().GetResult();
                 File.Delete(path);
             }
         }

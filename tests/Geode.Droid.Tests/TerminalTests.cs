@@ -14,7 +14,8 @@ namespace Geode.Droid.Tests
 {
     /// <summary>
     /// The terminal: the connected Geode's sentences as they come, a typed command sent and its
-    /// answer shown, a quick command sent; with no connection, nothing is sent.
+    /// answer shown, a quick command sent and the last command's row following it, a custom command
+    /// sent only when its form is confirmed; with no connection, nothing is sent.
     /// </summary>
     [Collection(DroidAppCollection.Name)]
     public class TerminalTests
@@ -44,34 +45,31 @@ namespace Geode.Droid.Tests
         }
 
         [Fact]
-        public void ChosenQuickCommand_IsSent()
+        public void ChosenQuickCommand_IsSent_AndTheLastCommandsRowFollows()
         {
             var screen = OpenTerminal();
+            Send(screen, "$JT");
+            Assert.True(Poll.Until(() => LastCommandRow(screen) == "$JT"), LastCommandRow(screen));
             var sent = _app.Receiver.Commands.Count(c => c == "$JSHOW");
 
             Choose(screen, "JSHOW", "Show the current receiver configurations");
 
             Assert.True(Poll.Until(() => AnswerFollowsCommand(screen, "$JSHOW", "$>JSHOW,BAUD,115200"), 10000), Output(screen));
             Assert.True(_app.Receiver.Commands.Count(c => c == "$JSHOW") > sent);
+            Assert.True(Poll.Until(() => LastCommandRow(screen) == "$JSHOW"), LastCommandRow(screen));
         }
 
         [Fact]
-        public void CustomCommand_TypedInItsForm_IsSent()
+        public void CustomCommand_TypedInItsForm_IsSentOnOk_AndNotOnCancel()
         {
             var screen = OpenTerminal();
-            var shown = _app.OnMain(() => Dialog.Shown.ToList());
 
-            Choose(screen, "Send custom", "Displays a prompt to allow entry of a custom ASCII/Binary command");
-            AlertDialog form = null;
-            Assert.True(Poll.Until(() => (form = _app.OnMain(() => Dialog.Shown.Except(shown).OfType<AlertDialog>().SingleOrDefault())) != null));
-            var ok = _app.OnMain(() => form.GetButton((int)DialogButtonType.Positive));
-            Assert.False(_app.OnMain(() => ok.Enabled));
-
-            _app.OnMain(() => ((EditText)form.FindViewById<LinearLayout>(Resource.Id.form_fields).GetChildAt(0)).Text = "$JT");
-            Assert.True(_app.OnMain(() => ok.Enabled));
-            _app.OnMain(() => ok.PerformClick());
+            SendCustom(screen, "$JNOTSENT", DialogButtonType.Negative);
+            SendCustom(screen, "$JT", DialogButtonType.Positive);
 
             Assert.True(Poll.Until(() => AnswerFollowsCommand(screen, "$JT", "$>JT,DF5r,RTK"), 10000), Output(screen));
+            Assert.DoesNotContain(">> $JNOTSENT", Output(screen));
+            Assert.DoesNotContain("$JNOTSENT", _app.Receiver.Commands);
         }
 
         [Fact]
@@ -122,6 +120,37 @@ namespace Geode.Droid.Tests
                 list.PerformItemClick(list.GetChildAt(position), position, position);
             });
         }
+
+        /// <summary>
+        /// Chooses "Send custom", types the command in its form (whose OK is enabled only then), and
+        /// closes the form with the button.
+        /// </summary>
+        private void SendCustom(ConsoleFragment screen, string command, DialogButtonType button)
+        {
+            var shown = _app.OnMain(() => Dialog.Shown.ToList());
+            Choose(screen, "Send custom", "Displays a prompt to allow entry of a custom ASCII/Binary command");
+            AlertDialog form = null;
+            Assert.True(Poll.Until(() => (form = _app.OnMain(() => Dialog.Shown.Except(shown).OfType<AlertDialog>().SingleOrDefault())) != null));
+            var ok = _app.OnMain(() => form.GetButton((int)DialogButtonType.Positive));
+            Assert.False(_app.OnMain(() => ok.Enabled));
+
+            _app.OnMain(() => ((EditText)form.FindViewById<LinearLayout>(Resource.Id.form_fields).GetChildAt(0)).Text = command);
+            Assert.True(_app.OnMain(() => ok.Enabled));
+            _app.OnMain(() => form.GetButton((int)button).PerformClick());
+            Assert.True(Poll.Until(() => _app.OnMain(() => !Dialog.Shown.Contains(form))));
+        }
+
+        /// <summary>
+        /// Gets the title of the last command's quick command row, or null.
+        /// </summary>
+        private string LastCommandRow(ConsoleFragment screen) => _app.OnMain(() =>
+        {
+            var list = screen.View.FindViewById<ListView>(Resource.Id.console_quick_commands);
+            return Enumerable.Range(0, list.ChildCount).Select(list.GetChildAt)
+                .Where(row => row.FindViewById<TextView>(Resource.Id.menu_item_description_text).Text == "The last command sent")
+                .Select(row => row.FindViewById<TextView>(Resource.Id.menu_item_title_text).Text)
+                .SingleOrDefault();
+        });
 
         /// <summary>
         /// Gets whether the terminal shows the command sent, then the answer.

@@ -93,6 +93,9 @@ namespace Geode.Core.ViewModel
 
             _receiverHost.CurrentGnssDeviceChanged += WhenCurrentDeviceChanges;
             UpdateReceiver();
+            // As on a change of receiver, the capture stream UpdateReceiver made is given the
+            // receiver, or a capture would get no data.
+            CaptureDataStream?.UpdateReceiver();
 
             Commands.Add("HIDE LOG");
             Commands.Add("SHOW LOG");
@@ -150,7 +153,7 @@ namespace Geode.Core.ViewModel
         /// currently receiving data.
         /// </summary>
         public CaptureDataStream CaptureDataStream =>
-            ((HemisphereReceiver)_receiver)?.CaptureDataStream;
+            (_receiver as HemisphereReceiver)?.CaptureDataStream;
 
         public ICommand ClearCommand
         {
@@ -1029,8 +1032,11 @@ namespace Geode.Core.ViewModel
             var msg = FormOverlayMessage.Show(dictionary);
             msg.Hidden += (sender, args) =>
                           {
-                              // Runs when the overlay closes. Send then checks the command text
-                              // and rejects it if it is empty.
+                              // Runs when the overlay closes; only a command confirmed with OK is
+                              // sent. Send then checks the command text and rejects it if it is empty.
+                              if (msg.Result != MessageResult.OK)
+                                  return;
+
                               string cmd = msg.Data[CustomCommand].Value as string;
                               SendText = cmd;
                               SendCommand.Execute(null);

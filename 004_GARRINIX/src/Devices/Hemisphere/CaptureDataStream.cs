@@ -119,10 +119,9 @@ namespace GARRINIX.Devices.Hemisphere
         {
             _captureType = captureType;
             string extension = captureType == CaptureType.Binary ? "bin" : "txt";
-            // The 12-hour "hh" format means a morning and an evening capture at the same clock
-            // time share a name, and File.OpenWrite then overwrites from the start without
-            // truncating.
-            CapturingFileName = $"{captureType}_{DateTime.Now.ToString("yyyyMMdd_hhmmss")}.{extension}";
+            // The 24-hour clock, so a morning and an evening capture at the same clock time do not
+            // share a name.
+            CapturingFileName = $"{captureType}_{DateTime.Now.ToString("yyyyMMdd_HHmmss")}.{extension}";
 
             return File.OpenWrite(Path.Combine(_captureInputDataFolder, CapturingFileName));
         }
