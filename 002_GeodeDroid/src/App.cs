@@ -25,6 +25,8 @@ namespace Geode.Droid
 
         private IMockLocationProvider _mockLocationProvider;
 
+        private DroidNotificationCenter _notificationCenter;
+
         private static App instance;
 
         public App(IntPtr handle, JniHandleOwnership transfer)
@@ -53,6 +55,10 @@ namespace Geode.Droid
                     // With no logger, the error is dropped rather than thrown inside the handler.
                     _logger?.Error(e.Message, e);
                 });
+
+            // User notifications reach the user from the start on, the mock location provider's
+            // warning among them.
+            _notificationCenter = new DroidNotificationCenter();
 
             // Initialize Mock Location Provider
             _mockLocationProvider = IoC.Get<IMockLocationProvider>();

@@ -45,13 +45,12 @@ namespace Geode.Droid
 
         private void OnUserNotificationRequest(object sender, NotificationEventArgs<UserNotification> e)
         {
-            // Dialogs are shown only when the current activity is a MainActivity. Otherwise the
-            // request is dropped. Waiting for resume avoids committing a fragment transaction
+            // Dialogs are shown on the MainActivity once it is resumed, so a request sent before
+            // it exists waits for it. Waiting for resume avoids committing a fragment transaction
             // after the activity state is saved.
-            var activity = App.CurrentActivity as MainActivity;
-
-            activity?.InvokeWhenResumed(() =>
+            MainActivity.InvokeWhenResumed(() =>
             {
+                var activity = (MainActivity)App.CurrentActivity;
                 var fragmentTransaction = activity.SupportFragmentManager.BeginTransaction();
                 var dialogFragment = new UserNotificationDialogFragment(e.Notification, _logger);
                 dialogFragment.Show(fragmentTransaction, "user_notification_dialog");

@@ -93,10 +93,17 @@ namespace Geode.Droid
             private static FragmentManager Fragments => ((AppCompatActivity)App.CurrentActivity).SupportFragmentManager;
 
             /// <summary>
-            /// A dialog fragment stays a dialog when its screen is a page.
+            /// A dialog fragment stays a dialog when its screen is a page. A page shown again once the page above it
+            /// hides is already loaded and shown: hiding that page popped the back stack to it.
             /// </summary>
             public void ShowView(object nativeView, ScreenRequest request)
             {
+                if (request.IsReshow)
+                {
+                    Content = new DroidView(request, ((FragmentView)nativeView).Control);
+                    return;
+                }
+
                 var control = Load(nativeView, request);
                 Content = new DroidView(request, control);
                 MainThread.BeginInvokeOnMainThread(() =>

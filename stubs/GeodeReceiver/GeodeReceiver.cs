@@ -17,9 +17,10 @@ namespace Stubs.Geode
     /// A Geode receiver on 127.0.0.1, reached over TCP where the app reaches the real one over
     /// Bluetooth SPP. Every client gets the NMEA file one epoch a second (the lines from one GGA up
     /// to the next, sent together), from the start again after the last epoch; each command line
-    /// a client sends (text starting with '$', up to CR LF) is kept in <see cref="Commands"/> and
-    /// answered with the reply of the first matching rule of the script file (see geode.script
-    /// for the format). Binary data the app sends (u-blox frames, corrections) is ignored.
+    /// a client sends (text starting with '$', up to CR LF) is kept in <see cref="Commands"/>,
+    /// printed on the standard output and answered with the reply of the first matching rule of
+    /// the script file (see geode.script for the format). Binary data the app sends (u-blox
+    /// frames, corrections) is ignored.
     /// </summary>
     public sealed class GeodeReceiver : IDisposable
     {
@@ -240,6 +241,7 @@ namespace Stubs.Geode
             {
                 _commands.Add(line);
             }
+            Console.WriteLine(line);
             var rule = _rules.FirstOrDefault(r => r.Matches(line));
             if (rule != null && rule.Reply.Length > 0)
             {

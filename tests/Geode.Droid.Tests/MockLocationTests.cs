@@ -15,7 +15,8 @@ namespace Geode.Droid.Tests
 {
     /// <summary>
     /// Mock location, the app settings' toggle: while it is on, the receiver's positions reach the GPS test provider;
-    /// when the app is not the chosen mock location app, a warning and the developer settings come instead.
+    /// when the app is not the chosen mock location app, at the start or on the toggle, a warning and the developer
+    /// settings come instead.
     /// </summary>
     [Collection(DroidAppCollection.Name)]
     public class MockLocationTests
@@ -59,6 +60,7 @@ namespace Geode.Droid.Tests
             Assert.True(Poll.Until(() => GpsGivesTheReceiversPosition(), 10000), "The receiver's position did not reach the GPS provider");
             var extras = LastGpsLocation.Extras;
             Assert.Equal("GeodeConnect", extras.GetString("mockProvider"));
+            Assert.True(Poll.Until(() => LastGpsLocation?.Extras.GetInt("battery") == 85, 10000), "The receiver's battery did not reach the GPS provider");
 
             _app.ChooseFromHome("App settings");
             var screen = _app.WaitForScreen<AppSettingsFragment>();
@@ -70,6 +72,12 @@ namespace Geode.Droid.Tests
             _app.OnMain(() => toggle.PerformClick());
             Assert.True(MockLocation.IsEnabled);
             Assert.True(Poll.Until(() => GpsGivesTheReceiversPosition(), 10000), "Turned on again, the position did not reach the GPS provider");
+        }
+
+        [Fact]
+        public void Start_WhenAnotherAppMocksLocations_WarnsOnceTheAppShows()
+        {
+            Assert.Contains("choose this app as the mock location app", _app.StartWarning);
         }
 
         [Fact]

@@ -265,6 +265,33 @@ namespace Geode.Droid.Tests
         }
 
         [Fact]
+        public void BackFromAGroupPage_AfterYes_SavesAndShowsTheSettingsOnce_WithTheReceiversValues()
+        {
+            var root = OpenReceiverSettings();
+            var advanced = OpenGroup(root, "Advanced", "NMEA Precision");
+            var mask = Card(advanced, "Mask Angle");
+            Assert.True(Poll.Until(() => _app.OnMain(() => mask.FindViewById<TextView>(Resource.Id.value).Text) == "5"));
+            _app.OnMain(() => mask.FindViewById<ImageButton>(Resource.Id.plus_button).PerformClick());
+            Assert.True(Poll.Until(() => _app.OnMain(() => SaveButton(advanced).Enabled)), "Save was not enabled");
+            var sent = _app.Receiver.Commands.Count;
+            var toasts = Toast.Shown.Count;
+
+            _app.OnMain(() => _app.Activity.OnBackPressed());
+            var prompt = _app.WaitForDialog("Unsaved Changes");
+            _app.OnMain(() => prompt.GetButton((int)DialogButtonType.Positive).PerformClick());
+
+            Assert.True(Poll.Until(() => _app.Receiver.Commands.Skip(sent).Contains("$JSAVE")), "The settings were not saved");
+            Assert.Contains("$JMASK,6", _app.Receiver.Commands.Skip(sent));
+            Assert.True(Poll.Until(() => _app.OnMain(() => _app.Screen) == root && ProfilesEnabled(root) &&
+                                         Checked(Card(root, "NMEA Sentences")).SequenceEqual(new[] { "GGA", "RMC" }), 10000),
+                "The settings were not shown with the receiver's values");
+            Assert.Equal(new[] { "NMEA Talker ID", "NMEA Sentences", "Update Rate", "Advanced", "Manage Subscriptions", "NTRIP" },
+                Titles(root));
+            Assert.Equal(1, _app.OnMain(() => _app.Activity.SupportFragmentManager.BackStackEntryCount));
+            Assert.Empty(Toast.Shown.Skip(toasts));
+        }
+
+        [Fact]
         public void ReceiverSettings_WithNoReceiver_WarnAndClose()
         {
             if (_app.OnMain(() => _app.Main.ConfiguredDeviceInfo?.IsConnected == true))

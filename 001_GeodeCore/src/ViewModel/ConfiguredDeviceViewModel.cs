@@ -132,8 +132,8 @@ namespace Geode.Core.ViewModel
             _deviceManager.ReceiverHost.CurrentGnssDeviceChanged -= WhenCurrentGnssDeviceChanges;
             _deviceManager.CurrentGnssDataProviderChanged -= WhenDataProviderChanges;
             _deviceManager.CurrentDataProviderIsEnabledChanged -= WhenDataProvidedEnabledChanges;
-            // This detaches from Receiver, while InvalidateConnection attaches to
-            // Receiver.NmeaProcessor, so the two handlers sit on different objects.
+            // Receiver's event forwards to Receiver.NmeaProcessor's, where InvalidateConnection
+            // attaches.
             Receiver.BatteryInfoReceived -= OnBatteryInfoReceived;
         }
 

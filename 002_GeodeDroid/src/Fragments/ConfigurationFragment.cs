@@ -147,12 +147,11 @@ namespace Geode.Droid.Fragments
 		{
 			ConfigureReceiverMessage msg = new(viewModel.ConfigurationGroup);
 			// When the child group screen closes, the selection is cleared so picking the same
-			// group again raises a change, and the parent is refreshed to pick up edits made
-			// there.
+			// group again raises a change; the parent, shown again, refreshes itself (OnLoad) to
+			// pick up edits made there.
 			msg.Hidden += delegate
 			{
 				_viewModel.SelectedChild = null;
-				_configureReceiverViewModel.Refresh();
 			};
 			msg.Show();
 		}

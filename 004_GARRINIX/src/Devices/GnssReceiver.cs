@@ -528,7 +528,11 @@ namespace GARRINIX.Devices
 
         public event EventHandler<NmeaEventArgs> NmeaParseFailed;
 
-        public event EventHandler<BatteryInfoReceivedEventArgs> BatteryInfoReceived;
+        public event EventHandler<BatteryInfoReceivedEventArgs> BatteryInfoReceived
+        {
+            add { this.NmeaProcessor.BatteryInfoReceived += value; }
+            remove { this.NmeaProcessor.BatteryInfoReceived -= value; }
+        }
 
         public event EventHandler<AtlasDiagnosticInfoRecievedEventArgs> AtlasDiagnosticInfoReceived;
 

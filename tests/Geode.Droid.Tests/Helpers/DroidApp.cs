@@ -29,8 +29,9 @@ namespace Geode.Droid.Tests.Helpers
     /// Test helper: the app, started once for all the tests as the example starts it (Launcher.Run on
     /// a thread of its own, which becomes the main thread), with its data in a folder of its own and
     /// the Bluetooth devices the setting names: two Geodes answered by the receiver stand-in (one
-    /// paired, one not), a paired Geode that does not answer, and a device that is no Geode; and
-    /// the user's side of the screen: what it shows, and the taps, run on the main thread.
+    /// paired, one not), a paired Geode that does not answer, and a device that is no Geode, and
+    /// another app chosen as mock location app until the start has warned of it; and the user's
+    /// side of the screen: what it shows, and the taps, run on the main thread.
     /// </summary>
     public sealed class DroidApp
     {
@@ -47,10 +48,22 @@ namespace Geode.Droid.Tests.Helpers
             Environment.SetEnvironmentVariable(BluetoothAdapter.DevicesSetting,
                 $"{PairedGeode}|00:07:80:00:10:01|{Receiver.Port}|bonded;{UnpairedGeode}|00:07:80:00:10:02|{Receiver.Port}|unbonded;" +
                 $"{SilentGeode}|00:07:80:00:10:03||bonded;Headset|00:1A:7D:00:00:01||bonded");
+            Environment.SetEnvironmentVariable(AppOpsManager.MockLocationAppSetting, "com.example.othermock");
             new Thread(Launcher.Run) { IsBackground = true }.Start();
             // The launcher thread makes itself the main thread: nothing may reach the main thread before it has.
             Assert.True(Poll.Until(() => App.CurrentActivity != null && OnMain(() => Screen) is HomeFragment, 20000), "The app did not start");
             StartTitle = OnMain(() => Activity.FindViewById<TextView>(Resource.Id.toolbarTitle).Text);
+
+            // As a user answers the start's warning: OK opens the developer settings, where this app is chosen;
+            // then mock location is turned on in the app settings.
+            var warning = WaitForDialog("Mock locations");
+            StartWarning = OnMain(() => warning.Message);
+            OnMain(() => warning.GetButton((int)DialogButtonType.Positive).PerformClick());
+            Environment.SetEnvironmentVariable(AppOpsManager.MockLocationAppSetting, null);
+            ChooseFromHome("App settings");
+            var settings = WaitForScreen<AppSettingsFragment>();
+            OnMain(() => settings.View.FindViewById<CheckBox>(Resource.Id.mockLocationCheckbox).PerformClick());
+            GoHome();
         }
 
         /// <summary>
@@ -62,6 +75,11 @@ namespace Geode.Droid.Tests.Helpers
         /// Gets the toolbar's title as the start showed it, before any test chose a device.
         /// </summary>
         public string StartTitle { get; }
+
+        /// <summary>
+        /// Gets the message of the warning the start showed, with another app chosen as mock location app.
+        /// </summary>
+        public string StartWarning { get; }
 
         /// <summary>
         /// Gets the app's settings.
