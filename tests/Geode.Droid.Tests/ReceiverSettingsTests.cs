@@ -8,7 +8,6 @@ using Geode.Droid.Fragments;
 using Geode.Droid.Tests.Helpers;
 using static Geode.Droid.Tests.Helpers.DroidApp;
 using Geode.Droid.Views.Configuration;
-using Google.Android.Material.FloatingActionButton;
 using Xunit;
 
 namespace Geode.Droid.Tests
@@ -28,28 +27,6 @@ namespace Geode.Droid.Tests
             _app.GoHome();
         }
 
-        /// <summary>
-        /// The titles of the cards the screen lists, in order: settings cards and group cards.
-        /// </summary>
-        private string[] Titles(ConfigurationFragment screen) => _app.OnMain(() =>
-        {
-            var wrapper = screen.View.FindViewById<LinearLayout>(Resource.Id.LinearLayoutScrollView);
-            return Enumerable.Range(0, wrapper.ChildCount).Select(wrapper.GetChildAt)
-                .Select(card => (card.FindViewById<TextView>(Resource.Id.displayName) ??
-                                 card.FindViewById<TextView>(Resource.Id.TextViewSettingGroup)).Text)
-                .ToArray();
-        });
-
-        /// <summary>
-        /// The settings card with the title (a changed card's title ends with a star).
-        /// </summary>
-        private ConfigurationContainerView Card(ConfigurationFragment screen, string title) => _app.OnMain(() =>
-        {
-            var wrapper = screen.View.FindViewById<LinearLayout>(Resource.Id.LinearLayoutScrollView);
-            return Enumerable.Range(0, wrapper.ChildCount).Select(wrapper.GetChildAt).OfType<ConfigurationContainerView>()
-                .Single(card => card.FindViewById<TextView>(Resource.Id.displayName).Text.TrimEnd('*') == title);
-        });
-
         private CheckBoxConfigurationView[] CheckBoxes(ConfigurationContainerView card) => _app.OnMain(() =>
         {
             var grid = card.FindViewById<LinearLayout>(Resource.Id.configContainerContent).GetChildAt(0) as ViewGroup;
@@ -60,12 +37,6 @@ namespace Geode.Droid.Tests
             _app.OnMain(() => CheckBoxes(card).Where(c => c.Checked).Select(c => c.Text).ToArray());
 
         /// <summary>
-        /// Whether the profiles are enabled, as they are once the settings have been read.
-        /// </summary>
-        private bool ProfilesEnabled(ConfigurationFragment screen) =>
-            _app.OnMain(() => screen.View.FindViewById<Spinner>(Resource.Id.profile_spinner).Enabled);
-
-        /// <summary>
         /// Connects the Geode and opens its settings from the home menu, once they are read from the receiver.
         /// </summary>
         private ConfigurationFragment OpenReceiverSettings()
@@ -73,8 +44,8 @@ namespace Geode.Droid.Tests
             _app.ConnectGeode();
             _app.ChooseFromHome("Receiver settings");
             var screen = _app.WaitForScreen<ConfigurationFragment>();
-            Assert.True(Poll.Until(() => ProfilesEnabled(screen) && Titles(screen).Contains("NMEA Sentences") &&
-                                         Checked(Card(screen, "NMEA Sentences")).Length > 0, 10000),
+            Assert.True(Poll.Until(() => _app.ProfilesEnabled(screen) && _app.Titles(screen).Contains("NMEA Sentences") &&
+                                         Checked(_app.Card(screen, "NMEA Sentences")).Length > 0, 10000),
                 "The receiver's settings were not shown");
             return screen;
         }
@@ -82,44 +53,6 @@ namespace Geode.Droid.Tests
 
         private CheckBoxConfigurationView CheckBox(ConfigurationContainerView card, string label) =>
             _app.OnMain(() => CheckBoxes(card).Single(c => c.Text == label));
-
-        private FloatingActionButton SaveButton(ConfigurationFragment screen) =>
-            _app.OnMain(() => screen.View.FindViewById<FloatingActionButton>(Resource.Id.FabSave));
-
-        /// <summary>
-        /// Taps the group's card and waits for the group's own page, once its settings are read. While the screen
-        /// still reads the receiver the group ignores the tap, so the user taps again.
-        /// </summary>
-        private ConfigurationFragment OpenGroup(ConfigurationFragment screen, string group, string firstCard)
-        {
-            ConfigurationFragment page = null;
-            Assert.True(Poll.Until(() =>
-            {
-                if (_app.OnMain(() => _app.Screen) == screen)
-                {
-                    _app.OnMain(() =>
-                    {
-                        var wrapper = screen.View.FindViewById<LinearLayout>(Resource.Id.LinearLayoutScrollView);
-                        Enumerable.Range(0, wrapper.ChildCount).Select(wrapper.GetChildAt)
-                            .Single(card => card.FindViewById<TextView>(Resource.Id.TextViewSettingGroup)?.Text == group).PerformClick();
-                    });
-                }
-
-                return Poll.Until(() => (page = _app.OnMain(() => _app.Screen as ConfigurationFragment)) != screen, 300);
-            }, 10000), $"The {group} page was not shown");
-            Assert.True(Poll.Until(() => ProfilesEnabled(page) && Titles(page).FirstOrDefault() == firstCard, 10000),
-                $"The {group} page did not show its settings");
-            return page;
-        }
-
-        /// <summary>
-        /// The views the card holds for its parameters.
-        /// </summary>
-        private View[] Parameters(ConfigurationContainerView card) => _app.OnMain(() =>
-        {
-            var content = card.FindViewById<LinearLayout>(Resource.Id.configContainerContent);
-            return Enumerable.Range(0, content.ChildCount).Select(content.GetChildAt).ToArray();
-        });
 
         /// <summary>
         /// The text the pick list shows for its selected item.
@@ -130,7 +63,7 @@ namespace Geode.Droid.Tests
         private void Back(ConfigurationFragment root)
         {
             _app.OnMain(() => _app.Activity.OnBackPressed());
-            Assert.True(Poll.Until(() => _app.OnMain(() => _app.Screen) == root && Titles(root).Contains("Advanced")));
+            Assert.True(Poll.Until(() => _app.OnMain(() => _app.Screen) == root && _app.Titles(root).Contains("Advanced")));
         }
 
         private string PortButtonText(ConfigurationFragment screen) =>
@@ -142,8 +75,8 @@ namespace Geode.Droid.Tests
             var screen = OpenReceiverSettings();
 
             Assert.Equal(new[] { "NMEA Talker ID", "NMEA Sentences", "Update Rate", "Advanced", "Manage Subscriptions", "NTRIP" },
-                Titles(screen));
-            var sentences = Card(screen, "NMEA Sentences");
+                _app.Titles(screen));
+            var sentences = _app.Card(screen, "NMEA Sentences");
             Assert.Equal(new[] { "GGA", "RMC" }, Checked(sentences));
             Assert.Contains("GSA", _app.OnMain(() => CheckBoxes(sentences).Select(c => c.Text).ToArray()));
 
@@ -157,36 +90,36 @@ namespace Geode.Droid.Tests
         [Fact]
         public void ChangedValue_AndSave_SendTheReceiversCommand()
         {
-            var advanced = OpenGroup(OpenReceiverSettings(), "Advanced", "NMEA Precision");
-            var mask = Card(advanced, "Mask Angle");
+            var advanced = _app.OpenGroup(OpenReceiverSettings(), "Advanced", "NMEA Precision");
+            var mask = _app.Card(advanced, "Mask Angle");
             Assert.True(Poll.Until(() => _app.OnMain(() => mask.FindViewById<TextView>(Resource.Id.value).Text) == "5"));
             var sent = _app.Receiver.Commands.Count;
 
             _app.OnMain(() => mask.FindViewById<ImageButton>(Resource.Id.plus_button).PerformClick());
-            Assert.True(Poll.Until(() => _app.OnMain(() => SaveButton(advanced).Enabled)), "Save was not enabled");
+            Assert.True(Poll.Until(() => _app.OnMain(() => _app.SaveButton(advanced).Enabled)), "Save was not enabled");
             Assert.Equal("6", _app.OnMain(() => mask.FindViewById<TextView>(Resource.Id.value).Text));
-            _app.OnMain(() => SaveButton(advanced).PerformClick());
+            _app.OnMain(() => _app.SaveButton(advanced).PerformClick());
 
             Assert.True(Poll.Until(() => _app.Receiver.Commands.Skip(sent).Contains("$JSAVE")), "The settings were not saved");
             Assert.Contains("$JMASK,6", _app.Receiver.Commands.Skip(sent));
-            Assert.True(Poll.Until(() => !_app.OnMain(() => SaveButton(advanced).Enabled)));
+            Assert.True(Poll.Until(() => !_app.OnMain(() => _app.SaveButton(advanced).Enabled)));
         }
 
         [Fact]
         public void Undo_RestoresTheValue()
         {
             var screen = OpenReceiverSettings();
-            var sentences = Card(screen, "NMEA Sentences");
+            var sentences = _app.Card(screen, "NMEA Sentences");
             var undo = _app.OnMain(() => sentences.FindViewById<ImageButton>(Resource.Id.undoButton));
             Assert.Equal(ViewStates.Gone, _app.OnMain(() => undo.Visibility));
 
             _app.OnMain(() => CheckBox(sentences, "GSA").PerformClick());
-            Assert.True(Poll.Until(() => _app.OnMain(() => undo.Visibility == ViewStates.Visible && SaveButton(screen).Enabled)));
+            Assert.True(Poll.Until(() => _app.OnMain(() => undo.Visibility == ViewStates.Visible && _app.SaveButton(screen).Enabled)));
             _app.OnMain(() => undo.PerformClick());
 
             Assert.True(Poll.Until(() => _app.OnMain(() => !CheckBox(sentences, "GSA").Checked && undo.Visibility == ViewStates.Gone)));
             Assert.Equal("NMEA Sentences", _app.OnMain(() => sentences.FindViewById<TextView>(Resource.Id.displayName).Text));
-            Assert.True(Poll.Until(() => !_app.OnMain(() => SaveButton(screen).Enabled)));
+            Assert.True(Poll.Until(() => !_app.OnMain(() => _app.SaveButton(screen).Enabled)));
         }
 
         [Fact]
@@ -194,32 +127,32 @@ namespace Geode.Droid.Tests
         {
             var root = OpenReceiverSettings();
 
-            var advanced = OpenGroup(root, "Advanced", "NMEA Precision");
+            var advanced = _app.OpenGroup(root, "Advanced", "NMEA Precision");
             Assert.Equal(new[] { "NMEA Precision", "Mask Angle", "Correction Source", "SBAS", "Receiver Mode", "Battery Status Sentence", "Receiver Reset" },
-                Titles(advanced));
-            var mask = Card(advanced, "Mask Angle");
-            Assert.IsType<NumericConfigurationView>(Parameters(mask).Single());
+                _app.Titles(advanced));
+            var mask = _app.Card(advanced, "Mask Angle");
+            Assert.IsType<NumericConfigurationView>(_app.Parameters(mask).Single());
             Assert.Equal(new[] { "5", "degrees" }, _app.OnMain(() => new[] { mask.FindViewById<TextView>(Resource.Id.value).Text, mask.FindViewById<TextView>(Resource.Id.units).Text }));
-            Assert.Equal("SBAS", Selected((PickListConfigurationView)Parameters(Card(advanced, "Correction Source")).Single()));
-            Assert.Equal("Reset Receiver", _app.OnMain(() => ((ButtonConfigurationView)Parameters(Card(advanced, "Receiver Reset")).Single()).Text));
+            Assert.Equal("SBAS", Selected((PickListConfigurationView)_app.Parameters(_app.Card(advanced, "Correction Source")).Single()));
+            Assert.Equal("Reset Receiver", _app.OnMain(() => ((ButtonConfigurationView)_app.Parameters(_app.Card(advanced, "Receiver Reset")).Single()).Text));
             Back(root);
 
-            var subscriptions = OpenGroup(root, "Manage Subscriptions", "Activations and Subscriptions");
-            var shown = _app.OnMain(() => Parameters(Card(subscriptions, "Activations and Subscriptions")).Cast<DisplayTextConfigurationView>()
+            var subscriptions = _app.OpenGroup(root, "Manage Subscriptions", "Activations and Subscriptions");
+            var shown = _app.OnMain(() => _app.Parameters(_app.Card(subscriptions, "Activations and Subscriptions")).Cast<DisplayTextConfigurationView>()
                 .Select(v => ((TextView)v.GetChildAt(0)).Text + ": " + ((TextView)v.GetChildAt(1)).Text).ToArray());
             Assert.Contains("ESN: 1234567", shown);
             Back(root);
 
-            var ntrip = OpenGroup(root, "NTRIP", "NTRIP Configuration");
-            var configuration = Card(ntrip, "NTRIP Configuration");
-            var caster = (StringConfigurationView)Parameters(configuration).First();
+            var ntrip = _app.OpenGroup(root, "NTRIP", "NTRIP Configuration");
+            var configuration = _app.Card(ntrip, "NTRIP Configuration");
+            var caster = (StringConfigurationView)_app.Parameters(configuration).First();
             Assert.Equal("Caster Address", _app.OnMain(() => caster.Hint));
             _app.OnMain(() => caster.InnerEntry.Text = "127.0.0.1");
             Assert.True(Poll.Until(() => _app.OnMain(() => configuration.FindViewById<TextView>(Resource.Id.displayName).Text) == "NTRIP Configuration*"));
             _app.OnMain(() => configuration.FindViewById<ImageButton>(Resource.Id.undoButton).PerformClick());
             Assert.True(Poll.Until(() => _app.OnMain(() => caster.InnerEntry.Text) == string.Empty));
-            Assert.Equal("Mount Point", _app.OnMain(() => ((ComboBoxConfigurationView)Parameters(Card(ntrip, "Mount Points"))[1]).Hint));
-            Assert.Equal("Start NTRIP", _app.OnMain(() => ((ToggleButtonConfigurationView)Parameters(Card(ntrip, "NTRIP Connection")).Single()).Text));
+            Assert.Equal("Mount Point", _app.OnMain(() => ((ComboBoxConfigurationView)_app.Parameters(_app.Card(ntrip, "Mount Points"))[1]).Hint));
+            Assert.Equal("Start NTRIP", _app.OnMain(() => ((ToggleButtonConfigurationView)_app.Parameters(_app.Card(ntrip, "NTRIP Connection")).Single()).Text));
             Back(root);
         }
 
@@ -238,11 +171,11 @@ namespace Geode.Droid.Tests
             _app.OnMain(() => ports.SetSelection(1));
             _app.OnMain(() => dialog.GetButton((int)DialogButtonType.Positive).PerformClick());
 
-            Assert.True(Poll.Until(() => PortButtonText(screen) == "Configuring Port: Serial" && ProfilesEnabled(screen), 10000));
+            Assert.True(Poll.Until(() => PortButtonText(screen) == "Configuring Port: Serial" && _app.ProfilesEnabled(screen), 10000));
             var sent = _app.Receiver.Commands.Count;
-            _app.OnMain(() => CheckBox(Card(screen, "NMEA Sentences"), "GSA").PerformClick());
-            Assert.True(Poll.Until(() => _app.OnMain(() => SaveButton(screen).Enabled)), "Save was not enabled");
-            _app.OnMain(() => SaveButton(screen).PerformClick());
+            _app.OnMain(() => CheckBox(_app.Card(screen, "NMEA Sentences"), "GSA").PerformClick());
+            Assert.True(Poll.Until(() => _app.OnMain(() => _app.SaveButton(screen).Enabled)), "Save was not enabled");
+            _app.OnMain(() => _app.SaveButton(screen).PerformClick());
             Assert.True(Poll.Until(() => _app.Receiver.Commands.Skip(sent).Contains("$JSAVE")), "The settings were not saved");
             Assert.Contains("$JASC,GPGSA,1,PORTB", _app.Receiver.Commands.Skip(sent));
         }
@@ -251,8 +184,8 @@ namespace Geode.Droid.Tests
         public void Back_WithAnUnsavedChange_AsksToSave_AndNoLeavesWithoutSending()
         {
             var screen = OpenReceiverSettings();
-            _app.OnMain(() => CheckBox(Card(screen, "NMEA Sentences"), "GSA").PerformClick());
-            Assert.True(Poll.Until(() => _app.OnMain(() => SaveButton(screen).Enabled)), "Save was not enabled");
+            _app.OnMain(() => CheckBox(_app.Card(screen, "NMEA Sentences"), "GSA").PerformClick());
+            Assert.True(Poll.Until(() => _app.OnMain(() => _app.SaveButton(screen).Enabled)), "Save was not enabled");
             var sent = _app.Receiver.Commands.Count;
 
             _app.OnMain(() => _app.Activity.OnBackPressed());
@@ -268,11 +201,11 @@ namespace Geode.Droid.Tests
         public void BackFromAGroupPage_AfterYes_SavesAndShowsTheSettingsOnce_WithTheReceiversValues()
         {
             var root = OpenReceiverSettings();
-            var advanced = OpenGroup(root, "Advanced", "NMEA Precision");
-            var mask = Card(advanced, "Mask Angle");
+            var advanced = _app.OpenGroup(root, "Advanced", "NMEA Precision");
+            var mask = _app.Card(advanced, "Mask Angle");
             Assert.True(Poll.Until(() => _app.OnMain(() => mask.FindViewById<TextView>(Resource.Id.value).Text) == "5"));
             _app.OnMain(() => mask.FindViewById<ImageButton>(Resource.Id.plus_button).PerformClick());
-            Assert.True(Poll.Until(() => _app.OnMain(() => SaveButton(advanced).Enabled)), "Save was not enabled");
+            Assert.True(Poll.Until(() => _app.OnMain(() => _app.SaveButton(advanced).Enabled)), "Save was not enabled");
             var sent = _app.Receiver.Commands.Count;
             var toasts = Toast.Shown.Count;
 
@@ -282,11 +215,11 @@ namespace Geode.Droid.Tests
 
             Assert.True(Poll.Until(() => _app.Receiver.Commands.Skip(sent).Contains("$JSAVE")), "The settings were not saved");
             Assert.Contains("$JMASK,6", _app.Receiver.Commands.Skip(sent));
-            Assert.True(Poll.Until(() => _app.OnMain(() => _app.Screen) == root && ProfilesEnabled(root) &&
-                                         Checked(Card(root, "NMEA Sentences")).SequenceEqual(new[] { "GGA", "RMC" }), 10000),
+            Assert.True(Poll.Until(() => _app.OnMain(() => _app.Screen) == root && _app.ProfilesEnabled(root) &&
+                                         Checked(_app.Card(root, "NMEA Sentences")).SequenceEqual(new[] { "GGA", "RMC" }), 10000),
                 "The settings were not shown with the receiver's values");
             Assert.Equal(new[] { "NMEA Talker ID", "NMEA Sentences", "Update Rate", "Advanced", "Manage Subscriptions", "NTRIP" },
-                Titles(root));
+                _app.Titles(root));
             Assert.Equal(1, _app.OnMain(() => _app.Activity.SupportFragmentManager.BackStackEntryCount));
             Assert.Empty(Toast.Shown.Skip(toasts));
         }
