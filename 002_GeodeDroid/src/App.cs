@@ -63,10 +63,14 @@ namespace Geode.Droid
         /// </summary>
         private void RegisterMenu(IMenuService menu)
         {
-            menu.RegisterMenuItem(_ => new ConfigureReceiverMessage(), nameof(ConfigureReceiverMessage),
+            menu.RegisterMenuItem(_ => ShowDeviceSetup(), MenuItem.DeviceSetup,
+                GetString(Resource.String.menu_device_setup), GeodeIcon.Receiver);
+            menu.RegisterMenuItem(_ => new ConfigureReceiverMessage(), MenuItem.Config,
                 GetString(Resource.String.menu_receiver_settings), GeodeIcon.Receiver);
-            menu.RegisterMenuItem(_ => new AppSettingsMessage(), nameof(AppSettingsMessage),
+            menu.RegisterMenuItem(_ => new AppSettingsMessage(), MenuItem.AppSettings,
                 GetString(Resource.String.menu_app_settings), GeodeIcon.Settings);
+            menu.RegisterMenuItem(_ => new ConfigureTcpServerMessage(), MenuItem.ConfigureTcpServer,
+                GetString(Resource.String.menu_tcp_server), GeodeIcon.NetworkRtk);
             menu.RegisterMenuItem(_ => ShowFragment(new LocationInfoFragment()), nameof(LocationInfoFragment),
                 GetString(Resource.String.menu_location_info), GeodeIcon.CpsSingle);
             menu.RegisterMenuItem(_ => ShowFragment(new SkyplotFragment()), nameof(SkyplotFragment),
@@ -75,6 +79,16 @@ namespace Geode.Droid
                 GetString(Resource.String.menu_waypoints), GeodeIcon.Task);
             menu.RegisterMenuItem(_ => ShowFragment(new ConsoleFragment()), nameof(ConsoleFragment),
                 GetString(Resource.String.menu_terminal), GeodeIcon.Receiver);
+        }
+
+        /// <summary>
+        /// Shows the device setup screen with the configured device, so another device can be chosen. The main view
+        /// model shows the screen itself, so there is no message to show.
+        /// </summary>
+        private static ScreenChangeMessage ShowDeviceSetup()
+        {
+            IoC.Get<MainViewModel>().ShowDeviceSetupScreen(false);
+            return null;
         }
 
         /// <summary>

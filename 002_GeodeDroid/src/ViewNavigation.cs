@@ -34,6 +34,7 @@ namespace Geode.Droid
         {
             { typeof(AppSettingsViewModel), typeof(AppSettingsFragment) },
             { typeof(ConfigureReceiverViewModel), typeof(ConfigurationFragment) },
+            { typeof(ConfigureTcpServerViewModel), typeof(ConfigureTcpServerFragment) },
             { typeof(CapturedInputDataViewModel), typeof(CapturedInputDataFragment) },
             { typeof(DeviceConnectionViewModel), typeof(DeviceConnectionFragment) },
             { typeof(ExportWaypointsViewModel), typeof(ExportWaypointDialogFragment) },

@@ -6,6 +6,8 @@ using Android.Widget;
 using AndroidX.Core.App;
 using GARRINIX.Tests.Helpers;
 using Geode.Core.ViewModel;
+using Geode.Core.ViewModel.Messaging;
+using Geode.Droid.Fragments;
 using Geode.Droid.Tests.Helpers;
 using Xunit;
 
@@ -15,9 +17,10 @@ namespace Geode.Droid.Tests
 {
     /// <summary>
     /// Device setup and connection: the setup screen lists the Geodes discovery finds and sets up
-    /// the one chosen; the toolbar's connect button connects it (its name, the connected icon, the
-    /// battery and the correction source) and disconnects it; the connection's notification stops
-    /// it; a Geode that does not answer fails to connect.
+    /// the one chosen, and from the home menu changes the configured Geode; the toolbar's connect
+    /// button connects it (its name, the connected icon, the battery and the correction source)
+    /// and disconnects it; the connection's notification stops it; a Geode that does not answer
+    /// fails to connect.
     /// </summary>
     [Collection(DroidAppCollection.Name)]
     public class DeviceConnectionTests
@@ -65,6 +68,24 @@ namespace Geode.Droid.Tests
                 ToolbarView<TextView>(Resource.Id.correctionSourceText).Text == "SBAS"), 30000), "The toolbar did not show the connection");
             Assert.NotNull(_app.ReceiverHost.Current);
             Assert.Equal(ViewStates.Visible, _app.OnMain(() => ToolbarView<LinearLayout>(Resource.Id.correctionSourceStatusBarIcon).Visibility));
+        }
+
+        [Fact]
+        public void DeviceSetupFromTheMenu_ShowsTheConfiguredGeode_AndTheOtherGeodeChosenIsConfigured()
+        {
+            _app.DisconnectGeode();
+
+            _app.ChooseFromHome("Device setup");
+            var setup = _app.WaitForScreen<DeviceConnectionFragment>();
+            var message = (DeviceConnectionScreenMessage)setup.Message;
+            Assert.Equal(DroidApp.PairedGeode, message.Device.DeviceName);
+            Assert.False(message.IsFirstTimeConnection);
+
+            _app.PickDevice(setup, DroidApp.UnpairedGeode);
+            Assert.Equal(DroidApp.UnpairedGeode, _app.OnMain(() => ToolbarView<TextView>(Resource.Id.toolbarTitle).Text));
+
+            // The other tests expect the paired Geode.
+            _app.ChooseDevice(DroidApp.PairedGeode);
         }
 
         [Fact]

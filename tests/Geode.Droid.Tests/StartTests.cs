@@ -39,10 +39,12 @@ namespace Geode.Droid.Tests
                 var home = (ListView)_app.Screen.View;
                 var rows = Enumerable.Range(0, home.ChildCount)
                     .Select(i => home.GetChildAt(i).FindViewById<TextView>(Resource.Id.menu_item_title_text).Text);
-                Assert.Equal(new[] { "Receiver settings", "App settings", "Location info", "Skyplot", "Waypoints", "Terminal" }, rows);
+                Assert.Equal(new[] { "Device setup", "Receiver settings", "App settings", "TCP server", "Location info", "Skyplot",
+                    "Waypoints", "Terminal" }, rows);
 
                 var toolbarMenu = Enumerable.Range(0, Toolbar.Menu.Size()).Select(i => Toolbar.Menu.GetItem(i).Title);
-                Assert.Equal(new[] { "Receiver settings", "App settings", "Location info", "Skyplot", "Waypoints", "Terminal", "Debug" }, toolbarMenu);
+                Assert.Equal(new[] { "Device setup", "Receiver settings", "App settings", "TCP server", "Location info", "Skyplot",
+                    "Waypoints", "Terminal", "Debug" }, toolbarMenu);
             });
         }
 

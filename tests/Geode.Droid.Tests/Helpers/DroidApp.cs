@@ -210,7 +210,7 @@ namespace Geode.Droid.Tests.Helpers
         /// <summary>
         /// Disconnects the configured device when it is connected, then opens the device setup
         /// screen: the toolbar's connect button opens it while no device is configured; once one
-        /// is, the app only opens it from its main view model.
+        /// is, the home menu's device setup entry.
         /// </summary>
         public DeviceConnectionFragment OpenDeviceSetup()
         {
@@ -226,7 +226,8 @@ namespace Geode.Droid.Tests.Helpers
             }
             else
             {
-                OnMain(() => Main.ShowDeviceSetupScreen(false));
+                GoHome();
+                ChooseFromHome("Device setup");
             }
 
             return WaitForScreen<DeviceConnectionFragment>();
