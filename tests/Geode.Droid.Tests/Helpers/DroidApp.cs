@@ -19,6 +19,7 @@ using Geode.Droid.Views.Configuration;
 using Geode.Example;
 using Google.Android.Material.FloatingActionButton;
 using Microsoft.Maui.ApplicationModel;
+using Mvvm.Core;
 using SELVEREN.Common.Logging;
 using Stubs.Geode;
 using Xunit;
@@ -322,14 +323,17 @@ namespace Geode.Droid.Tests.Helpers
 
         /// <summary>
         /// Taps the group's card and waits for the group's own page, once its settings are read. While the screen
-        /// still reads the receiver the group ignores the tap, so the user taps again.
+        /// still reads the receiver the group ignores the tap, so the user taps again; a tap taken has replaced the
+        /// screen the view host shows, though its page may not be on screen yet.
         /// </summary>
         public ConfigurationFragment OpenGroup(ConfigurationFragment screen, string group, string firstCard)
         {
+            var navigation = App.IoC.Get<IViewNavigation>();
+            var shown = OnMain(() => navigation.CurrentScreen);
             ConfigurationFragment page = null;
             Assert.True(Poll.Until(() =>
             {
-                if (OnMain(() => Screen) == screen)
+                if (OnMain(() => Screen == screen && navigation.CurrentScreen == shown))
                 {
                     OnMain(() =>
                     {
