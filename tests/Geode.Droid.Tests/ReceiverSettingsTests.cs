@@ -191,6 +191,9 @@ namespace Geode.Droid.Tests
             _app.OnMain(() => _app.Activity.OnBackPressed());
             var prompt = _app.WaitForDialog("Unsaved Changes");
             Assert.Same(screen, _app.OnMain(() => _app.Screen));
+            // Back again while the prompt shows leaves the settings under it.
+            _app.OnMain(() => _app.Activity.OnBackPressed());
+            Assert.Same(screen, _app.OnMain(() => _app.Screen));
             _app.OnMain(() => prompt.GetButton((int)DialogButtonType.Negative).PerformClick());
 
             _app.WaitForScreen<HomeFragment>();
