@@ -7,7 +7,6 @@ using AndroidX.Core.App;
 using GARRINIX.Tests.Helpers;
 using Geode.Core.ViewModel;
 using Geode.Core.ViewModel.Messaging;
-using Geode.Droid.Fragments;
 using Geode.Droid.Tests.Helpers;
 using Xunit;
 
@@ -75,8 +74,7 @@ namespace Geode.Droid.Tests
         {
             _app.DisconnectGeode();
 
-            _app.ChooseFromHome("Device setup");
-            var setup = _app.WaitForScreen<DeviceConnectionFragment>();
+            var setup = _app.OpenDeviceSetup();
             var message = (DeviceConnectionScreenMessage)setup.Message;
             Assert.Equal(DroidApp.PairedGeode, message.Device.DeviceName);
             Assert.False(message.IsFirstTimeConnection);
