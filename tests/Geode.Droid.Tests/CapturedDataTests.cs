@@ -16,8 +16,9 @@ using CoreResources = Geode.Core.Properties.Resources;
 namespace Geode.Droid.Tests
 {
     /// <summary>
-    /// Captured data: the files the receiver's capture (started and stopped from the terminal) wrote, listed with their
-    /// dates on the page the terminal opens; each row's menu shares the file or deletes it once the user confirms.
+    /// Captured data: the files the receiver's capture (started and stopped from the terminal, or stopped by closing it)
+    /// wrote, listed with their dates on the page the terminal opens; each row's menu shares the file or deletes it once
+    /// the user confirms.
     /// </summary>
     [Collection(DroidAppCollection.Name)]
     public class CapturedDataTests
@@ -139,11 +140,16 @@ namespace Geode.Droid.Tests
         }
 
         [Fact]
-        public void Delete_AfterTheUserConfirms_RemovesTheFile_AndCancelKeepsIt()
+        public void ClosingTheTerminal_StopsItsCapture_AndDeleteAfterTheUserConfirms_RemovesTheFile_AndCancelKeepsIt()
         {
-            var path = StopCapture(StartCapture());
+            var path = StartCapture();
             try
             {
+                var stream = ((HemisphereReceiver)_app.ReceiverHost.Current).CaptureDataStream;
+                _app.GoHome();
+                Assert.True(Poll.Until(() => stream.CapturingFileName == null && !stream.IsAttemptingToLogData), "The capture was not stopped");
+                Assert.StartsWith("$GP", File.ReadAllText(path));
+                _app.ChooseFromHome("Terminal");
                 var screen = OpenCapturedData();
 
                 ChooseFromRowMenu(Row(screen, Path.GetFileName(path)), Resource.Id.MenuActionDeleteFile);

@@ -14,7 +14,7 @@ namespace Geode.Droid.Tests
 {
     /// <summary>
     /// The start: the toolbar and the home menu, opening a screen from the menu and going back, and
-    /// the debug screen from the toolbar's menu.
+    /// the debug screen from the toolbar's menu, which back leaves after a cancelled progress.
     /// </summary>
     [Collection(DroidAppCollection.Name)]
     public class StartTests
@@ -84,6 +84,15 @@ namespace Geode.Droid.Tests
             _app.OnMain(() => debug.View.FindViewById<Button>(Resource.Id.debug_send_progress_dialog_button).PerformClick());
             Assert.True(Poll.Until(() => _app.OnMain(() => _app.Activity.SupportFragmentManager.Fragments.OfType<ProgressDialogFragment>().Any())));
             Assert.True(Poll.Until(() => _app.OnMain(() => !_app.Activity.SupportFragmentManager.Fragments.OfType<ProgressDialogFragment>().Any())));
+
+            // A progress with a cancel command, cancelled: back then leaves the debug screen.
+            _app.OnMain(() => debug.View.FindViewById<SwitchCompat>(Resource.Id.debug_progress_dialog_has_cancel).Checked = true);
+            _app.OnMain(() => debug.View.FindViewById<Button>(Resource.Id.debug_send_progress_dialog_button).PerformClick());
+            ProgressDialogFragment progress = null;
+            Assert.True(Poll.Until(() => (progress = _app.OnMain(() => _app.Activity.SupportFragmentManager.Fragments.OfType<ProgressDialogFragment>().FirstOrDefault())) != null));
+            _app.OnMain(() => ((AlertDialog)progress.Dialog).GetButton((int)DialogButtonType.Negative).PerformClick());
+            Assert.True(Poll.Until(() => Toast.Shown.Any(t => t.Contains("Cancelled Progress Dialog"))));
+            _app.GoHome();
         }
     }
 }

@@ -1,11 +1,10 @@
-using System.Collections.Generic;
+using System.ComponentModel;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
 using AndroidX.AppCompat.Widget;
-using GalaSoft.MvvmLight.Helpers;
 using Geode.Core.ViewModel;
-using Geode.Droid.Utilities;
+using Microsoft.Maui.ApplicationModel;
 using Mvvm.Core;
 
 namespace Geode.Droid.Fragments
@@ -15,7 +14,6 @@ namespace Geode.Droid.Fragments
     /// </summary>
     public class ConfigureTcpServerFragment : FragmentBase
     {
-        private readonly List<Binding> _bindings = new List<Binding>();
         private TextView _address;
         private SwitchCompat _toggle;
         private ConfigureTcpServerViewModel _viewModel;
@@ -37,9 +35,10 @@ namespace Geode.Droid.Fragments
             _toggle = root.FindViewById<SwitchCompat>(Resource.Id.tcp_server_toggle);
 
             _address.Text = $"{_viewModel.IpAddress}:{_viewModel.Port}";
-            // The switch shows the server's state: a click flips it at once, and the command then sets it to what the
-            // service did.
-            _bindings.Add(this.SetBinding(() => _viewModel.IsTcpServerEnabled, () => _toggle.Checked, BindingMode.OneWay));
+            // The switch shows the server's state: a click flips it at once, and the command, which runs on a worker
+            // thread, then sets it on the main thread to what the service did.
+            _toggle.Checked = _viewModel.IsTcpServerEnabled;
+            _viewModel.PropertyChanged += OnViewModelPropertyChanged;
             _toggle.Click += (s, e) => _viewModel.ToggleTcpServerCommand.Execute(null);
 
             return root;
@@ -47,9 +46,19 @@ namespace Geode.Droid.Fragments
 
         public override void OnDestroyView()
         {
-            _bindings.DetachAll();
-            _bindings.Clear();
+            _viewModel.PropertyChanged -= OnViewModelPropertyChanged;
             base.OnDestroyView();
+        }
+
+        private void OnViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            MainThread.BeginInvokeOnMainThread(() =>
+            {
+                if (View != null)
+                {
+                    _toggle.Checked = _viewModel.IsTcpServerEnabled;
+                }
+            });
         }
     }
 }

@@ -20,7 +20,8 @@ namespace Geode.Droid.Fragments
     /// command line whose send button sends what is typed; the capture of the receiver's NMEA to a
     /// file, the captured data page, clear, running, diagnostics and timestamps; and the quick
     /// commands, one of which is run when chosen. The fragment makes its view model when it is
-    /// created, shows it data only while resumed and cleans it up when it is destroyed.
+    /// created, shows it data only while resumed and cleans it up when it is destroyed, stopping a
+    /// capture it started.
     /// </summary>
     public class ConsoleFragment : FragmentBase
     {
@@ -126,6 +127,12 @@ namespace Geode.Droid.Fragments
             }
 
             _viewModel.CancelCaptureCallback -= OnCaptureCancelled;
+            // A capture ends with the terminal that started it; its file is kept.
+            if (_viewModel.CaptureDataStream?.IsAttemptingToLogData == true)
+            {
+                _viewModel.DisableDataCapture().SafeFireAndForget();
+            }
+
             _viewModel.Cleanup();
             base.OnDestroy();
         }

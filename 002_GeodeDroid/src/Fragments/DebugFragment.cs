@@ -135,6 +135,7 @@ namespace Geode.Droid.Fragments
 			{
 				msg.CancelCommand = new RelayCommand(() =>
 				{
+					msg.Hide(true);
 					ToastNotification.SendNormal("Cancelled Progress Dialog");
 					progressTimer?.Dispose();
 				}

@@ -1,22 +1,21 @@
-using System.Collections.Generic;
+using System.ComponentModel;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using GalaSoft.MvvmLight.Helpers;
 using Geode.Core.ViewModel;
-using Geode.Droid.Utilities;
 using Geode.Droid.Views;
+using Microsoft.Maui.ApplicationModel;
 using Mvvm.Core;
 
 namespace Geode.Droid.Fragments
 {
     /// <summary>
     /// The NTRIP status of the connected receiver (correction age, status, used, bytes received), the button that
-    /// starts and stops NTRIP, and the NTRIP status log.
+    /// starts and stops NTRIP, and the NTRIP status log. The view model raises its changes on the receiver's and the
+    /// NTRIP client's threads; the views follow them on the main thread.
     /// </summary>
     public class NtripInfoFragment : FragmentBase
     {
-        private readonly List<Binding> _bindings = new List<Binding>();
         private TextView _bytesReceived;
         private TextView _diffAge;
         private TextView _diffStatus;
@@ -43,11 +42,8 @@ namespace Geode.Droid.Fragments
             _bytesReceived = root.FindViewById<TextView>(Resource.Id.ntrip_bytes_received);
             _toggleButton = root.FindViewById<Button>(Resource.Id.ntrip_toggle_button);
 
-            _bindings.Add(this.SetBinding(() => _viewModel.DiffAge, () => _diffAge.Text, BindingMode.OneWay));
-            _bindings.Add(this.SetBinding(() => _viewModel.DiffStatus, () => _diffStatus.Text, BindingMode.OneWay));
-            _bindings.Add(this.SetBinding(() => _viewModel.DiffUsed, () => _diffUsed.Text, BindingMode.OneWay));
-            _bindings.Add(this.SetBinding(() => _viewModel.BytesReceived, () => _bytesReceived.Text, BindingMode.OneWay));
-            _bindings.Add(this.SetBinding(() => _viewModel.NtripButtonText, () => _toggleButton.Text, BindingMode.OneWay));
+            ShowStatus();
+            _viewModel.PropertyChanged += OnViewModelPropertyChanged;
             _toggleButton.Click += (s, e) => _viewModel.ToggleNtripCommand.Execute(null);
 
             _viewModel.ConsoleViewModel.LoadTextBox(root.FindViewById<ConsoleTextView>(Resource.Id.ntrip_status_log));
@@ -57,9 +53,28 @@ namespace Geode.Droid.Fragments
 
         public override void OnDestroyView()
         {
-            _bindings.DetachAll();
-            _bindings.Clear();
+            _viewModel.PropertyChanged -= OnViewModelPropertyChanged;
             base.OnDestroyView();
+        }
+
+        private void OnViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            MainThread.BeginInvokeOnMainThread(() =>
+            {
+                if (View != null)
+                {
+                    ShowStatus();
+                }
+            });
+        }
+
+        private void ShowStatus()
+        {
+            _diffAge.Text = _viewModel.DiffAge;
+            _diffStatus.Text = _viewModel.DiffStatus;
+            _diffUsed.Text = _viewModel.DiffUsed;
+            _bytesReceived.Text = _viewModel.BytesReceived.ToString();
+            _toggleButton.Text = _viewModel.NtripButtonText;
         }
     }
 }
