@@ -64,9 +64,14 @@ namespace Geode.Droid.Tests
             Assert.True(Poll.Until(() => _app.OnMain(() => Rows(again).Select(r => r.Caption).SequenceEqual(after))));
 
             var stored = App.IoC.Get<IStorageManager>().Local.GetAppSettings().LocationItemOrder;
-            var nextStart = App.IoC.Get<LocationInfoViewModel>();
-            Assert.Equal(after, nextStart.SortLocationItems(stored).Select(item => item.Caption));
-            nextStart.Cleanup();
+            // On the main thread, as the screen sorts, where the view model's watchdog reads the items.
+            Assert.Equal(after, _app.OnMain(() =>
+            {
+                var nextStart = App.IoC.Get<LocationInfoViewModel>();
+                var order = nextStart.SortLocationItems(stored).Select(item => item.Caption).ToArray();
+                nextStart.Cleanup();
+                return order;
+            }));
         }
 
         [Fact]
