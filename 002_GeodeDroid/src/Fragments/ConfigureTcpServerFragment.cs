@@ -4,7 +4,6 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.AppCompat.Widget;
 using Geode.Core.ViewModel;
-using Microsoft.Maui.ApplicationModel;
 using Mvvm.Core;
 
 namespace Geode.Droid.Fragments
@@ -52,13 +51,7 @@ namespace Geode.Droid.Fragments
 
         private void OnViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            MainThread.BeginInvokeOnMainThread(() =>
-            {
-                if (View != null)
-                {
-                    _toggle.Checked = _viewModel.IsTcpServerEnabled;
-                }
-            });
+            UpdateViewOnMainThread(() => _toggle.Checked = _viewModel.IsTcpServerEnabled);
         }
     }
 }

@@ -11,7 +11,6 @@ using Geode.Core.ViewModel;
 using Geode.Droid.Adapters;
 using Geode.Droid.Utilities;
 using Geode.Droid.Views;
-using Microsoft.Maui.ApplicationModel;
 
 namespace Geode.Droid.Fragments
 {
@@ -173,13 +172,8 @@ namespace Geode.Droid.Fragments
         /// </summary>
         private void ShowQuickCommands()
         {
-            MainThread.BeginInvokeOnMainThread(() =>
-            {
-                if (View != null)
-                {
-                    _quickCommands.Adapter = new MenuItemDescriptionAdapter(Context, _viewModel.QuickCommands);
-                }
-            });
+            UpdateViewOnMainThread(() =>
+                _quickCommands.Adapter = new MenuItemDescriptionAdapter(Context, _viewModel.QuickCommands));
         }
     }
 }

@@ -1,4 +1,8 @@
+using System;
+
 using AndroidX.Fragment.App;
+
+using Microsoft.Maui.ApplicationModel;
 
 using Mvvm.Core;
 
@@ -20,6 +24,21 @@ namespace Geode.Droid.Fragments
         public virtual void LoadViewModel(ScreenChangeMessage msg)
         {
             Message = msg;
+        }
+
+        /// <summary>
+        /// Runs the update of the views on the main thread (a view model may raise its changes on any thread), while
+        /// the fragment still has its view.
+        /// </summary>
+        protected void UpdateViewOnMainThread(Action update)
+        {
+            MainThread.BeginInvokeOnMainThread(() =>
+            {
+                if (View != null)
+                {
+                    update();
+                }
+            });
         }
     }
 }

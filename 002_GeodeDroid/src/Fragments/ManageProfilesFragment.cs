@@ -6,7 +6,6 @@ using Android.Widget;
 using Geode.Core.Model;
 using Geode.Core.ViewModel.Profiles;
 using Geode.Droid.Adapters;
-using Microsoft.Maui.ApplicationModel;
 using Mvvm.Core;
 
 namespace Geode.Droid.Fragments
@@ -86,13 +85,7 @@ namespace Geode.Droid.Fragments
         {
             if (e.PropertyName == nameof(ManageProfilesViewModel.ConfigurationProfiles))
             {
-                MainThread.BeginInvokeOnMainThread(() =>
-                {
-                    if (View != null)
-                    {
-                        UpdateProfiles();
-                    }
-                });
+                UpdateViewOnMainThread(UpdateProfiles);
             }
         }
 

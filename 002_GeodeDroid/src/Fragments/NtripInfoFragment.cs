@@ -4,7 +4,6 @@ using Android.Views;
 using Android.Widget;
 using Geode.Core.ViewModel;
 using Geode.Droid.Views;
-using Microsoft.Maui.ApplicationModel;
 using Mvvm.Core;
 
 namespace Geode.Droid.Fragments
@@ -59,13 +58,7 @@ namespace Geode.Droid.Fragments
 
         private void OnViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            MainThread.BeginInvokeOnMainThread(() =>
-            {
-                if (View != null)
-                {
-                    ShowStatus();
-                }
-            });
+            UpdateViewOnMainThread(ShowStatus);
         }
 
         private void ShowStatus()
