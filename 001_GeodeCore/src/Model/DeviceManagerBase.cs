@@ -66,7 +66,7 @@ namespace Geode.Core.Model
             get => _currentGnssDataProvider;
             // Moves the enabled and port-change handlers from the old provider to the new one.
             // Error is detached here, but it is attached only in OpenConnection after detection
-            // succeeds.
+            // succeeds and after a baud-rate rebuild re-detects the receiver.
             private set
             {
                 ISerialGnssDataProvider oldValue = _currentGnssDataProvider;
@@ -592,6 +592,8 @@ namespace Geode.Core.Model
                 ToastNotification.SendError(Resources.FailedToConnectAfterBaudrateChange, Resources.ReconnectionFailed);
                 return;
             }
+
+            newGnssDataProvider.Error += WhenDataProviderErrorReceived;
 
             // Raised whether or not a compatible receiver was found.
             RaiseBaudRateChanged(e);
