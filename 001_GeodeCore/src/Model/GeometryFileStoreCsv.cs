@@ -58,7 +58,7 @@ namespace Geode.Core.Model
                         {
                             elev = point3D.Z.ToString(CultureInfo.InvariantCulture);
                         }
-                        payload.AddData(new List<string>{point.Number?.ToString(), point.Name, point.Description, "Point", ((Point2D)point.Geometry).Y.ToString(CultureInfo.InvariantCulture), ((Point2D)point.Geometry).X.ToString(CultureInfo.InvariantCulture), elev, point.GeoidalOffset?.ToString()});
+                        payload.AddData(new List<string>{point.Number?.ToString(), point.Name, point.Description, "Point", ((Point2D)point.Geometry).Y.ToString(CultureInfo.InvariantCulture), ((Point2D)point.Geometry).X.ToString(CultureInfo.InvariantCulture), elev, point.GeoidalOffset?.ToString(CultureInfo.InvariantCulture)});
                     }
 
                     exp.ProgressChanged += WhenCsvExportProgressUdpates;
