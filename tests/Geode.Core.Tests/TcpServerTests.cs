@@ -37,9 +37,15 @@ namespace Geode.Core.Tests
             {
                 Assert.Contains(Sentence, Receive(client));
 
+                // Turning the server off closes the client's connection: reading comes to its end.
+                Toggle(false);
+                client.ReceiveTimeout = 5000;
+                var buffer = new byte[4096];
+                while (client.GetStream().Read(buffer, 0, buffer.Length) > 0)
+                {
+                }
             }
 
-            Toggle(false);
             Assert.False(_app.Settings.EnableTcpServer);
             Assert.Throws<SocketException>(() => ConnectClient());
         }

@@ -91,6 +91,8 @@ namespace Geode.Core.Model
             }
 
             _readTokenSource.Dispose();
+            _tcpStream.Dispose();
+            _tcpClient.Close();
         }
 
         public async Task WriteAsync(byte[] data)
