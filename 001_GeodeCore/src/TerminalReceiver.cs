@@ -91,7 +91,7 @@ namespace Geode.Core
             while (_timer.Elapsed.TotalSeconds < 5 && _timer.IsRunning)
             {
 
-                if (_received.Count <= 2)
+                if (_received.Count == 0 || (_received.Count <= 2 && _timer.ElapsedMilliseconds <= 50))
                 {
                     Task.Delay(10).Wait();
                 }

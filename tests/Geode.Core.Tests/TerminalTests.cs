@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using GARRINIX.Tests.Helpers;
 using Geode.Core.Properties;
@@ -57,6 +58,21 @@ namespace Geode.Core.Tests
             Assert.NotNull(_app.Notifications.WaitForToast(toast => toast.Caption == Resources.FailedToSendCommand));
             Assert.DoesNotContain("$JAPP\r\n", _port.Written);
             Assert.DoesNotContain(">>", _textBox.Text);
+        }
+
+        [Fact]
+        public void AnotherDevicesShortReplyIsPassedOn()
+        {
+            var port = new TestSerialPort();
+            using (var host = ReceiverScripts.Connect(port, h => h.RegisterReceiver<TerminalReceiver>(true)))
+            {
+                var passedOn = new List<byte>();
+                host.Current.DataProcessed += (sender, e) => { lock (passedOn) passedOn.AddRange(e.Data); };
+
+                port.Push("A\n");
+
+                Assert.True(Poll.Until(() => { lock (passedOn) return passedOn.Count == 2; }, 1000));
+            }
         }
 
         public void Dispose()
