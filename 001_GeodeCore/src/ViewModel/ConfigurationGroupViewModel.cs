@@ -421,7 +421,7 @@ namespace Geode.Core.ViewModel
         private async Task StartIsWorkingWatcher(CancellationToken cancellationToken)
         {
             // Polls every 200 ms until no configuration is working. Cancellation makes Task.Delay
-            // throw, which this non-awaited task does not observe.
+            // throw, which ends the watcher and clears the working flag.
             while (IsWorking)
             {
                 if (cancellationToken.IsCancellationRequested || IsCheckbox)
@@ -430,7 +430,15 @@ namespace Geode.Core.ViewModel
                     return;
                 }
 
-                await Task.Delay(200, cancellationToken);
+                try
+                {
+                    await Task.Delay(200, cancellationToken);
+                }
+                catch (OperationCanceledException)
+                {
+                    IsWorking = false;
+                    return;
+                }
                 var isWorking = Configurations.Any(item => item.IsWorking);
                 IsWorking = isWorking;
             }
