@@ -35,9 +35,8 @@ namespace Geode.Core.ViewModel
 
         protected override void Update(GnssPosition position)
         {
-            // Position.Accuracy is dereferenced without a null check whenever the position is not
-            // null.
-            if (position != null && position.Accuracy.EstimatedVerticalError.HasValue)
+            // Position.Accuracy is checked for null before it is dereferenced.
+            if (position != null && position.Accuracy != null && position.Accuracy.EstimatedVerticalError.HasValue)
             {
                 _estimateAge.Restart();
                 switch (Settings.CurrentUnits)
