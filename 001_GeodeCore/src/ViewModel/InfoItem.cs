@@ -62,8 +62,8 @@ namespace Geode.Core.ViewModel
         /// </summary>
         public InfoItem(string value)
         {
-            // A fixed text item has no parent, so Cleanup throws on _parent when this constructor
-            // is used.
+            // A fixed text item has no parent, so Cleanup has nothing to unsubscribe when this
+            // constructor is used.
             _value = value;
         }
 
@@ -122,7 +122,10 @@ namespace Geode.Core.ViewModel
         {
             base.Cleanup();
 
-            _parent.PropertyChanged -= OnPropertyChange;
+            if (_parent != null)
+            {
+                _parent.PropertyChanged -= OnPropertyChange;
+            }
         }
 
         #endregion
