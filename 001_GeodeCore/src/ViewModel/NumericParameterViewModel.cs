@@ -25,9 +25,8 @@ namespace Geode.Core.ViewModel
         {
             NumericParameter = item;
             Analytics = analytics;
-            // _value stays 0 until Refresh or a set, so HasChanges is true from construction until
-            // then unless the value is 0.
-            _originalValue = NumericParameter.Value; // don't raise change event
+            // _value starts at the stored value, so HasChanges is false from construction.
+            _value = _originalValue = NumericParameter.Value; // don't raise change event
         }
 
         protected IAnalytics Analytics { get; }
