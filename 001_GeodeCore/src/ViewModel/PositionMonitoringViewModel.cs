@@ -21,9 +21,8 @@ namespace Geode.Core.ViewModel
             _handler = handler;
 
             _receiverHost.CurrentGnssDeviceChanged += WhenReceiverChanges;
-            // The first binding comes from UpdateReceiver, which attaches only the position
-            // handler, so fix-quality changes are not relayed until the host raises
-            // CurrentGnssDeviceChanged at least once.
+            // The first binding comes from UpdateReceiver, which attaches both the position and
+            // fix-quality handlers to the current receiver.
             UpdateReceiver();
         }
 
@@ -63,11 +62,13 @@ namespace Geode.Core.ViewModel
             if (Receiver != null)
             {
                 Receiver.GnssPositionReceived -= WhenPositionChanges;
+                Receiver.GnssFixQualityChanged -= WhenFixQualityChanges;
             }
             Receiver = _receiverHost.Current;
             if (Receiver != null)
             {
                 Receiver.GnssPositionReceived += WhenPositionChanges;
+                Receiver.GnssFixQualityChanged += WhenFixQualityChanges;
             }
         }
 
