@@ -77,11 +77,16 @@ namespace Geode.Core.ViewModel
             {
                 IsWorking = true;
 
-                _message?.OnSelectOk(ProfileName);
+                try
+                {
+                    _message?.OnSelectOk(ProfileName);
+                }
+                finally
+                {
+                    HideMessage();
 
-                HideMessage();
-
-                IsWorking = false;
+                    IsWorking = false;
+                }
             });
         }
 
