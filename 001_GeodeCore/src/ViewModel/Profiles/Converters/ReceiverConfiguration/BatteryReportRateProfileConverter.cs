@@ -44,6 +44,11 @@ namespace Geode.Core.ViewModel.Profiles.Converters.ReceiverConfiguration
             }
 
             var batteryReportConfiguration = _receiverHost.Current.GetConfiguration((int)ConfigurationType.BatteryCharger);
+            if (batteryReportConfiguration == null)
+            {
+                return;
+            }
+
             // First throws when the parameter or the matching item is missing, which stops the
             // apply.
             var batteryReportConfigurationReportRateParameter = batteryReportConfiguration.Parameters.OfType<BatteryReportRateParameter>().First();
