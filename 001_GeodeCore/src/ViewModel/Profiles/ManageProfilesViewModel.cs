@@ -122,10 +122,25 @@ namespace Geode.Core.ViewModel.Profiles
             _applyProfileCommand ?? (_applyProfileCommand = new RelayCommand<ConfigurationProfileModel>(
                 profile =>
                 {
-                    // Runs off the UI thread; exceptions go to SafeFireAndForget's default
-                    // handling instead of being shown to the user.
+                    // Runs off the UI thread; exceptions are shown to the user.
                     Task.Run(() => ApplyProfile(profile))
-                        .SafeFireAndForget();
+                        .SafeFireAndForget(ex =>
+                        {
+                            if (ex is ConfigurationWarningException warning)
+                            {
+                                UserNotification.SendWarning(
+                                    warning.Message,
+                                    warning.Caption,
+                                    actions: warning.Actions.ToUserNotificationActions());
+                            }
+                            else
+                            {
+                                UserNotification.SendWarning(ex.Message, "An error occurred applying profile");
+                            }
+
+                            // The receiver may be partly changed, so the selection is recomputed.
+                            SelectMatchingProfile();
+                        });
                 }));
 
         /// <summary>
