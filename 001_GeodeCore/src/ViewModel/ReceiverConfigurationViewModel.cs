@@ -244,10 +244,12 @@ namespace Geode.Core.ViewModel
                 Refresh(receiver);
                 result = false;
             }
-            // This is reached only after success or a warning. Any other exception propagates and
-            // leaves IsEnabled false and IsWorking true.
-            IsEnabled = true;
-            IsWorking = false;
+            // The flags are restored on every path. Any other exception still propagates.
+            finally
+            {
+                IsEnabled = true;
+                IsWorking = false;
+            }
             NotifyHasChangesChanged();
             return result;
         }
