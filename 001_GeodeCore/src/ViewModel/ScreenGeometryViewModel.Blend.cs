@@ -48,7 +48,7 @@ namespace Geode.Core.ViewModel
             {
                 _timeStamp = stampDate2;
             }
-            else if (DateTime.TryParseExact(timeStamp, "yyyy-M-d HH:m:s.ff", CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out var stampDate3))
+            else if (DateTime.TryParseExact(timeStamp, "yyyy-M-d HH:m:s.ff", CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out var stampDate3))
             {
                 _timeStamp = stampDate3;
             }
