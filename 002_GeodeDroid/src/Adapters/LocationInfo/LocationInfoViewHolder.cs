@@ -75,6 +75,10 @@ namespace Geode.Droid.Adapters.LocationInfo
         /// </summary>
         public void Subscribe(LocationItemViewModel item)
         {
+            if (_viewModel != null)
+            {
+                _viewModel.PropertyChanged -= OnPropertyChanged;
+            }
             _viewModel = item;
             _viewModel.PropertyChanged += OnPropertyChanged;
             _labelView.Text = _viewModel.Caption;
