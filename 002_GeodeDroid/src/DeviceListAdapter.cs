@@ -121,14 +121,6 @@ namespace Geode.Droid
             // IsDiscovered, decides what is shown.
             viewHolder.IsOnline = item.IsConnected;
             viewHolder.IsDiscovered = item.IsDiscovered;
-
-            // Holders are recycled and this handler is added on every bind, so a reused row fires
-            // the listener once per bind. It reads DeviceItem when clicked, so it always reports
-            // the item bound most recently.
-            viewHolder.View.Click += (s, e) =>
-            {
-                _listener.OnDeviceListInteraction(viewHolder.DeviceItem);
-            };
         }
 
         public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
@@ -138,7 +130,15 @@ namespace Geode.Droid
                 .Inflate(Resource.Layout.fragment_geode_item, parent, false);
 
             // Inflated with attachToRoot false, because RecyclerView attaches the view itself.
-            return new DeviceViewHolder(view);
+            var viewHolder = new DeviceViewHolder(view);
+
+            // Added once per holder. It reads DeviceItem when clicked, so it always reports
+            // the item bound most recently.
+            viewHolder.View.Click += (s, e) =>
+            {
+                _listener.OnDeviceListInteraction(viewHolder.DeviceItem);
+            };
+            return viewHolder;
         }
 
         #endregion Methods
