@@ -163,8 +163,9 @@ namespace Geode.Droid.Fragments
                 }
             };
 
-            // Subscribed on every view creation but removed only in OnDestroy, so recreating the
-            // view adds a second handler.
+            // Subscribed on every view creation and removed first, so recreating the view keeps a
+            // single handler.
+            _mockLocation.IsEnabledChanged -= MockLocationPropertyChanged;
             _mockLocation.IsEnabledChanged += MockLocationPropertyChanged;
             
             return root;
