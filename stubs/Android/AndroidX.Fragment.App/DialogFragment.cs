@@ -75,6 +75,8 @@ namespace AndroidX.Fragment.App
             Manager?.BeginTransaction().Remove(this).Commit();
         }
 
+        public virtual void DismissAllowingStateLoss() => Dismiss();
+
         internal override void PerformCreateView()
         {
             Dialog = OnCreateDialog(null);

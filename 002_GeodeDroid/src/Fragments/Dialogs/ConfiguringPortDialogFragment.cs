@@ -25,6 +25,11 @@ public class ConfiguringPortDialogFragment : DialogFragment
 
     private readonly ConfigureReceiverViewModel _viewModel;
 
+    public ConfiguringPortDialogFragment()
+    {
+        _viewModel = null!;
+    }
+
     public ConfiguringPortDialogFragment(ConfigureReceiverViewModel viewModel)
     {
         _viewModel = viewModel;
@@ -56,6 +61,12 @@ public class ConfiguringPortDialogFragment : DialogFragment
 
     public override Dialog OnCreateDialog(Bundle savedInstanceState)
     {
+        if (_viewModel == null)
+        {
+            DismissAllowingStateLoss();
+            return base.OnCreateDialog(savedInstanceState);
+        }
+
         Spinner portSpinner = CreateSpinner();
 
         FrameLayout frameLayout = new(Context)
