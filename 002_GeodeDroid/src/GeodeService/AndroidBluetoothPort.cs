@@ -98,8 +98,8 @@ namespace Geode.Droid.GeodeService
 		}
 
 		/// <summary>
-		/// Waits up to 5 s for the service to bind and up to 10 s for the connection. IsOpen is set
-		/// to true even if the wait times out. Failures get a readable message attached and are
+		/// Waits up to 5 s for the service to bind and up to 10 s for the connection. A timed-out
+		/// wait throws a TimeoutException. Failures get a readable message attached and are
 		/// rethrown.
 		/// </summary>
 		public void Enable(Action<byte[]> callback)
@@ -110,7 +110,10 @@ namespace Geode.Droid.GeodeService
 				_dataCallback = callback;
 				_bluetoothDataProvider.DataAvailable += OnDataAvailable;
 				_bluetoothDataProvider.StateChanged += BluetoothStateChanged;
-				_bluetoothDataProvider.Connect(PortName).Wait(10000);
+				if (!_bluetoothDataProvider.Connect(PortName).Wait(10000))
+				{
+					throw new TimeoutException();
+				}
 				IsOpen = true;
 				PortChanged?.Invoke(this, new SerialPortChangedEventArgs(this, SerialPortChangedEventType.Connected));
 			}
