@@ -40,6 +40,7 @@ namespace Geode.Droid.ViewModels
                 // The call goes to this object's underlying Java Location through its Handle, so
                 // it acts on this instance.
                 JNIEnv.CallVoidMethod(Handle, makeCompleteMethodId);
+                JNIEnv.DeleteGlobalRef(locationClass);
             }
         }
     }

@@ -14,5 +14,9 @@ namespace Android.Runtime
         public static void CallVoidMethod(IntPtr jobject, IntPtr jmethod)
         {
         }
+
+        public static void DeleteGlobalRef(IntPtr jobject)
+        {
+        }
     }
 }
