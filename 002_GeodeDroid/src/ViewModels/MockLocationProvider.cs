@@ -58,6 +58,7 @@ public class MockLocationProvider : IMockLocationProvider
             // whatever value is asked for, and the user is sent to developer settings.
             if (!IsMockLocationEnabled())
             {
+                UnsubscribeFromReceiverEvents();
                 _isEnabled = false;
                 ShowMockLocationDialog(enable: true);
                 return;
@@ -460,6 +461,10 @@ public class MockLocationProvider : IMockLocationProvider
             }
 
             locationService.RemoveTestProvider(LocationManager.GpsProvider);
+        }
+        catch (Java.Lang.IllegalArgumentException e)
+        {
+            _logger.Debug($"Mock location provider was not registered: {e.Message}");
         }
         finally
         {
