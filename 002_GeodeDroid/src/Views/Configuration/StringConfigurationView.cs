@@ -68,7 +68,7 @@ namespace Geode.Droid.Views.Configuration
                 InputScope.FilterFormat => InputTypes.ClassPhone,
                 InputScope.Formatted => InputTypes.ClassText,
                 InputScope.Url => InputTypes.ClassText | InputTypes.TextVariationEmailAddress,
-                InputScope.EmailSmtpAddress => InputTypes.ClassNumber | InputTypes.NumberFlagDecimal,
+                InputScope.EmailSmtpAddress => InputTypes.ClassText | InputTypes.TextVariationEmailAddress,
                 InputScope.NumericPassword => InputTypes.ClassText | InputTypes.TextVariationPassword,
                 InputScope.TelephoneNumber => InputTypes.ClassNumber ,
                 _ => InputTypes.ClassText,
