@@ -265,7 +265,8 @@ namespace SELVEREN.Common.Android
 
             // The wait is taken before CreateBond, so a bond change that comes back at once still
             // ends it.
-            var pairComplete = _btDevicePaired.WaitAsync(token);
+            using var pairCts = CancellationTokenSource.CreateLinkedTokenSource(token);
+            var pairComplete = _btDevicePaired.WaitAsync(pairCts.Token);
 
             // If a bond is already in progress, only wait for its outcome.
             if (device.BondState != Bond.Bonding)
@@ -274,6 +275,7 @@ namespace SELVEREN.Common.Android
 
                 if (! device.CreateBond())
                 {
+                    pairCts.Cancel();
                     return false;
                 }
             }
