@@ -79,12 +79,13 @@ namespace GARRINIX.Devices.Configurations
                 throw new InvalidOperationException(string.Format("Configuration {0} cannot be registered because group {1} was not registered previously", configuration, groupKey));
             }
 
-            // A duplicate is removed from the given group and from the map, then added again.
+            // A duplicate is removed from the group it was registered in and from the map, then added again.
             if (_configurations.ContainsKey(configuration))
             {
                 var preExistingConfig = _configurations.Keys.FirstOrDefault(config => config.Key == configuration.Key);
                 _logger.WarnFormatted("Configuration {0} already existed in the container previously.  Removing previous {1} and re-adding {0}.", configuration, preExistingConfig);
-                RemoveConfiguration(configuration, groupKey);
+                var previousGroupKey = _groups.First(entry => entry.Value == _configurations[configuration]).Key;
+                RemoveConfiguration(configuration, previousGroupKey);
             }
 
             var group = _groups[groupKey];
