@@ -159,9 +159,10 @@ namespace GARRINIX.Devices.Configurations
                     }
                     else
                     {
-                        // The string must be a display text or an enum name, otherwise the cast to
-                        // T throws.
-                        return Convert.ToInt32((T)GetValueFromString(str));
+                        // The string must be a display text or an enum name, otherwise null is
+                        // returned.
+                        var found = GetValueFromString(str);
+                        return found == null ? (int?)null : Convert.ToInt32((T)found);
                     }
                 }
             }
