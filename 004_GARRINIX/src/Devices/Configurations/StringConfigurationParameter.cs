@@ -104,8 +104,8 @@ namespace GARRINIX.Devices.Configurations
 
         public override bool Validate()
         {
-            // Always validates as Metric, which also resets Units to Metric.
-            return Validate(Value);
+            // Validates with the current unit system, or Metric when none is set.
+            return Validate(Value, Units ?? UnitSystem.Metric);
         }
 
         public string Value { get; set; }
