@@ -279,7 +279,14 @@ namespace GARRINIX.Devices
                 {
                     this.DetectionSuccessful = true;
                     // The timeout branch and the error handler can both clear DataProvider through
-                    // UnsubscribeDataProvider, so it is set again for a successful result.
+                    // UnsubscribeDataProvider, so it and its handlers are set again for a successful result.
+                    if (this._dataProvider != dataProvider)
+                    {
+                        dataProvider.DataReceived += this.WhenDataReceived;
+                        dataProvider.Error += this.WhenErrorReceived;
+                        dataProvider.IsEnabledChanged += this.WhenDataProviderEnabledChanges;
+                    }
+
                     this.DataProvider = dataProvider;
                     result = OnDetectionSuccessful();
                 }
@@ -328,6 +335,13 @@ namespace GARRINIX.Devices
         private DeviceCommandResult InnerSendCommand(bool isConfigurationCommand, ReceiverCommand command, bool wait)
         {
             // used to make the call to SendCommand(ReceiverCommand) not overrideable by subclasses. Needed by SendConfigurationCommand
+            bool shared;
+            lock (this.CommandHandlers)
+            {
+                var existing = this.CommandHandlers.FirstOrDefault(h => h.Item1.Equals(command));
+                shared = existing != null && !existing.Item3.Disposed;
+            }
+
             var result = InnerSendCommand(isConfigurationCommand, command);
             if (wait)
             {
@@ -343,8 +357,11 @@ namespace GARRINIX.Devices
                     Logger.WarnFormatted("Command {0} failed. '{1}'", command, result.Exception);
                 }
 
-                // The result returned to waiting callers is already disposed.
-                result.Dispose();
+                // A finished result not shared with another caller is disposed before it is returned.
+                if (!shared && result.IsComplete)
+                {
+                    result.Dispose();
+                }
                 if (!command.HasReply)
                 {
                     // Commands without a reply complete at once, so this leaves a 5 ms gap before
