@@ -174,13 +174,14 @@ namespace GARRINIX.Devices
                 receivers.Sort((type, type2) =>
                 {
                     // always put hint receivers first
-                    if (type2.Name.ToLowerInvariant().Contains(receiverTypeHint))
+                    var typeMatches = type.Name.ToLowerInvariant().Contains(receiverTypeHint);
+                    if (typeMatches != type2.Name.ToLowerInvariant().Contains(receiverTypeHint))
                     {
-                        return 1;
+                        return typeMatches ? -1 : 1;
                     }
 
-                    var currentIndex = receivers.IndexOf(type);
-                    var newIndex = receivers.IndexOf(type2);
+                    var currentIndex = _registeredReceivers.IndexOf(type);
+                    var newIndex = _registeredReceivers.IndexOf(type2);
 
                     if (currentIndex < newIndex)
                     {
