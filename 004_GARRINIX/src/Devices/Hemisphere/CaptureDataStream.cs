@@ -31,6 +31,7 @@ namespace GARRINIX.Devices.Hemisphere
         private ConcurrentQueue<string> _nmeaQueue = new ConcurrentQueue<string>();
         private ConcurrentQueue<byte[]> _binaryQueue = new ConcurrentQueue<byte[]>();
         private bool _loggerBusy;
+        private Task _nmeaDrainTask = Task.CompletedTask;
 
         private IGnssReceiverHost _receiverHost;
         private IGnssReceiver _receiver;
@@ -152,18 +153,26 @@ namespace GARRINIX.Devices.Hemisphere
             if(!_loggerBusy)
             {
                 _loggerBusy = true;
-                while(_nmeaQueue.TryDequeue(out string s) && _logDataToFile)
-                    await _nmeaWriter.WriteLineAsync(s);
-
-                // Flushes at most once per 20 s step of capture time, e.g. at 45 s the quotient is
-                // 2, so counter 2 flushes and moves to 3.
-                if(CaptureDurationStopwatch.ElapsedMilliseconds / 20000 >= _writerCounter)
+                var drainDone = new TaskCompletionSource<bool>();
+                _nmeaDrainTask = drainDone.Task;
+                try
                 {
-                    _writerCounter++;
-                    await _nmeaWriter.FlushAsync();
-                }
+                    while(_nmeaQueue.TryDequeue(out string s) && _logDataToFile)
+                        await _nmeaWriter.WriteLineAsync(s);
 
-                _loggerBusy = false;
+                    // Flushes at most once per 20 s step of capture time, e.g. at 45 s the quotient is
+                    // 2, so counter 2 flushes and moves to 3.
+                    if(_logDataToFile && CaptureDurationStopwatch.ElapsedMilliseconds / 20000 >= _writerCounter)
+                    {
+                        _writerCounter++;
+                        await _nmeaWriter.FlushAsync();
+                    }
+                }
+                finally
+                {
+                    _loggerBusy = false;
+                    drainDone.SetResult(true);
+                }
             }
         }
 
@@ -238,6 +247,8 @@ namespace GARRINIX.Devices.Hemisphere
             WriteDataFromInput -= WriteBinaryDataToLoggingStream;
 
             _logDataToFile = false;
+
+            await _nmeaDrainTask;
 
             if(_nmeaWriter != null)
             {
