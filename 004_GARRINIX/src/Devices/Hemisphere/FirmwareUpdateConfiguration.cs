@@ -40,6 +40,12 @@ namespace GARRINIX.Devices.Hemisphere
         {
             // _receiver is set only by Refresh, so an update requested before any Refresh has no
             // receiver to use.
+            if (_receiver == null)
+            {
+                _updaterParameter.NotifyUpdateError(new InvalidOperationException("No receiver is available for the firmware update."));
+                return;
+            }
+
             using (var updater = new GeodeFirmwareUpdateHost((HemisphereReceiver)_receiver))
             {
                 updater.ProgressChanged += UpdaterOnProgressChanged;
