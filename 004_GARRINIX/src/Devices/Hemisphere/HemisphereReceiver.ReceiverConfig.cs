@@ -237,13 +237,13 @@ namespace GARRINIX.Devices.Hemisphere
 			double updateRate;
 			var activeConfiguration = hemisphere.GetValidActiveConfiguration(false);
 
-			if (activeConfiguration != null)
+			if (activeConfiguration != null && activeConfiguration.Response != null)
 			{
 				updateRate = GetUpdateRateFromConfiguration(activeConfiguration, hemisphere);
 			}
 			else
 			{
-				// With no configuration, the selection and maximum are left as they were.
+				// With no configuration or no response, the selection and maximum are left as they were.
 				receiver.Logger.Error("Failed to refresh update rate");
 				return;
 			}
