@@ -32,6 +32,25 @@ namespace GARRINIX.Tests
         }
 
         [Fact]
+        public void CorrectionSourcePollingGoesOnAfterTheReceiverIsDetectedAgain()
+        {
+            var port = new TestSerialPort().AnswerAsHemisphere();
+            using (var host = ReceiverScripts.Connect(port))
+            {
+                // As a baud rate change does: the receiver is disabled, then detected again on a
+                // new provider over its port.
+                var receiver = host.Current;
+                receiver.Disable();
+                var provider = new SerialPortGnssDataProvider(port, true);
+                provider.Enable();
+                Assert.Equal(DetectionResult.Success, receiver.Detect(provider));
+
+                var polls = port.Written.Count(text => text == "$JDIFF\r\n");
+                Assert.True(Poll.Until(() => port.Written.Count(text => text == "$JDIFF\r\n") > polls));
+            }
+        }
+
+        [Fact]
         public void SilentPortIsReportedAsNoData()
         {
             var port = new TestSerialPort();

@@ -350,6 +350,8 @@ namespace GARRINIX.Devices.Hemisphere
         private async Task StartCorrectionSourceLoop()
         {
             Logger.Debug("Starting JDIFF correction source polling");
+            // A loop keeps the token it started with, so one left from before a disable still ends.
+            var cancellationToken = _cancellationToken;
             var timer = Stopwatch.StartNew();
             var consecutiveTimeouts = 0;
             while (true)
@@ -372,7 +374,7 @@ namespace GARRINIX.Devices.Hemisphere
 
                     if (isWaitingNecessaryResponse == true)
                     {
-                        await Task.Delay(250, _cancellationToken);
+                        await Task.Delay(250, cancellationToken);
                         continue;
                     }
 
@@ -439,7 +441,7 @@ namespace GARRINIX.Devices.Hemisphere
                 {
                     // This sets the polling period of two seconds. Cancelling the token ends the
                     // loop here.
-                    await Task.Delay(2000, _cancellationToken);
+                    await Task.Delay(2000, cancellationToken);
                 }
                 catch (OperationCanceledException)
                 {
@@ -690,6 +692,11 @@ namespace GARRINIX.Devices.Hemisphere
             {
                 RegisterConfigurations();
                 Logger.Debug("Hemisphere receiver detected.");
+                if (_cancellationTokenSource.IsCancellationRequested)
+                {
+                    _cancellationTokenSource = new CancellationTokenSource();
+                    _cancellationToken = _cancellationTokenSource.Token;
+                }
                 StartCorrectionSourceLoop().DoNotAwait();
                 InitiateJkShowSubscriptionInfoRetrievalAfterDelay().DoNotAwait();
                 Thread.Sleep(150);
@@ -1082,7 +1089,7 @@ namespace GARRINIX.Devices.Hemisphere
                 _ntripController.Disconnect();
             }
 
-            // This stops the polling loop. The token source is created only in the constructor.
+            // This stops the polling loop. A new token source is created when detection next completes.
             _cancellationTokenSource?.Cancel();
             base.Disable();
         }
