@@ -34,6 +34,19 @@ namespace GARRINIX.Tests
         }
 
         [Fact]
+        public void AutoFrequencyIsSetWithAJfreqCommand()
+        {
+            _port.AnswerWith("$JFREQ,0", "$>\r\n");
+            using (var host = ReceiverScripts.Connect(_port))
+            {
+                // The receiver leaves the JFREQ query unanswered, so AUTO is not known to be on.
+                ((HemisphereReceiver)host.Current).SendAutoJFreqCommand();
+
+                Assert.Contains("$JFREQ,0\r\n", _port.Written);
+            }
+        }
+
+        [Fact]
         public void CommandWithoutReplyTimesOut()
         {
             using (var host = ReceiverScripts.Connect(_port))

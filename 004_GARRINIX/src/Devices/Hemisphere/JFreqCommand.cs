@@ -25,7 +25,7 @@ namespace GARRINIX.Devices.Hemisphere
 		public JFreqCommand() : base("JLBEAM", $"$JFREQ\r\n")
 		{ }
 
-		public JFreqCommand(string message) : base(commandIdBase + message, $"JFREQ{message}\r\n")
+		public JFreqCommand(string message) : base(commandIdBase + message, $"$JFREQ{message}\r\n")
 		{
 			FixedResponse = "$>\r\n";
 		}
