@@ -134,6 +134,7 @@ namespace GARRINIX.Devices.Hemisphere
                     {
                         _currentChIndex++;
                         ResponseData.Add(ch);
+                        result = ParseResult.Handled;
 
                         if (ch == '\n' && GetResponseString().Contains("Save Complete"))
                         {
