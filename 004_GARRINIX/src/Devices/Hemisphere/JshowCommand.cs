@@ -39,7 +39,7 @@ namespace GARRINIX.Devices.Hemisphere
 
         public double GetDouble(int index)
         {
-            return Convert.ToDouble(Data[index]);
+            return Convert.ToDouble(Data[index], System.Globalization.CultureInfo.InvariantCulture);
         }
 
         public override string ToString()
