@@ -161,6 +161,10 @@ namespace GARRINIX.Devices.Hemisphere
         {
             var response = hemisphere.GetValidActiveConfiguration(false).Response;
             var enabled = new List<HemisphereNmeaSentenceParameter>();
+            if (response == null)
+            {
+                return enabled;
+            }
             var selectedPort = hemisphere.PortToConfigure.GetOtherPortString(hemisphere.ConnectedPort);
 
             foreach (var set in response)
