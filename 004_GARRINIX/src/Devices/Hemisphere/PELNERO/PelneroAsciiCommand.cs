@@ -28,9 +28,9 @@ namespace GARRINIX.Devices.Hemisphere.PELNERO
 
         /// <summary>
         /// Leading '$' bytes are skipped and the prefix is UTF-8 encoded. Here the line ending goes
-        /// on the reply id, not on the command bytes.
+        /// on the command bytes, not on the reply id.
         /// </summary>
-        protected internal PelneroAsciiCommand(string commandId, byte[] command) : base(ResponsePrefix + commandId.TrimStart('$') + "\r\n", Encoding.UTF8.GetBytes(Prefix).Concat(command.SkipWhile(b => b == (byte) '$')).ToArray())
+        protected internal PelneroAsciiCommand(string commandId, byte[] command) : base(ResponsePrefix + commandId.TrimStart('$'), Encoding.UTF8.GetBytes(Prefix).Concat(command.SkipWhile(b => b == (byte) '$')).Concat(Encoding.UTF8.GetBytes("\r\n")).ToArray())
         {
             Timeout = TimeSpan.FromSeconds(2);
         }
