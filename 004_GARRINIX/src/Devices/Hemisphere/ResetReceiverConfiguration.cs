@@ -88,7 +88,7 @@ namespace GARRINIX.Devices.Hemisphere
             // Set JAge to 2700 (45 Minutes)
             var defaultJAge = 2700;
 
-            if (jshowCommand.Response.GetAge() != defaultJAge)
+            if (jshowCommand?.Response == null || jshowCommand.Response.GetAge() != defaultJAge)
             {
                 receiver.SendCommand(new ReceiverCommand("JAGE", $"$JAGE,{defaultJAge}", "$>\r\n"), true);
             }
@@ -117,7 +117,7 @@ namespace GARRINIX.Devices.Hemisphere
 
             var currentEnabledModes = jshowCommand.GetEnabledModes(receiver);
 
-            int? mask = jshowCommand.Response.GetMask();
+            int? mask = jshowCommand.Response?.GetMask();
 
             EnvironmentConfiguration.UpdateEnvironment(currentEnabledModes, recommendedModes, mask, 10, receiver);
         }
