@@ -1408,12 +1408,10 @@ namespace GARRINIX.Devices
 
         protected void UnPause()
         {
-            // this will ensure our pause event is not null (keyed off in the pause method),
-            // holding any threads that are waiting on it, and will throw errors (intentionally)
-            // if they wake up after we've disposed this.  But it will release all the threads first,
-            // which we want even in events, we don't want to hold any in place.
+            // Signalling the event releases all threads waiting on it, and later waits pass
+            // until Pause resets it. We want this even in events, we don't want to hold any in place.
             if (_pauseEvent != null)
-                _pauseEvent.Dispose();
+                _pauseEvent.Set();
 
             IsPaused = false;
         }
