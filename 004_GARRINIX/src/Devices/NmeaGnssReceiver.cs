@@ -52,6 +52,8 @@ namespace GARRINIX.Devices
                 {
                     NmeaProcessor.ProcessRawNmeaData(rd);
                 }
+
+                _detectionDataReceived.Clear();
             }
 
             return DetectionResult.Success;
@@ -60,6 +62,10 @@ namespace GARRINIX.Devices
         protected override void OnDetectionStart(IGnssDataProvider dataProvider)
         {
             _dataDetectBuffer.Clear();
+            lock (_detectionDataReceived)
+            {
+                _detectionDataReceived.Clear();
+            }
         }
 
         /// <summary>
