@@ -216,10 +216,12 @@ namespace GARRINIX.Devices
                 if (_referencePosition.GetElapsedTime().TotalSeconds < 1.5)
                     return;
             }
-            // Ensures Average below has at least one value when no offset was recorded yet; an
-            // empty list would throw.
+            // Tries to give Average below at least one value when no offset was recorded yet; an
+            // empty list would throw, so nothing is done while it stays empty.
             if (_clockOffsetAverage.Count == 0)
                 UpdateClockOffset(position);
+            if (_clockOffsetAverage.Count == 0)
+                return;
             double newAverage = _clockOffsetAverage.Average();
             AverageClockOffset = newAverage;
 
@@ -230,6 +232,8 @@ namespace GARRINIX.Devices
             var averageDelta = Math.Abs(_referenceAverage - newAverage);
             // A small drift of the average (under 12 ms) keeps the current reference.
             if ((averageDelta < 12 && _referencePosition != null))
+                return;
+            if (position.ClockOffset == null)
                 return;
             double currentDelta = Math.Abs(position.ClockOffset.Value.TotalMilliseconds - newAverage);
             _logger.DebugFormatted("New Avg: {0:N2}.  Current Diff: {1:N2}", newAverage, currentDelta);
