@@ -81,13 +81,13 @@ namespace GARRINIX.Devices.Ublox
                 _cnoFixThreshold = value;
 
                 var payload = GetPayload();
-                // This writes offset 25 but toggles the UtcStandard bit, so it shares that bit
-                // with the UtcStandard property. Clearing either one to null clears the bit for
-                // both.
+                // This writes offset 25 and toggles the same bit as CnoThresholdNumberSatellites,
+                // so it shares that bit with that property. Clearing either one to null clears
+                // the bit for both.
                 Array.Copy(EndianAwareBitConverter.GetBytes((short)(value ?? 0), Endianness.LittleEndian), 0, payload, 25, 1);
                 UpdatePayload(payload);
 
-                Mask = value.HasValue ? Mask | Nav5Bitfield.UtcStandard : Mask & ~Nav5Bitfield.UtcStandard;
+                Mask = value.HasValue ? Mask | Nav5Bitfield.CnoThresholdNumberOfSatellitesMask : Mask & ~Nav5Bitfield.CnoThresholdNumberOfSatellitesMask;
             }
         }
 
