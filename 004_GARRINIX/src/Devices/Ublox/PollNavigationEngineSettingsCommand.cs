@@ -56,9 +56,9 @@ namespace GARRINIX.Devices.Ublox
                         DynModel = (UbloxPlatform)receivedPayload[2];
                         break;
                     case Nav5Bitfield.MinEl:
-                        // Convert.ToSByte on a byte throws OverflowException for values above 127,
-                        // so negative elevations arrive as an exception.
-                        MinElevation = Convert.ToSByte(receivedPayload[12]);
+                        // The byte holds a signed value, so values above 127 are reinterpreted
+                        // as negative elevations.
+                        MinElevation = unchecked((sbyte)receivedPayload[12]);
                         break;
                     case Nav5Bitfield.PosFixMode:
                         FixMode = (PositionFixingMode)receivedPayload[3];
