@@ -64,6 +64,7 @@ namespace GARRINIX
                 _receiver.PollCorrectionSource = false;
                 await Task.Delay(50);
                 _receiver.Logger.Info($"Beginning firmware update process with file {fileName}.");
+                _client?.Dispose();
                 _client = new YModemClient(_receiver.DataProvider as ISerialGnssDataProvider ??
                                            throw new ArgumentException(
                                                "Receiver must be connected via USB or serial to perform a firmware update."));
@@ -154,6 +155,8 @@ namespace GARRINIX
         /// </summary>
         public void Dispose()
         {
+            _receiver.DataProvider.DataReceived -= DataProviderOnDataReceived;
+            _client?.Dispose();
         }
         #endregion
 
@@ -161,7 +164,7 @@ namespace GARRINIX
         /// Sends header block 0, then 1024-byte blocks numbered from 1, then EOT. Every packet must
         /// be answered with ACK before the next one is sent.
         /// </summary>
-        public class YModemClient
+        public class YModemClient : IDisposable
         {
             private const byte SOH = 0x01;
             private const byte STX = 0x02;
@@ -183,6 +186,15 @@ namespace GARRINIX
 
                 _dataReceived = new AutoResetEvent(false);
                 _inData = new ConcurrentQueue<byte>();
+            }
+
+            /// <summary>
+            /// Detaches from the connection and releases the wait handle.
+            /// </summary>
+            public void Dispose()
+            {
+                SerialConnection.DataReceived -= OnDataReceived;
+                _dataReceived.Dispose();
             }
 
             /// <summary>
@@ -310,8 +322,8 @@ namespace GARRINIX
                 var block = 1;
                 while (stream.Position < stream.Length)
                 {
-                    await stream.ReadAsync(data, 0, 1024);
-                    var packet = BuildPacket(block, data);
+                    var read = await stream.ReadAsync(data, 0, 1024);
+                    var packet = BuildPacket(block, data.Take(read).ToArray());
                     await SendPacket(packet);
                     // Progress is capped at the length. With 2500 bytes the third block reports
                     // 2500 rather than 3072.
