@@ -94,7 +94,10 @@ namespace GARRINIX.Nmea
 				BitErrorRate1 = ber;
 
 				int ber2 = 0;
-				int.TryParse(bers[1], out ber2);
+				if (bers.Length > 1)
+				{
+					int.TryParse(bers[1], out ber2);
+				}
 				BitErrorRate2 = ber2;
 			}
 
