@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace GARRINIX.Ntrip
 {
@@ -50,8 +51,8 @@ namespace GARRINIX.Ntrip
                 Operator = parts[4],
                 NmeaSupport = NtripUtil.GetNmeaSupportFromString(parts[5]),
                 Country = parts[6],
-                Latitude = double.Parse(parts[7]),
-                Longitude = double.Parse(parts[8]),
+                Latitude = double.Parse(parts[7], CultureInfo.InvariantCulture),
+                Longitude = double.Parse(parts[8], CultureInfo.InvariantCulture),
                 FallbackHost = HasStringContent(parts, 9) ? parts[9] : null,
                 FallbackPort = HasStringContent(parts, 10) ? int.Parse(parts[10]) : 0,
                 Misc = HasStringContent(parts, 11) ? parts[parts.Length - 1] : null
