@@ -52,6 +52,10 @@ namespace Geode.Core.Tests
             _app.Settings.CurrentUnits = UnitSystem.Imperial;
             Assert.Equal("4050.20", altitude.Data);
             Assert.Equal("feet", altitude.Units);
+
+            // Less than a degree west of Greenwich is still west.
+            Assert.NotNull(_app.PushFix(51.5, -0.1246));
+            Assert.True(Poll.Until(() => Item<LongitudeLocationItem>().Data == "0.1246° W"), Item<LongitudeLocationItem>().Data);
         }
 
         public void Dispose()

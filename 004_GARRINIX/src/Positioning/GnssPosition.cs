@@ -371,11 +371,6 @@ namespace GARRINIX.Positioning
                 hashCode = (hashCode * 397) ^ Latitude.GetHashCode();
                 hashCode = (hashCode * 397) ^ Speed.GetHashCode();
                 hashCode = (hashCode * 397) ^ TimeStamp.GetHashCode();
-                hashCode = (hashCode * 397) ^ (int)FixType;
-                hashCode = (hashCode * 397) ^ (int)FixQuality;
-                hashCode = (hashCode * 397) ^ SatellitesInFix;
-                hashCode = (hashCode * 397) ^ (Accuracy != null ? Accuracy.GetHashCode() : 0);
-                hashCode = (hashCode * 397) ^ TrueHeading.GetHashCode();
                 return hashCode;
             }
         }
@@ -504,8 +499,8 @@ namespace GARRINIX.Positioning
             {
             }
             double? avgGeoid = null;
-            // A zero, negative or NaN geoid total leaves the averaged geoid altitude null.
-            if (geoid > 0 && !double.IsNaN(geoid))
+            // No geoid values, or a NaN geoid total, leaves the averaged geoid altitude null.
+            if (geoidCount > 0 && !double.IsNaN(geoid))
             {
                 avgGeoid = geoid / geoidCount;
             }
@@ -769,8 +764,8 @@ namespace GARRINIX.Positioning
                         switch (specifier)
                         {
                             case 'I':
-                                // The indicator is chosen from the sign of the truncated degrees.
-                                result.Append(degrees < 0 ? negativeIndicator : positiveIndicator);
+                                // The indicator is chosen from the sign of the decimal value.
+                                result.Append(decimalValue < 0 ? negativeIndicator : positiveIndicator);
                                 break;
                             case 'D':
                                 if (decimalMode)
@@ -783,7 +778,7 @@ namespace GARRINIX.Positioning
                                     // With an indicator present, degrees print unsigned because
                                     // the letter carries the sign. The degree sign is only added
                                     // when minutes follow.
-                                    result.Append(containsI ? Math.Abs(degrees).ToString(formatProvider) : degrees.ToString(formatProvider));
+                                    result.Append(containsI ? Math.Abs(degrees).ToString(formatProvider) : decimalValue < 0 ? NumberFormatInfo.GetInstance(formatProvider).NegativeSign + Math.Abs(degrees).ToString(formatProvider) : degrees.ToString(formatProvider));
                                     if (containsM)
                                     {
                                         result.Append("°");
@@ -887,7 +882,7 @@ namespace GARRINIX.Positioning
             // emitted here.
             if (specifier == 'I')
             {
-                result.Append(degrees < 0 ? negativeIndicator : positiveIndicator);
+                result.Append(decimalValue < 0 ? negativeIndicator : positiveIndicator);
             }
 
             return result.ToString();
@@ -1202,7 +1197,7 @@ namespace GARRINIX.Positioning
                 }
             }
             double degreesValue;
-            if (!double.TryParse(degrees, out degreesValue))
+            if (!double.TryParse(degrees, NumberStyles.Float | NumberStyles.AllowThousands, cultureInfo, out degreesValue))
             {
                 point = double.NaN;
                 return false;
@@ -1210,14 +1205,14 @@ namespace GARRINIX.Positioning
             // The sign of the degrees is applied to minutes and seconds, so they move the value
             // away from zero. "-12 30" with format "D M" gives -12.5.
             int sign = 1;
-            if (degreesValue < 0)
+            if (degreesValue < 0 || degrees.StartsWith(NumberFormatInfo.GetInstance(cultureInfo).NegativeSign, StringComparison.Ordinal))
             {
                 sign = -1;
             }
             if (containsM && !string.IsNullOrEmpty(minutes))
             {
                 double minutesValue;
-                if (!double.TryParse(minutes, out minutesValue))
+                if (!double.TryParse(minutes, NumberStyles.Float | NumberStyles.AllowThousands, cultureInfo, out minutesValue))
                 {
                     point = double.NaN;
                     return false;
@@ -1226,7 +1221,7 @@ namespace GARRINIX.Positioning
                 if (containsS && !string.IsNullOrEmpty(seconds))
                 {
                     double secondsValue;
-                    if (!double.TryParse(seconds, out secondsValue))
+                    if (!double.TryParse(seconds, NumberStyles.Float | NumberStyles.AllowThousands, cultureInfo, out secondsValue))
                     {
                         point = double.NaN;
                         return false;
