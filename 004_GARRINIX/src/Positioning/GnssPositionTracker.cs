@@ -315,7 +315,7 @@ namespace GARRINIX.Positioning
 
                     if (trackPointCount >= 2)
                     {
-                        var secondLastPosition = _lastTrackPositions.ElementAt(1);
+                        var secondLastPosition = _lastTrackPositions.ElementAt(_lastTrackPositions.Count - 2);
 
                         var dist1 = SquareDistance(currentPosition.Latitude - secondLastPosition.Latitude, currentPosition.Longitude - secondLastPosition.Longitude);
                         var dist2 = SquareDistance(LastTrackPosition.Latitude - currentPosition.Latitude, LastTrackPosition.Longitude - currentPosition.Longitude);
