@@ -55,9 +55,8 @@ namespace Mvvm.Core.Notification
             : base(message, caption, severity, priority)
         {
             CheckBoxMessage = checkboxMessage;
-            // A null actions array uses the default "Ok" action; an empty array has no entries to
-            // add, so Actions also falls back to the default list.
-            if (actions == null)
+            // A null or empty actions array uses the default "Ok" action.
+            if (actions == null || actions.Length == 0)
             {
                 AttachDefaultCommands();
             }
