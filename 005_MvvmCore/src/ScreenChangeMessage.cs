@@ -150,7 +150,7 @@ namespace Mvvm.Core
         public static ScreenChangeMessage<T> Show<T>(ViewContext context, T viewModel = default(T))
             where T : ViewModelBase, IScreenViewModel
         {
-            var generic = new ScreenChangeMessage<T>(context);
+            var generic = new ScreenChangeMessage<T>(viewModel, context);
             generic.Show();
             return generic;
         }
