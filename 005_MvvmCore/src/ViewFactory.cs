@@ -154,7 +154,7 @@ namespace Mvvm.Core
                     {
                         // A prefix match is tried across all exported types first, so "OrderView"
                         // may pick "OrderViewPage", or whichever type comes first.
-                        if (view.Name.StartsWith(viewTypeName))
+                        if (view != viewModelType && view.Name.StartsWith(viewTypeName))
                         {
                             viewType = view;
                             break;
@@ -166,7 +166,7 @@ namespace Mvvm.Core
                     {
                         foreach (Type view in assembly.ExportedTypes)
                         {
-                            if (view.Name.Contains(viewTypeName))
+                            if (view != viewModelType && view.Name.Contains(viewTypeName))
                             {
                                 viewType = view;
                                 break;
