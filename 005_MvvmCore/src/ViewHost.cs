@@ -414,7 +414,7 @@ namespace Mvvm.Core
 
         public bool HasDialog
         {
-            get { return Current != null; }
+            get { return _currentDialog != null; }
         }
 
         public ScreenChangeMessage CurrentScreen
@@ -429,10 +429,10 @@ namespace Mvvm.Core
         {
             get
             {
-                // Counts the current screen, a visible overlay, and every queued dialog and
-                // screen. For example, a current screen, a visible overlay, two queued dialogs and
-                // one queued screen give 1 + 1 + 2 + 1 = 5.
-                var count = Current != null ? 1 : 0;
+                // Counts the current screen, the current dialog, a visible overlay, and every
+                // queued dialog and screen. For example, a current screen, a visible overlay, two
+                // queued dialogs and one queued screen give 1 + 1 + 2 + 1 = 5.
+                var count = (Current != null ? 1 : 0) + (_currentDialog != null ? 1 : 0);
 
                 if (_notifications.IsVisible)
                 {
