@@ -40,7 +40,7 @@ namespace Mvvm.Core.ViewModel.FormOverlay {
         /// non-generic property.
         /// </summary>
         public new TValueType Value {
-            get { return (TValueType)base.Value; }
+            get { return base.Value == null ? default(TValueType) : (TValueType)base.Value; }
             set { base.Value = value; }
         }
     }
