@@ -71,7 +71,7 @@ namespace Mvvm.Core.ViewModel {
             RaisePropertyChanged(nameof(Indeterminant));
         }
 
-        public bool HasCancelCommand => CancelCommand != null;
+        public bool HasCancelCommand => Message?.CancelCommand != null;
         public bool HasStatus => Status != null;
         public bool Indeterminant => Message?.Indeterminant ?? true;
 
