@@ -126,9 +126,8 @@ namespace Mvvm.Core.ViewModel {
                 // The static flag mirrors the most recently set instance, so with several
                 // instances it reflects whichever was set last.
                 IsNotificationVisible = IsErrorVisible = value;
-                // On hide, the commands are nulled so the next access to Button1Command to
-                // Button3Command builds fresh RelayCommands. Handlers still attached to the old
-                // ones get no more CanExecuteChanged.
+                // On hide, the bindings are cleared. The same RelayCommands are kept, so handlers
+                // attached to them keep getting CanExecuteChanged.
                 if (!IsErrorVisible) {
                     ClearBindings();
                     _visibleNotification = null;
@@ -239,9 +238,9 @@ namespace Mvvm.Core.ViewModel {
             ErrorMessage = null;
             ErrorTitle = null;
             CheckBoxMessage = null;
-            _button1Command = null;
-            _button2Command = null;
-            _button3Command = null;
+            _button1Command?.RaiseCanExecuteChanged();
+            _button2Command?.RaiseCanExecuteChanged();
+            _button3Command?.RaiseCanExecuteChanged();
         }
 
         private void ClickButton1() {
@@ -269,7 +268,7 @@ namespace Mvvm.Core.ViewModel {
                         TotalNotificationCount = 0;
                     _visibleNotification = null;
                 }
-                // Hiding first clears the bindings and button commands. The next message then
+                // Hiding first clears the bindings. The next message then
                 // loads into a blank state and raises IsVisibleChanged again.
                 IsVisible = false;
 
@@ -277,6 +276,8 @@ namespace Mvvm.Core.ViewModel {
                 if (nextMessage != null) {
                     LoadMessageData(nextMessage);
                 }
+                ShowNotificationCount = _notificationCount.Count > 1;
+                RaisePropertyChanged(nameof(NotificationCountString));
             }
         }
 
