@@ -108,9 +108,8 @@ namespace Mvvm.Core {
                     throw new InvalidOperationException(
                         "If the ANY context is being used it must provide an on create action that returns the default view context.  The context is not assumed.");
                 }
-                key = new ViewModelKey(onCreateAction(viewModel), token, viewModelType);
-            }
-            if (onCreateAction != null) {
+                key = new ViewModelKey(onCreateAction(viewModel), token, actualViewModelType);
+            } else if (onCreateAction != null) {
                 onCreateAction(viewModel);
             }
             _viewModels.Add(key, viewModel);
