@@ -81,7 +81,7 @@ namespace Mvvm.Core {
 
                 // Each step is kept once, in first-visit order, so Cleanup reaches every step that
                 // was shown.
-                if(!_steps.Contains(value)) {
+                if(value != null && !_steps.Contains(value)) {
                     _steps.Add(value);    
                 }
                 
