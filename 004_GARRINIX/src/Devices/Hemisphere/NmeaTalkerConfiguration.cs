@@ -49,7 +49,7 @@ namespace GARRINIX.Devices.Hemisphere
             var hemisphere = (HemisphereReceiver)receiver;
             var configuration = hemisphere.GetValidActiveConfiguration(false);
 
-            if (configuration == null)
+            if (configuration?.Response == null)
             {
                 receiver.Logger.Warn("Failed to refresh nmea talker configuration because jshow command did not reply");
                 return;
