@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Threading;
@@ -80,7 +81,7 @@ namespace GARRINIX.Devices.Hemisphere
                 throw new Exception("Failed to fetch battery report rate.");
             }
 
-            if (double.TryParse(cmd.Value, out var responseValue))
+            if (double.TryParse(cmd.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var responseValue))
             {
                 return responseValue;
             }
