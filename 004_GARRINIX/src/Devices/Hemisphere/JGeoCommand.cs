@@ -1,6 +1,7 @@
 using SELVEREN.Common.Logging;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace GARRINIX.Devices.Hemisphere
 {
@@ -78,13 +79,13 @@ namespace GARRINIX.Devices.Hemisphere
             {
                 // If parsing fails, the value is left at 0, so an unreadable elevation or azimuth
                 // shows up as 0 rather than an error.
-                Decimal.TryParse(fieldData.Substring(3), out var elevation);
+                Decimal.TryParse(fieldData.Substring(3), NumberStyles.Number, CultureInfo.InvariantCulture, out var elevation);
                 this.Elevation = (int)Math.Round(elevation);
             }
 
             if (fieldIndex == 5)
             {
-                Decimal.TryParse(fieldData.Substring(3), out var azimuth);
+                Decimal.TryParse(fieldData.Substring(3), NumberStyles.Number, CultureInfo.InvariantCulture, out var azimuth);
                 this.Azimuth = (int)Math.Round(azimuth);
             }
 
