@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace GARRINIX.Ntrip
 {
@@ -53,7 +54,7 @@ namespace GARRINIX.Ntrip
                 // Some tables omit a field before latitude. If field 9 is not numeric, every later
                 // field is read one position further on. For example,
                 // "STR;a;b;c;d;e;f;g;h;x;52.1;4.3" reads latitude from field 10.
-                delta = decimal.TryParse(TryGetPart(parts, 9), out dummy) ? 0 : 1;
+                delta = decimal.TryParse(TryGetPart(parts, 9), NumberStyles.Number, CultureInfo.InvariantCulture, out dummy) ? 0 : 1;
 
                 desc.Latitude = TryGetPart(parts, 9 + delta);
                 desc.Longitude = TryGetPart(parts, 10 + delta);

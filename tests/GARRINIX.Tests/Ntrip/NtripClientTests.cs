@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -60,6 +61,27 @@ namespace GARRINIX.Tests.Ntrip
 
             Assert.Equal(new[] { "GEODE32 RTCM 3.2 B", "OPEN RTCM 3.0 N" },
                 table.Streams.Select(s => $"{s.MountPoint} {s.Format} {s.Authentication}"));
+        }
+
+        [Fact]
+        public void SourceTableIsReadAlikeUnderACommaDecimalCulture()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
+            try
+            {
+                var table = NtripSourceTable.FromString("SOURCETABLE 200 OK\r\n" +
+                    "CAS;caster.example;2101;EXAMPLE;Operator;0;FRA;48.85;2.35;;0;\r\n" +
+                    "STR;GEODE32;GEODE32;RTCM 3.2;;;;;;48.85;2.35;1;;;;B;;\r\nENDSOURCETABLE\r\n", NullLogger.Instance);
+
+                Assert.Equal(48.85, table.Casters.Single().Latitude);
+                var stream = table.Streams.Single();
+                Assert.Equal(new[] { "48.85", "2.35", "B" }, new[] { stream.Latitude, stream.Longitude, stream.Authentication });
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]
