@@ -70,23 +70,18 @@ namespace Geode.Droid.Adapters.LocationInfo
         public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)
         {
             var viewHolder = holder as LocationInfoViewHolder;
-            // Rebinding adds another property handler, and the handler from the previous item is
-            // not removed.
+            // Rebinding moves the property handler from the previous item to this one.
             viewHolder?.Subscribe(LocationItems[position]);
-            if (viewHolder != null)
-            {
-                // Each bind adds another touch handler, so a reused holder can call OnStartDrag
-                // more than once per touch.
-                viewHolder.DragHandleTouch += (s, e) => {
-                    _dragListener.OnStartDrag(viewHolder);
-                };
-            }
         }
 
         public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
         {
             var view = LayoutInflater.From(parent.Context)?.Inflate(Resource.Layout.location_info_view, parent, false);
             var viewHolder = new LocationInfoViewHolder(view);
+            // Added once per holder, so a reused holder calls OnStartDrag once per touch.
+            viewHolder.DragHandleTouch += (s, e) => {
+                _dragListener.OnStartDrag(viewHolder);
+            };
             return viewHolder;
         }
 
