@@ -25,6 +25,10 @@ public class UserNotificationDialogFragment : DialogFragmentBase
     private readonly ILogger _logger;
     private readonly UserNotification _userNotification;
 
+    public UserNotificationDialogFragment()
+    {
+    }
+
     public UserNotificationDialogFragment(UserNotification userNotification, ILogger logger)
     {
         // An AlertDialog has only three button slots, so longer action lists are refused at
@@ -51,6 +55,12 @@ public class UserNotificationDialogFragment : DialogFragmentBase
 
     public override Dialog OnCreateDialog(Bundle savedInstanceState)
     {
+        if (_userNotification == null)
+        {
+            DismissAllowingStateLoss();
+            return base.OnCreateDialog(savedInstanceState);
+        }
+
         AlertDialog.Builder builder = new(Microsoft.Maui.ApplicationModel.Platform.CurrentActivity);
 
         builder.SetTitle(_userNotification.Caption);
