@@ -315,8 +315,8 @@ namespace GARRINIX
             public async Task SendFile(Stream stream, string name)
             {
                 var length = (int) (stream.Length - stream.Position);
-                var file = BuildInitialPacket(name, length);
-                await SendPacket(file);
+                var headerPacket = BuildInitialPacket(name, length);
+                await SendPacket(headerPacket);
 
                 var data = new byte[1024];
                 var block = 1;

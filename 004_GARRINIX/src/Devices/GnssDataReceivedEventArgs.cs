@@ -9,7 +9,7 @@ namespace GARRINIX.Devices
         private readonly TimeSpan? _receiveTimeOffset;
         private readonly Stopwatch _receiveStopwatch;
 
-        private string _nmea;
+        private string _asciiData;
 
         /// <summary>
         /// The stopwatch starts here, so elapsed time counts from the moment these args are built
@@ -82,20 +82,20 @@ namespace GARRINIX.Devices
             get
             {
                 // The first value found is cached; later changes to Data are not seen.
-                if (_nmea != null)
-                    return _nmea;
+                if (_asciiData != null)
+                    return _asciiData;
 
                 // An empty DecodedString is skipped and Data is decoded as UTF-8 instead.
                 if (!string.IsNullOrEmpty(DecodedString))
                 {
-                    _nmea = DecodedString;
-                    return _nmea;
+                    _asciiData = DecodedString;
+                    return _asciiData;
                 }
 
                 if (Data != null)
                 {
-                    _nmea = Encoding.UTF8.GetString(Data, 0, Data.Length);
-                    return _nmea;
+                    _asciiData = Encoding.UTF8.GetString(Data, 0, Data.Length);
+                    return _asciiData;
                 }
                 return null;
             }

@@ -46,12 +46,12 @@ namespace GARRINIX.Devices
         }
 
         private Timer _dataWatchdog;
-        private int _expectedDataFrequency;
+        private int _expectedDataIntervalMs;
         private TimeSpan? _updateRate;
         private GnssPosition _referencePosition;
         private uint _positionsReceived;
         private double _referenceAverage;
-        private readonly List<double> _clockOffsetAverage = new List<double>();
+        private readonly List<double> _clockOffsets = new List<double>();
         private readonly Stopwatch _pulseStopwatch = new Stopwatch();
         private readonly Stopwatch _referenceAge = new Stopwatch();
         private NmeaStringSet _nmeaSet = new NmeaStringSet();
@@ -87,7 +87,7 @@ namespace GARRINIX.Devices
             {
                 _logger.Info("Enabling Synchronized NMEA GNSS Device.");
                 // Clears all timing state so offsets from an earlier session do not carry over.
-                _clockOffsetAverage.Clear();
+                _clockOffsets.Clear();
 
                 _referencePosition = null;
 
@@ -113,7 +113,7 @@ namespace GARRINIX.Devices
             var position = Position;
             // Times out when no position exists or the last one is older than the expected
             // interval, with 50 ms as the floor.
-            if (position == null || position.GetElapsedTime().TotalMilliseconds > Math.Max(50, _expectedDataFrequency))
+            if (position == null || position.GetElapsedTime().TotalMilliseconds > Math.Max(50, _expectedDataIntervalMs))
             {
                 // Fires once per outage: after the quality is set to Invalid later ticks do
                 // nothing until a fix returns.
@@ -121,7 +121,7 @@ namespace GARRINIX.Devices
                 {
                     _logger.Warn("Timeout receiving NMEA data");
                     if (DisableDataWatchdog) return;
-                    RaiseError(new GnssDeviceErrorEventArgs(new TimeoutException(string.Format(Properties.Resources.NMEADataTimeout, _expectedDataFrequency)), false));
+                    RaiseError(new GnssDeviceErrorEventArgs(new TimeoutException(string.Format(Properties.Resources.NMEADataTimeout, _expectedDataIntervalMs)), false));
 
                     FixQuality = FixQuality.Invalid;
                     FixType = FixType.Unknown;
@@ -200,7 +200,7 @@ namespace GARRINIX.Devices
                 var timeoutDelay = Convert.ToInt32((int) (updateRate.TotalMilliseconds * 3));
                 timeoutDelay = Math.Min(timeoutDelay, DefaultTimeout);
                 timeoutDelay = Math.Max(1000, timeoutDelay);
-                _expectedDataFrequency = timeoutDelay;
+                _expectedDataIntervalMs = timeoutDelay;
             }
             else if (updateRate.TotalMilliseconds < 0)
             {
@@ -218,11 +218,11 @@ namespace GARRINIX.Devices
             }
             // Tries to give Average below at least one value when no offset was recorded yet; an
             // empty list would throw, so nothing is done while it stays empty.
-            if (_clockOffsetAverage.Count == 0)
+            if (_clockOffsets.Count == 0)
                 UpdateClockOffset(position);
-            if (_clockOffsetAverage.Count == 0)
+            if (_clockOffsets.Count == 0)
                 return;
-            double newAverage = _clockOffsetAverage.Average();
+            double newAverage = _clockOffsets.Average();
             AverageClockOffset = newAverage;
 
             // The first few positions only feed the average and never set a reference.
@@ -268,11 +268,11 @@ namespace GARRINIX.Devices
 
         private void UpdateClockOffset(double offset)
         {
-            _clockOffsetAverage.Add(offset);
+            _clockOffsets.Add(offset);
 
             // Keeps a sliding window of the last 30 offsets.
-            if (_clockOffsetAverage.Count > 30)
-                _clockOffsetAverage.RemoveAt(0);
+            if (_clockOffsets.Count > 30)
+                _clockOffsets.RemoveAt(0);
         }
 
         private void UpdateReferencePosition(GnssPosition position, double averageClockOffsetAtTimeOfReference)
@@ -365,8 +365,8 @@ namespace GARRINIX.Devices
             _nmeaSet.RemoveStaleKeys();
             var pos = ProcessStringSet(_nmeaSet);
 
-            if (_expectedDataFrequency <= 0)
-                _expectedDataFrequency = DefaultTimeout;
+            if (_expectedDataIntervalMs <= 0)
+                _expectedDataIntervalMs = DefaultTimeout;
             if (pos != null)
             {
                 // Only the first sentence of a new epoch updates offsets and correction; later
@@ -390,7 +390,7 @@ namespace GARRINIX.Devices
             if (_dataWatchdog != null)
             {
                 _dataWatchdog.Dispose();
-                _dataWatchdog = new Timer(OnWatchdogTimeout, null, _expectedDataFrequency, _expectedDataFrequency);
+                _dataWatchdog = new Timer(OnWatchdogTimeout, null, _expectedDataIntervalMs, _expectedDataIntervalMs);
             }
 
             if (pos == null && Position == null)

@@ -106,8 +106,8 @@ namespace GARRINIX.Geometry
         {
             // Ellipsoidal distance that also includes the altitude difference between the two
             // points.
-            var distance = GeodeticCalculator.CalculateGeodeticMeasurement(Ellipsoid.WGS84, source.ToGlobalPosition(), destination.ToGlobalPosition());
-            return new GeoDistance(distance.PointToPointDistance);
+            var measurement = GeodeticCalculator.CalculateGeodeticMeasurement(Ellipsoid.WGS84, source.ToGlobalPosition(), destination.ToGlobalPosition());
+            return new GeoDistance(measurement.PointToPointDistance);
         }
 
         public static GlobalPosition ToGlobalPosition(this Point3D point)

@@ -69,12 +69,12 @@ namespace GARRINIX.Geometry
                 {
                     // X where the edge crosses the point's Y; the crossing test above keeps the
                     // divisor nonzero.
-                    var distance = (ring[j].X - ring[i].X) * (point.Y - ring[i].Y) / (ring[j].Y - ring[i].Y) + ring[i].X;
+                    var crossingX = (ring[j].X - ring[i].X) * (point.Y - ring[i].Y) / (ring[j].Y - ring[i].Y) + ring[i].X;
                     // A crossing within this tolerance of the point counts as on the edge instead
                     // of toggling.
-                    if (!(Math.Abs(distance - point.X) < 0.0000000005))
+                    if (!(Math.Abs(crossingX - point.X) < 0.0000000005))
                     {
-                        if (point.X < distance)
+                        if (point.X < crossingX)
                         {
                             inside = !inside;
                         }

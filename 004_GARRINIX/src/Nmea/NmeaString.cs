@@ -293,7 +293,7 @@ namespace GARRINIX.Nmea
 		protected static DateTime? GetUtcTime(string timeString)
 		{
 			var parsedDate = InternalGetUtcTime(timeString);
-			//PW-4049 Atlas firmware regression bug: if a timestamp is ~1m old, there is a chance that the date was captured on a boundry
+			//Atlas firmware regression bug: if a timestamp is ~1m old, there is a chance that the date was captured on a boundry
 			//Between midnight and the time the message was processed, causing it to be displayed incorrectly
 			//Remedy for this mess: If the old time's day value does not equal the current UTC value, replace it with the current time
 			//We also drastically increase accuracy as a side-effect
@@ -343,7 +343,7 @@ namespace GARRINIX.Nmea
 			// The manual fallback stamps DateTime.Now's local date and gives Kind Unspecified,
 			// unlike the UTC results above. A fraction part is read as whole milliseconds, so ".5"
 			// gives 5 ms.
-			var utcTime = DateTime.Now;
+			var now = DateTime.Now;
 
 			var values = timeString.Split('.');
 			int hour, minute, second = 0;
@@ -384,7 +384,7 @@ namespace GARRINIX.Nmea
 				}
 			}
 
-			return new DateTime(utcTime.Year, utcTime.Month, utcTime.Day, hour, minute, second, milliseconds);
+			return new DateTime(now.Year, now.Month, now.Day, hour, minute, second, milliseconds);
 		}
 
 		protected Direction GetDirection(string directionString)
@@ -544,25 +544,25 @@ namespace GARRINIX.Nmea
 			string message = "";
 			string data = "";
 
-			string messageId = nmeaString.Substring(0, 2).ToLower();
+			string prefix = nmeaString.Substring(0, 2).ToLower();
 			// Sentences starting with $P or $R, checked without regard to case, take the whole
 			// first field minus the "$" as the message. For example, "$PJSI" gives "PJSI", and the
 			// talker keeps the "$".
-			if (messageId == "$p" || messageId == "$r")
+			if (prefix == "$p" || prefix == "$r")
 			{
 				//Non-NMEA proprietary sentences begin with $P then talker ID.
-				var test = nmeaString.Split(',');
+				var fields = nmeaString.Split(',');
 				talker = nmeaString.Substring(0, 2);
-				message = nmeaString.Substring(1, test[0].Length - 1);
+				message = nmeaString.Substring(1, fields[0].Length - 1);
 
-				for (int i = 1; i < test.Length; i++)
+				for (int i = 1; i < fields.Length; i++)
 				{
 					string delimitter = ",";
-					if(test.Length - 1 == i)
+					if(fields.Length - 1 == i)
                     {
 						delimitter = "";
                     }
-					data += test[i]  + delimitter;
+					data += fields[i]  + delimitter;
                 }
 
 				// Data is rejoined without the final comma, and the trailing "*hh" (3 characters)

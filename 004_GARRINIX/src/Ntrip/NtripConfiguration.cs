@@ -51,10 +51,10 @@ namespace GARRINIX.Ntrip
             {
                 return false;
             }
-            var num = str.IndexOf('.');
+            var dotIndex = str.IndexOf('.');
             // Rejects a dot at the start, at the end, or one place before the end, so "a." and
             // "a.b" fail while "a.bc" passes. Only the first dot is checked.
-            if (num == 0 || num == str.Length - 1 || num == str.Length - 2)
+            if (dotIndex == 0 || dotIndex == str.Length - 1 || dotIndex == str.Length - 2)
             {
                 return false;
             }
@@ -121,8 +121,8 @@ namespace GARRINIX.Ntrip
             {
                 // Null when no address is set. GetHostAddress then throws
                 // InvalidOperationException.
-                var parse = RemoveUriScheme(CasterParameter.Value?.Trim());
-                return GetHostAddress(parse);
+                var host = RemoveUriScheme(CasterParameter.Value?.Trim());
+                return GetHostAddress(host);
             }
         }
 

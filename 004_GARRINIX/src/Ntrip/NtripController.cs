@@ -34,9 +34,9 @@ namespace GARRINIX.Ntrip
             get => _connectionState;
             set
             {
-                var connectionState = _connectionState;
+                var previousState = _connectionState;
                 _connectionState = value;
-                RaiseConnectionStateChanged(value, connectionState);
+                RaiseConnectionStateChanged(value, previousState);
             }
         }
 
@@ -480,8 +480,8 @@ namespace GARRINIX.Ntrip
             //Only want to log status once every 5 seconds
             if (!_lastByteCountLog.IsRunning || _lastByteCountLog.Elapsed.TotalSeconds > 5)
             {
-                var num = TotalBytesReceived - _lastByteCount;
-                Log(LogLevel.AdvancedDebug, "Received {0} bytes in last {1:N1} sec", num, _lastByteCountLog.Elapsed.TotalSeconds);
+                var bytesSinceLastLog = TotalBytesReceived - _lastByteCount;
+                Log(LogLevel.AdvancedDebug, "Received {0} bytes in last {1:N1} sec", bytesSinceLastLog, _lastByteCountLog.Elapsed.TotalSeconds);
                 _lastByteCount = TotalBytesReceived;
                 _lastByteCountLog.Restart();
             }

@@ -19,7 +19,7 @@ namespace GARRINIX.Ntrip
     {
         private readonly NtripConfiguration _ntripConfig;
         private readonly ISocketProvider _socketProvider;
-        private StringConfigurationParameter _stringConfigurationParameter;
+        private StringConfigurationParameter _mountPointParameter;
         /// <summary>
         /// Key sits next to int.MinValue so it stays apart from ordinary configuration keys;
         /// NtripStartConfig uses int.MinValue + 2.
@@ -36,10 +36,10 @@ namespace GARRINIX.Ntrip
             var downloadBtn = new ButtonConfigurationParameter(this, Resources.DownloadMountPoints, ButtonConfigurationParameter.New(OnDownloadClicked, Resources.Download));
 
             // The mount point list starts empty and is filled only by a successful download.
-            _stringConfigurationParameter = new StringConfigurationParameter(this, Resources.MountPoint, new List<string>() { }, ValidateMountPoint, true);
+            _mountPointParameter = new StringConfigurationParameter(this, Resources.MountPoint, new List<string>() { }, ValidateMountPoint, true);
 
             Parameters.Add(downloadBtn);
-            Parameters.Add(_stringConfigurationParameter);
+            Parameters.Add(_mountPointParameter);
 
             IsEnabled = _ntripConfig.IsValid;
             _ntripConfig.HasChangesChanged += NtripConfigOnHasChangesChanged;
@@ -96,37 +96,37 @@ namespace GARRINIX.Ntrip
         /// Downloads the source table and offers its stream mount points. The host address is read
         /// as four bytes, so only IPv4 addresses are logged correctly.
         /// </summary>
-        private async Task OnDownloadClicked(IGnssReceiver obj)
+        private async Task OnDownloadClicked(IGnssReceiver receiver)
         {
-            obj.Logger.InfoFormatted("Downloading mount points from {0}.{1}.{2}.{3}:{4}", _ntripConfig.HostAddress[0], _ntripConfig.HostAddress[1], _ntripConfig.HostAddress[2], _ntripConfig.HostAddress[3], _ntripConfig.Port);
+            receiver.Logger.InfoFormatted("Downloading mount points from {0}.{1}.{2}.{3}:{4}", _ntripConfig.HostAddress[0], _ntripConfig.HostAddress[1], _ntripConfig.HostAddress[2], _ntripConfig.HostAddress[3], _ntripConfig.Port);
             Stopwatch timer = Stopwatch.StartNew();
-            var fetchTask = NtripSourceTable.Fetch(_ntripConfig.HostAddress, _ntripConfig.Port, _socketProvider, obj.Logger);
+            var fetchTask = NtripSourceTable.Fetch(_ntripConfig.HostAddress, _ntripConfig.Port, _socketProvider, receiver.Logger);
             // The fetch task is polled every 250 ms instead of awaited directly, so the wait can
             // be abandoned after 30 s. The fetch itself keeps running after the timeout.
             while (!fetchTask.IsCompleted)
             {
                 if (timer.ElapsedMilliseconds > 30000)
                 {
-                    obj.Logger.Error("Fetch mount points is taking longer than expected");
+                    receiver.Logger.Error("Fetch mount points is taking longer than expected");
                     throw new TimeoutException("Timeout downloading mount points");
                 }
                 await Task.Delay(250);
             }
 
-            var st = await fetchTask;
+            var sourceTable = await fetchTask;
             // A table with no streams leaves the previous list and selection untouched.
-            if (st != null)
+            if (sourceTable != null)
             {
                 timer.Stop();
                 var mountPoints = new List<string>();
-                foreach (var stream in st.Streams)
+                foreach (var stream in sourceTable.Streams)
                 {
                     mountPoints.Add(stream.MountPoint);
                 }
 
                 if (mountPoints.Count > 0)
                 {
-                    obj.Logger.InfoFormatted("Downloaded {0} mount points from {1}.{2}.{3}.{4} in {5} ms", mountPoints.Count, _ntripConfig.HostAddress[0], _ntripConfig.HostAddress[1], _ntripConfig.HostAddress[2], _ntripConfig.HostAddress[3], timer.ElapsedMilliseconds);
+                    receiver.Logger.InfoFormatted("Downloaded {0} mount points from {1}.{2}.{3}.{4} in {5} ms", mountPoints.Count, _ntripConfig.HostAddress[0], _ntripConfig.HostAddress[1], _ntripConfig.HostAddress[2], _ntripConfig.HostAddress[3], timer.ElapsedMilliseconds);
                     this.MountPointParameter.UpdateSelectableItems(mountPoints);
                     // An existing selection is kept even when the new list no longer contains it.
                     // An empty selection falls back to the first stream.
@@ -156,7 +156,7 @@ namespace GARRINIX.Ntrip
         {
             // Notifies the mount point parameter first so its validation reflects the new list
             // before IsValidChanged listeners read IsValid.
-            _stringConfigurationParameter.RaiseRelatedParameterChanged();
+            _mountPointParameter.RaiseRelatedParameterChanged();
             IsValidChanged?.Invoke(this, EventArgs.Empty);
         }
 

@@ -14,8 +14,8 @@ namespace GARRINIX.Positioning
         private readonly Queue<double> _yValues;
         private double _averageX;
         private double _averageY;
-        private double _buildupAverageX;
-        private double _buildupAverageY;
+        private double _buildupSumX;
+        private double _buildupSumY;
         private int _dataPointCount;
 
         /// <summary>
@@ -51,25 +51,25 @@ namespace GARRINIX.Positioning
             {
                 _dataPointCount++;
                 _xValues.Enqueue(xValue);
-                _buildupAverageX += xValue;
+                _buildupSumX += xValue;
                 _yValues.Enqueue(yValue);
-                _buildupAverageY += yValue;
+                _buildupSumY += yValue;
 
                 if (_dataPointCount == _numberOfAverages)
                 {
-                    _averageX = _buildupAverageX / _numberOfAverages;
-                    _averageY = _buildupAverageY / _numberOfAverages;
+                    _averageX = _buildupSumX / _numberOfAverages;
+                    _averageY = _buildupSumY / _numberOfAverages;
                 }
                 return;
             }
 
             // Full window: swap oldest for newest, each weighted 1/n.
-            var last = _xValues.Dequeue();
-            _averageX = _averageX - last / _numberOfAverages + xValue / _numberOfAverages;
+            var oldestX = _xValues.Dequeue();
+            _averageX = _averageX - oldestX / _numberOfAverages + xValue / _numberOfAverages;
             _xValues.Enqueue(xValue);
 
-            var last2 = _yValues.Dequeue();
-            _averageY = _averageY - last2 / _numberOfAverages + yValue / _numberOfAverages;
+            var oldestY = _yValues.Dequeue();
+            _averageY = _averageY - oldestY / _numberOfAverages + yValue / _numberOfAverages;
             _yValues.Enqueue(yValue);
         }
 
@@ -81,8 +81,8 @@ namespace GARRINIX.Positioning
             _dataPointCount = 0;
             _averageX = 0;
             _averageY = 0;
-            _buildupAverageX = 0;
-            _buildupAverageY = 0;
+            _buildupSumX = 0;
+            _buildupSumY = 0;
             _xValues.Clear();
             _yValues.Clear();
         }

@@ -73,10 +73,10 @@ namespace GARRINIX.Positioning
             // Without any GSA, UsedInFix stays null (unknown) instead of being set to false.
             if (hadAtLeastOneGSA)
             {
-                foreach (var gsvString in _satellites)
+                foreach (var satellite in _satellites)
                 {
-                    if (!gsvString.UsedInFix.HasValue)
-                        gsvString.UsedInFix = false;
+                    if (!satellite.UsedInFix.HasValue)
+                        satellite.UsedInFix = false;
                 }
             }
         }

@@ -43,20 +43,20 @@ namespace GARRINIX.Positioning
 
                 _values.Enqueue(value);
 
-                _buildupAverage += value;
+                _buildupSum += value;
 
                 if (_dataPointCount == _numberOfAverages)
                 {
-                    _average = _buildupAverage/_numberOfAverages;
+                    _average = _buildupSum/_numberOfAverages;
                 }
             }
             else
             {
-                var last = _values.Dequeue();
+                var oldest = _values.Dequeue();
                 // Updates the average in place instead of summing again. For a window of 3 holding
                 // 1, 2 and 3 (average 2), adding 6 gives 2 - 1/3 + 6/3 = 3.667. Rounding error can
                 // build up over many updates.
-                _average = _average - last/_numberOfAverages + value/_numberOfAverages;
+                _average = _average - oldest/_numberOfAverages + value/_numberOfAverages;
 
                 _values.Enqueue(value);
             }
@@ -69,7 +69,7 @@ namespace GARRINIX.Positioning
         {
             _dataPointCount = 0;
             _average = 0;
-            _buildupAverage = 0;
+            _buildupSum = 0;
 
             _values.Clear();
         }
@@ -77,7 +77,7 @@ namespace GARRINIX.Positioning
         private readonly int _numberOfAverages;
         private readonly Queue<double> _values;
         private double _average;
-        private double _buildupAverage;
+        private double _buildupSum;
         private int _dataPointCount;
     }
 }

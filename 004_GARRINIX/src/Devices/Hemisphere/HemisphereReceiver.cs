@@ -948,7 +948,7 @@ namespace GARRINIX.Devices.Hemisphere
         internal bool RemoveHandlerIfMultipleExist(JBinCommand jBinCommand)
         {
             int count = 0;
-            Tuple<ReceiverCommand, EventHandler<ReceiverReplyArgs>, DeviceCommandResult> first = null;
+            Tuple<ReceiverCommand, EventHandler<ReceiverReplyArgs>, DeviceCommandResult> handler = null;
             lock (CommandHandlers)
             {
                 foreach (var x in CommandHandlers)
@@ -960,15 +960,15 @@ namespace GARRINIX.Devices.Hemisphere
 
                     if (x.Item1 == jBinCommand)
                     {
-                        first = x;
+                        handler = x;
                     }
                 }
                 if (count > 1)
                 {
-                    if (first != null)
+                    if (handler != null)
                     {
-                        first.Item3.Complete(true);
-                        RemoveHandler(first);
+                        handler.Item3.Complete(true);
+                        RemoveHandler(handler);
                         return true;
                     }
                     else

@@ -8,7 +8,7 @@ namespace GARRINIX.Devices.Hemisphere
 {
 	public class JDiffXCommand : HemisphereAsciiCommand
 	{
-		private JDiffXCommandTypes _message;
+		private JDiffXCommandTypes _commandType;
 
 		private const string commandIdBase = "JDIFFX";
 
@@ -62,12 +62,12 @@ namespace GARRINIX.Devices.Hemisphere
 		{
 			if (fixedResponse != null)
 				FixedResponse = fixedResponse;
-			_message = message;
+			_commandType = message;
 		}
 
 		public JDiffXCommand(JDiffXCommandTypes message, CorrectionSourceType correctionSourceType) : base($"{commandIdBase},{message.ToString()}", $"$JDIFFX,{message.ToString()},{correctionSourceType.ToString()}\r\n")
 		{
-			_message = message;
+			_commandType = message;
 			FixedResponse = "$>\r\n";
 
 			//default to 5 seconds for a response. 
@@ -79,7 +79,7 @@ namespace GARRINIX.Devices.Hemisphere
 		/// </summary>
 		public JDiffXCommand(JDiffXCommandTypes message, List<CorrectionSourceType> correctionSourceTypes) : base($"{commandIdBase},{message.ToString()}", $"$JDIFFX,{message.ToString()},{string.Join(",", correctionSourceTypes)}\r\n")
 		{
-			_message = message;
+			_commandType = message;
 			FixedResponse = "$>\r\n";
 
 			//default to 5 seconds for a response. 
@@ -98,7 +98,7 @@ namespace GARRINIX.Devices.Hemisphere
 			if (!Enum.TryParse<CorrectionSourceType>(fieldData, out var correctionSourceType))
 				return false;
 
-			switch (_message)
+			switch (_commandType)
 			{
 				case JDiffXCommandTypes.AVAILABLE:
 					return ParseAvailableData(correctionSourceType, fieldIndex);

@@ -27,11 +27,11 @@ namespace GARRINIX.Devices.Hemisphere
         {
             // The cached JSHOW reply supplies the current mask; if it is missing or expired, the
             // mask is sent no matter what.
-            var gsvJshowCommand = ((HemisphereReceiver) receiver).GetValidActiveConfiguration(false);
+            var activeConfiguration = ((HemisphereReceiver) receiver).GetValidActiveConfiguration(false);
             var currentMask = (int?) null;
 
-            if (gsvJshowCommand != null && (!gsvJshowCommand.Expired))
-                currentMask = gsvJshowCommand.Response.GetMask();
+            if (activeConfiguration != null && (!activeConfiguration.Expired))
+                currentMask = activeConfiguration.Response.GetMask();
 
             var numericParameter = (NumericConfigurationParameter) this.Parameters.First();
 

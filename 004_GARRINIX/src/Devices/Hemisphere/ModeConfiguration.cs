@@ -36,10 +36,10 @@ namespace GARRINIX.Devices.Hemisphere
 
         public override void Refresh(IGnssReceiver receiver)
         {
-            var jshowResponse = ((HemisphereReceiver) receiver)
+            var activeConfiguration = ((HemisphereReceiver) receiver)
                 .GetValidActiveConfiguration(false);
 
-            if (jshowResponse == null)
+            if (activeConfiguration == null)
             {
                 receiver.Logger.Warn("Failed to refresh receiver mode");
                 return;
@@ -47,7 +47,7 @@ namespace GARRINIX.Devices.Hemisphere
 
             // A null list means the reply held no mode data, so all boxes are cleared rather than
             // left stale.
-            var values = jshowResponse.GetEnabledModes(receiver);
+            var values = activeConfiguration.GetEnabledModes(receiver);
 
             if (values == null)
             {
@@ -56,7 +56,7 @@ namespace GARRINIX.Devices.Hemisphere
                     jModeParameter.IsChecked = false;
                 }
 
-                receiver.Logger.WarnFormatted("No modes were not found in {0}", jshowResponse);
+                receiver.Logger.WarnFormatted("No modes were not found in {0}", activeConfiguration);
                 return;
             }
 

@@ -33,7 +33,7 @@ namespace GARRINIX.Devices.Hemisphere
             // Taken before any command is sent, so every enable or disable choice is measured
             // against the state from before this save.
             var enabled = GetEnabledSentences(hemisphere);
-            var talkerID = (NmeaTalkerConfiguration)receiver.GetConfiguration(HemisphereConfigurations.NmeaTalker);
+            var talkerConfiguration = (NmeaTalkerConfiguration)receiver.GetConfiguration(HemisphereConfigurations.NmeaTalker);
 
             foreach (var item in Parameters.OfType<HemisphereNmeaSentenceParameter>())
             {
@@ -56,14 +56,14 @@ namespace GARRINIX.Devices.Hemisphere
                     foreach (var talker in listOfGSVTalkers)
                     {
                         var gsvCommand = new JascCommand(talker, item.Message.ToString().ToUpperInvariant());
-                        this.InvalidateString(gsvCommand, hemisphere, item, enabled, talkerID.IsMultiGnssEnabled);
+                        this.InvalidateString(gsvCommand, hemisphere, item, enabled, talkerConfiguration.IsMultiGnssEnabled);
                     }
 
                     command = new JascCommand($"GP", $"{item.Message}".ToUpperInvariant());
-                    isTalkerEnabled = talkerID.IsGpsEnabled;
+                    isTalkerEnabled = talkerConfiguration.IsGpsEnabled;
 
                     //if item is enabled and neither talker is selected
-                    if (item.IsChecked && !talkerID.IsGpsEnabled && !talkerID.IsMultiGnssEnabled)
+                    if (item.IsChecked && !talkerConfiguration.IsGpsEnabled && !talkerConfiguration.IsMultiGnssEnabled)
                     {
                         //GP is an acceptable final assumption
                         isTalkerEnabled = true;
@@ -76,13 +76,13 @@ namespace GARRINIX.Devices.Hemisphere
                     // Other sentences have a GN form that follows the multi-GNSS choice and a GP
                     // form that follows the GPS choice.
                     command = new JascCommand("GN", item.Message.ToString().ToUpperInvariant());
-                    this.InvalidateString(command, hemisphere, item, enabled, talkerID.IsMultiGnssEnabled);
+                    this.InvalidateString(command, hemisphere, item, enabled, talkerConfiguration.IsMultiGnssEnabled);
 
                     command = new JascCommand($"GP", $"{item.Message}".ToUpperInvariant());
-                    isTalkerEnabled = talkerID.IsGpsEnabled;
+                    isTalkerEnabled = talkerConfiguration.IsGpsEnabled;
 
                     //if item is enabled and neither talker is selected
-                    if (item.IsChecked && !talkerID.IsGpsEnabled && !talkerID.IsMultiGnssEnabled)
+                    if (item.IsChecked && !talkerConfiguration.IsGpsEnabled && !talkerConfiguration.IsMultiGnssEnabled)
                     {
                         //GP is an acceptable final assumption
                         isTalkerEnabled = true;

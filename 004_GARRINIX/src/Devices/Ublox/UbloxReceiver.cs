@@ -145,14 +145,14 @@ namespace GARRINIX.Devices.Ublox
 
         public PollSbasCommand RetrieveSbasConfigurations()
         {
-            return InvalidateCommand<PollSbasCommand>();
+            return GetOrSendCachedCommand<PollSbasCommand>();
         }
         
         /// <summary>
         /// Returns the cached command of type T. Only when none is cached is a new one created and
         /// sent. The send happens outside the lock so the cache is not held during device I/O.
         /// </summary>
-        private T InvalidateCommand<T>() where T: ConfigureUbloxCommand, new()
+        private T GetOrSendCachedCommand<T>() where T: ConfigureUbloxCommand, new()
         {
             var sendCommand = false;
             T cmd;
@@ -177,7 +177,7 @@ namespace GARRINIX.Devices.Ublox
 
         public PollNavigationEngineSettingsCommand RetrieveEngineSettings()
         {
-            return InvalidateCommand<PollNavigationEngineSettingsCommand>();
+            return GetOrSendCachedCommand<PollNavigationEngineSettingsCommand>();
         }
 
         /// <summary>
@@ -205,8 +205,8 @@ namespace GARRINIX.Devices.Ublox
             if (SaveCommandsSent > 0 || _commandCache.Count > 0)
             {
                 var command = new SaveConfigCommand();
-                DeviceCommandResult logger = SendCommand(command, true);
-                Logger.InfoFormatted("Saved complete on U-Blox Receiver with result: {0} after {1}", logger.CompletedSuccessfully, logger.CompletionTime);
+                DeviceCommandResult result = SendCommand(command, true);
+                Logger.InfoFormatted("Saved complete on U-Blox Receiver with result: {0} after {1}", result.CompletedSuccessfully, result.CompletionTime);
             }
             else
             {
@@ -216,7 +216,7 @@ namespace GARRINIX.Devices.Ublox
 
         public PollGnssSystemConfigurationCommand RetrieveGnssConstellations()
         {
-            return InvalidateCommand<PollGnssSystemConfigurationCommand>();
+            return GetOrSendCachedCommand<PollGnssSystemConfigurationCommand>();
         }
     }
 }
