@@ -303,8 +303,7 @@ namespace GARRINIX
             /// </summary>
             private async Task SendEOT()
             {
-                var e = new[] {EOT};
-                await SendPacket(e);
+                await SendPacket(new[] {EOT});
             }
 
             /// <summary>

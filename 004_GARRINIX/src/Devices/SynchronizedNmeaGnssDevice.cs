@@ -197,7 +197,7 @@ namespace GARRINIX.Devices
             {
                 _updateRate = updateRate;
 
-                var timeoutDelay = Convert.ToInt32((int) (updateRate.TotalMilliseconds * 3));
+                var timeoutDelay = (int) (updateRate.TotalMilliseconds * 3);
                 timeoutDelay = Math.Min(timeoutDelay, DefaultTimeout);
                 timeoutDelay = Math.Max(1000, timeoutDelay);
                 _expectedDataIntervalMs = timeoutDelay;

@@ -151,7 +151,7 @@ namespace GARRINIX.Ntrip
         public void RegisterReceiverConfigurations(IConfigurationManager configurationManager)
         {
             configurationManager.RegisterGroup(NtripConfigurationGroup, Properties.Resources.NtripConfigurationGroup,
-                -1);
+                ConfigurationContainer.RootGroup);
             var ntripConfiguration = new NtripConfiguration(_socketProvider);
             configurationManager.Register(ntripConfiguration, NtripConfigurationGroup);
             var mountpointsConfig = new NtripMountPointsConfig(ntripConfiguration, _socketProvider);

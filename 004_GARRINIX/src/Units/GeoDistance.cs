@@ -219,7 +219,7 @@ namespace GARRINIX.Units
         /// <returns>Geodesic distance.</returns>
         public static GeoDistance PointDistance(Point2D p1, Point2D p2)
         {
-            return new GeoDistance(GreatCircle.GetDistance(p1, p2));
+            return GreatCircle.GetDistance(p1, p2);
         }
 
         /// <summary>

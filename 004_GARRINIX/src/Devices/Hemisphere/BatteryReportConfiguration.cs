@@ -19,7 +19,7 @@ namespace GARRINIX.Devices.Hemisphere
         private readonly AutoResetEvent _dataReceived = new AutoResetEvent(false);
         private readonly StringBuilder _receivedData = new StringBuilder();
 
-        public BatteryReportConfiguration() : base(12)
+        public BatteryReportConfiguration() : base(HemisphereConfigurations.BatteryReport)
         {
             DisplayName = "Battery Status Sentence";
             Description = "Enable, disable, or change the frequency of battery report sentences.";

@@ -11,7 +11,7 @@ namespace GARRINIX.Devices.Hemisphere
     /// </summary>
     internal class BinaryMessagesConfiguration : ReceiverConfiguration
     {
-        public BinaryMessagesConfiguration() : base(6)
+        public BinaryMessagesConfiguration() : base(HemisphereConfigurations.BinaryMessages)
         {
             DisplayName = Resources.BinaryMessages;
             Description = Resources.BinaryMessagesDescription;

@@ -11,7 +11,7 @@ namespace GARRINIX.Devices.Hemisphere
     /// </summary>
     internal class BuadRateConfiguration : ReceiverConfiguration
     {
-        public BuadRateConfiguration() : base(3)
+        public BuadRateConfiguration() : base(HemisphereConfigurations.BaudRate)
         {
             this.DisplayName = Resources.BaudRate;
             this.Parameters.Add(new BaudRateParameter(this));

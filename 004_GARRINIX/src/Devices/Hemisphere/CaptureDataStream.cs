@@ -233,8 +233,7 @@ namespace GARRINIX.Devices.Hemisphere
         /// </summary>
         private byte[] StringToByteArray(string s)
         {
-            byte[] ba = s.ToCharArray().SelectMany(x => BitConverter.GetBytes(x)).ToArray();
-            return ba;
+            return s.ToCharArray().SelectMany(x => BitConverter.GetBytes(x)).ToArray();
         }
 
         /// <summary>

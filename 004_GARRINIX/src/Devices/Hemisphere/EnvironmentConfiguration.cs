@@ -24,7 +24,7 @@ namespace GARRINIX.Devices.Hemisphere
         protected static readonly ICollection<JMode> OpenSkyModes = new List<JMode>{JMode.GloFix, JMode.Mixed, JMode.SureTrack, JMode.NullNmea};
         protected static readonly ICollection<JMode> FastModes = new List<JMode>{JMode.GloFix, JMode.Mixed, JMode.SbasR, JMode.NullNmea};
 
-        public EnvironmentConfiguration():base(0)
+        public EnvironmentConfiguration():base(HemisphereConfigurations.Environment)
         {
             DisplayName = Resources.Environment;
             Description = Resources.EnvironmentDescription;
@@ -59,8 +59,7 @@ namespace GARRINIX.Devices.Hemisphere
             if (receiverModel == "GNS3M" || receiverModel == "GNS3S")
             {
                 // Filters into a new list so the shared static collections are never modified.
-                var nonGlofixModes = allModes.Where(x => x != JMode.GloFix).ToList();
-                return nonGlofixModes;
+                return allModes.Where(x => x != JMode.GloFix).ToList();
             }
 
             return allModes;

@@ -12,7 +12,7 @@ namespace GARRINIX.Devices.Hemisphere
         private readonly FirmwareUpdateConfigurationParameter _updaterParameter;
         private IGnssReceiver _receiver;
 
-        public FirmwareUpdateConfiguration():base(11)
+        public FirmwareUpdateConfiguration():base(HemisphereConfigurations.FirmwareUpdate)
         {
             DisplayName = "Firmware Update";
             Description = "Update the firmware on the receiver.";

@@ -14,7 +14,7 @@ namespace GARRINIX.Devices.Hemisphere
 	/// </summary>
 	internal class UpdateRateConfiguration : ReceiverConfiguration
 	{
-		public UpdateRateConfiguration() : base(2)
+		public UpdateRateConfiguration() : base(HemisphereConfigurations.UpdateRate)
 		{
 			DisplayName = Resources.UpdateRate;
 			Description = Resources.UpdateRateDescription;

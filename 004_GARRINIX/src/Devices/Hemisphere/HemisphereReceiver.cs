@@ -143,7 +143,7 @@ namespace GARRINIX.Devices.Hemisphere
         public void SendAutoJFreqCommand(bool tryagain = false)
         {
             JFreqCommand command0 = new JFreqCommand();
-            var res = SendCommand((ReceiverCommand)command0, true);
+            var res = SendCommand(command0, true);
 
             if (!res.CompletedSuccessfully && tryagain)
             {
@@ -158,7 +158,7 @@ namespace GARRINIX.Devices.Hemisphere
                 JFreqCommand command1 = new JFreqCommand(",0");
                 command1.FailSilently = true;
                 command1.Timeout = new TimeSpan(0, 0, 0, 5);
-                if (SendCommand((ReceiverCommand)command1, true).CompletedSuccessfully)
+                if (SendCommand(command1, true).CompletedSuccessfully)
                 {
                     Logger.Debug("JFREQ,0 command successfully completed, AUTO frequency now active");
                     return;
@@ -179,13 +179,13 @@ namespace GARRINIX.Devices.Hemisphere
         {
             // JASC,D1,1.00
             JascCommand command = new JascCommand("D1", ReceiverUpdateRates.One);
-            SendCommand((ReceiverCommand)command, true);
+            SendCommand(command, true);
         }
 
         public void SendDisableAtlasDiagnosticOutput()
         {
             JascCommand command = new JascCommand("D1", ReceiverUpdateRates.Zero);
-            SendCommand((ReceiverCommand)command, true);
+            SendCommand(command, true);
         }
 
         /// <summary>
@@ -506,7 +506,7 @@ namespace GARRINIX.Devices.Hemisphere
                     break;
 #pragma warning restore S3928 // Parameter names used into ArgumentException constructors should match an existing one 
                 case Port.PORTB:
-                    if (!HasConfiguration(3 /*Ids.BaudRateConfigurationId*/))
+                    if (!HasConfiguration(HemisphereConfigurations.BaudRate))
                     {
                         this.Register(new BuadRateConfiguration());
                     }
@@ -521,9 +521,9 @@ namespace GARRINIX.Devices.Hemisphere
 
         private void EnsureBaudRateConfigurationRemoved()
         {
-            if (HasConfiguration(3 /*Ids.BaudRateConfigurationId*/))
+            if (HasConfiguration(HemisphereConfigurations.BaudRate))
             {
-                var configuration = GetConfiguration(3 /*Ids.BaudRateConfigurationId*/);
+                var configuration = GetConfiguration(HemisphereConfigurations.BaudRate);
                 this.RemoveConfiguration(configuration);
             }
         }
@@ -538,16 +538,16 @@ namespace GARRINIX.Devices.Hemisphere
             if (this.Configurations == null || TotalConfigurations == 0)
             {
                 isInitialRegistration = true;
-                this.RegisterGroup(2 /*Ids.ConfigurationGroupId*/, Resources.AdvancedConfigGroup);
+                this.RegisterGroup(HemisphereConfigurationGroups.Advanced, Resources.AdvancedConfigGroup);
                 this.Register(new NmeaTalkerConfiguration());
                 this.Register(new NmeaStringsConfiguration());
-                this.Register(new NmeaPrecisionConfiguration(), 2);
+                this.Register(new NmeaPrecisionConfiguration(), HemisphereConfigurationGroups.Advanced);
                 this.Register(new UpdateRateConfiguration());
-                this.Register(new MaskAngleConfiguration(), 2);
+                this.Register(new MaskAngleConfiguration(), HemisphereConfigurationGroups.Advanced);
                 if (this.InfoCommand.GpsEngine == GpsEngine.DF5r)
-                    this.Register(new CorrectionConfiguration(this), 2);
-                this.Register(new SbasConfiguration(), 2);
-                this.Register(new ModeConfiguration(), 2);
+                    this.Register(new CorrectionConfiguration(this), HemisphereConfigurationGroups.Advanced);
+                this.Register(new SbasConfiguration(), HemisphereConfigurationGroups.Advanced);
+                this.Register(new ModeConfiguration(), HemisphereConfigurationGroups.Advanced);
 
 
                 if (this.InfoCommand.GpsEngine == GpsEngine.DF5r)
@@ -562,7 +562,7 @@ namespace GARRINIX.Devices.Hemisphere
                 // query.
                 var battCmd = new Devices.Hemisphere.PELNERO.ConfigCommand("BAT");
                 if (SendCommand(battCmd, true).CompletedSuccessfully)
-                    this.Register(new BatteryReportConfiguration(), 2);
+                    this.Register(new BatteryReportConfiguration(), HemisphereConfigurationGroups.Advanced);
             }
             var portADataProvider = DataProvider as SerialPortGnssDataProvider;
             // This may send JSHOW, which also records the connected port on first success.
@@ -570,7 +570,7 @@ namespace GARRINIX.Devices.Hemisphere
 
             if (portADataProvider == null || !portADataProvider.IsBlueTooth)
             {
-                if (!HasConfiguration(3 /*Ids.BaudRateConfigurationId*/))
+                if (!HasConfiguration(HemisphereConfigurations.BaudRate))
                 {
                     if (activeConfig?.GetThisPortName() != "PORTU")
                     {
@@ -585,7 +585,7 @@ namespace GARRINIX.Devices.Hemisphere
 
             if (isInitialRegistration)
             {
-                this.Register(new ResetReceiverConfiguration(), 2);
+                this.Register(new ResetReceiverConfiguration(), HemisphereConfigurationGroups.Advanced);
                 _ntripController.RegisterReceiverConfigurations(this);
             }
         }

@@ -348,11 +348,8 @@ namespace GARRINIX.Devices.Hemisphere
             var allModes = Enum.GetValues(typeof (JMode)).Cast<JMode>().ToList();
             var allStringModes = allModes.Select(mode => mode.ToString().ToUpperInvariant()).ToList();
 
-            var enabledModes =
-                modesResponse.Data.Select(mode => allStringModes.IndexOf(mode)).Where(enabledModeIndex => enabledModeIndex >= 0)
+            return modesResponse.Data.Select(mode => allStringModes.IndexOf(mode)).Where(enabledModeIndex => enabledModeIndex >= 0)
                     .Select(enabledModeIndex => allModes[enabledModeIndex]).ToList();
-
-            return enabledModes;
         }
 
         public static IList<JMode> GetEnabledModes(this JshowCommand command, IGnssReceiver receiver)

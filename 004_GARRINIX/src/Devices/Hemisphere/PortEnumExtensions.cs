@@ -37,7 +37,6 @@ namespace GARRINIX.Devices.Hemisphere
         /// Lists every Port value in declaration order. Loops that send one command per port rely
         /// on this list.
         /// </summary>
-        public static List<Port> PortList = ((Port[])Enum.GetValues(typeof(Port)))
-                .Cast<Port>().ToList();
+        public static List<Port> PortList = ((Port[])Enum.GetValues(typeof(Port))).ToList();
     }
 }

@@ -10,7 +10,7 @@ namespace GARRINIX.Devices.Hemisphere
 {
     public class ResetReceiverConfiguration : ReceiverConfiguration
     {
-        public ResetReceiverConfiguration() : base((int)HemisphereConfigurations.ResetReceiver)
+        public ResetReceiverConfiguration() : base(HemisphereConfigurations.ResetReceiver)
         {
             DisplayName = Resources.ReceiverReset;
             Description = Resources.FactoryResetDescription;
@@ -243,7 +243,7 @@ namespace GARRINIX.Devices.Hemisphere
                 BatteryReportRateExtensions.AsHzString(BatteryReportRate.TenSecond)), true);
 
             // Assumes the Talker module is an NmeaTalkerConfiguration; the cast throws otherwise.
-            NmeaTalkerConfiguration talkerConfiguration = (NmeaTalkerConfiguration)receiver.GetConfiguration((int)HemisphereConfigurations.NmeaTalker);
+            NmeaTalkerConfiguration talkerConfiguration = (NmeaTalkerConfiguration)receiver.GetConfiguration(HemisphereConfigurations.NmeaTalker);
             talkerConfiguration.Refresh(receiver);
             talkerConfiguration.ConfigureJSignal(receiver);
 

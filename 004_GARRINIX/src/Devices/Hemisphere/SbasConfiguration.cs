@@ -7,7 +7,7 @@ namespace GARRINIX.Devices.Hemisphere
 {
     internal class SbasConfiguration : ReceiverConfiguration
     {
-        public SbasConfiguration() : base((int)HemisphereConfigurations.SBAS)
+        public SbasConfiguration() : base(HemisphereConfigurations.SBAS)
         {
             DisplayName = Resources.SBASSatelliteAckronym;
             Description = Resources.SBASDescription;

@@ -362,7 +362,7 @@ namespace GARRINIX.Devices.Ublox
         /// </summary>
         public NavigationEngineSettingsCommand(UbloxPlatform? dynModel = null, PositionFixingMode? fixMode = null,
             sbyte? minElevation = null, byte? staticHoldThreshold = null, ushort? staticHoldDistance = null)
-            : base(36, new byte[36], "CFG-NAV5")
+            : base(PollNavigationEngineSettingsCommand.CfgNav5, new byte[36], "CFG-NAV5")
         {
             // The receiver answers CFG-NAV5 with a standard acknowledgement rather than a data
             // reply.
@@ -379,7 +379,7 @@ namespace GARRINIX.Devices.Ublox
             uint? fixedAltitudeVariation = null, sbyte? minElevation = null, ushort? pDop = null, ushort? tDop = null, ushort? pAcc = null, 
             ushort? tAcc = null, byte? staticHoldThreshold = null, byte? dgpsTimeout = null,  byte? cnoThresholdNumberSatellites = null,
             byte? cnoThreshold = null, ushort? staticHoldMaxDistance = null, UbloxUtcStandard? utcStandard=null)
-            :base(36, new byte[36], "CFG-NAV5")
+            :base(PollNavigationEngineSettingsCommand.CfgNav5, new byte[36], "CFG-NAV5")
         {
             CommandAcknowledgementReplyType = UbloxResponse.StandardAcknowledgement;
 

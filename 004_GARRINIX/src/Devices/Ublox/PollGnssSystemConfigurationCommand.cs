@@ -10,7 +10,7 @@ namespace GARRINIX.Devices.Ublox
     /// </summary>
     public class PollGnssSystemConfigurationCommand : ConfigureUbloxCommand
     {
-        public PollGnssSystemConfigurationCommand() : base(0x3E, new byte[0], "POLL-GNSS")
+        public PollGnssSystemConfigurationCommand() : base(GnssSystemConfigurationCommand.CfgGnssId, new byte[0], "POLL-GNSS")
         {
             CommandAcknowledgementReplyType = UbloxResponse.CommandIdReplyAndStandardAcknowledgement;
         }

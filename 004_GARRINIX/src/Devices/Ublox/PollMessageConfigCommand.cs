@@ -28,7 +28,7 @@ namespace GARRINIX.Devices.Ublox
         {
             return new byte[]
             {
-                0xF0,
+                StandardNmeaClass,
                 (byte)message,
             };
         }

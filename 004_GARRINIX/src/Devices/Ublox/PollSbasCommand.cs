@@ -10,7 +10,7 @@ namespace GARRINIX.Devices.Ublox
     /// </summary>
     public class PollSbasCommand : ConfigureUbloxCommand
     {
-        public PollSbasCommand() : base(0x16, new byte[0], "POLL-SBAS")
+        public PollSbasCommand() : base(ConfigureSbasCommand.CfgSbasId, new byte[0], "POLL-SBAS")
         {
             CommandAcknowledgementReplyType = UbloxResponse.CommandIdReplyAndStandardAcknowledgement;
         }

@@ -7,7 +7,7 @@ namespace GARRINIX.Devices.Ublox
 {
     public class PollUpdateRate : ConfigureUbloxCommand
     {
-        public PollUpdateRate() : base(0x08, new byte[0], "POLL-CFG-RATE")
+        public PollUpdateRate() : base(ConfigureRateCommand.RateMessageId, new byte[0], "POLL-CFG-RATE")
         {
             CommandAcknowledgementReplyType = UbloxResponse.CommandIdReplyAndStandardAcknowledgement;
         }

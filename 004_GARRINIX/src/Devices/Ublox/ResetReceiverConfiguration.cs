@@ -135,7 +135,7 @@ namespace GARRINIX.Devices.Ublox
                 100,
                 300,
                 20,
-                (byte)60,
+                60,
                 0,
                 0,
                 1,

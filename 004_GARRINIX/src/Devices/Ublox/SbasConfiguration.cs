@@ -53,7 +53,7 @@ namespace GARRINIX.Devices.Ublox
                 var allFound = true;
                 foreach (var prn in cluster.PrnCodes)
                 {
-                    if (!sbas.ScannedPrns.Contains(Convert.ToInt32(prn)))
+                    if (!sbas.ScannedPrns.Contains(prn))
                     {
                         allFound = false;
                         break;
