@@ -30,7 +30,7 @@ namespace Mvvm.Core
             // The field is updated before the event, so handlers reading CurrentContext see the
             // new value.
             _currentContext = context;
-            RaiseLastViewContextChanged(sender, new ViewContextChangedEventArgs(previous, _currentContext));
+            RaiseCurrentViewContextChanged(sender, new ViewContextChangedEventArgs(previous, _currentContext));
         }
 
         public static event EventHandler<ViewContextChangedEventArgs> CurrentViewContextChanged;
@@ -51,9 +51,9 @@ namespace Mvvm.Core
             ViewContextCleaned?.Invoke(sender, e);
         }
 
-        private static void RaiseLastViewContextChanged(object sender, ViewContextChangedEventArgs context)
+        private static void RaiseCurrentViewContextChanged(object sender, ViewContextChangedEventArgs e)
         {
-            CurrentViewContextChanged?.Invoke(sender, context);
+            CurrentViewContextChanged?.Invoke(sender, e);
         }
     }
 }

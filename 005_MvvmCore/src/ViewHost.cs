@@ -227,8 +227,8 @@ namespace Mvvm.Core
                         }
                     }
 
-                    var viewModelType = _factory.GetViewType(viewModel);
-                    if (viewModelType == null)
+                    var viewType = _factory.GetViewType(viewModel);
+                    if (viewType == null)
                     {
                         throw new NullReferenceException(
                             $"Failed to find a view type for view model '{viewModel}'.  Make sure type is registered or follows naming convention.");
@@ -243,11 +243,11 @@ namespace Mvvm.Core
 
                     request.IsReshow = isReshow;
 
-                    var view = request.Message.View ?? (request.Message.View = _factory.GetView(viewModelType));
+                    var view = request.Message.View ?? (request.Message.View = _factory.GetView(viewType));
                     if (view == null)
                     {
                         throw new ArgumentNullException(nameof(viewModel),
-                            $"Failed to find a view of type '{viewModelType}' for view model '{viewModel}'");
+                            $"Failed to find a view of type '{viewType}' for view model '{viewModel}'");
                     }
 
                     // An existing DataContext is kept, so a reused view stays bound to the view
@@ -568,14 +568,14 @@ namespace Mvvm.Core
 
             if (request.Message.View == null)
             {
-                var viewModelType = _factory.GetViewType(viewModel);
-                if (viewModelType == null)
+                var viewType = _factory.GetViewType(viewModel);
+                if (viewType == null)
                 {
                     throw new NullReferenceException(
                         $"Failed to find a view type for view model '{viewModel}'.  Make sure type is registered or follows naming convention.");
                 }
 
-                view = request.Message.View = _factory.GetView(viewModelType);
+                view = request.Message.View = _factory.GetView(viewType);
             }
             else
             {
@@ -730,9 +730,9 @@ namespace Mvvm.Core
         {
             // With no current dialog or screen, the next queued screen is removed from its list
             // before the hide is tried.
-            var view = _currentDialog ?? Current ?? GetNextMessage();
+            var request = _currentDialog ?? Current ?? GetNextMessage();
 
-            if (view == null)
+            if (request == null)
             {
                 _logger.Warn("Nothing to navigate back on. CLOSE APP?");
                 return false;
@@ -741,7 +741,7 @@ namespace Mvvm.Core
             // During home navigation, view models are not asked, so they cannot cancel a step.
             if (!navigatingHome)
             {
-                var viewModel = view.ViewModel as IScreenViewModel;
+                var viewModel = request.ViewModel as IScreenViewModel;
                 if (viewModel != null && viewModel.CanNavigateBack())
                 {
                     if (args == null)
@@ -761,7 +761,7 @@ namespace Mvvm.Core
             }
 
             // false when nothing matched; true when the request was hidden.
-            return HideView(view, navigatingHome);
+            return HideView(request, navigatingHome);
         }
 
         public bool NavigateHome()

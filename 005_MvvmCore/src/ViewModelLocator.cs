@@ -10,7 +10,7 @@ namespace Mvvm.Core {
     /// static and shared.
     /// </summary>
     public class ViewModelLocator : IDisposable, IViewModelLocator {
-        private IViewNavigation _viewFactory;
+        private IViewNavigation _viewHost;
 
         private readonly Dictionary<Type, Type> _mappings = new Dictionary<Type, Type>();
 
@@ -36,7 +36,7 @@ namespace Mvvm.Core {
         /// <summary>
         /// Resolved from Container on first use and then kept; Dispose clears it.
         /// </summary>
-        public IViewNavigation ViewHost => _viewFactory ?? (_viewFactory = Container.Get<IViewNavigation>());
+        public IViewNavigation ViewHost => _viewHost ?? (_viewHost = Container.Get<IViewNavigation>());
 
         public static IAppServiceContainer Container { get; private set; }
 
@@ -44,7 +44,7 @@ namespace Mvvm.Core {
             ViewContextHub.ViewContextCleaning -= WhenViewContextIsCleaning;
             ScreenChangerHub.ShowScreenRequested -= WhenShowScreenRequested;
             ScreenChangerHub.HideScreenRequested -= WhenHideScreenRequested;
-            _viewFactory = null;
+            _viewHost = null;
             Cleanup();
             Container.Dispose();
         }
@@ -265,15 +265,15 @@ namespace Mvvm.Core {
         #region Context cleanup
 
         private void CleanSpecificContext(ViewContext viewContext) {
-            var values = new List<ViewModelKey>();
+            var keysToRemove = new List<ViewModelKey>();
             // Keys are collected here and removed after the loop, because removing from a
             // Dictionary while enumerating it throws.
             foreach (var key in _viewModels.Keys.Where(key => key.Context == viewContext)) {
                 _viewModels[key].Cleanup();
-                values.Add(key);
+                keysToRemove.Add(key);
             }
 
-            foreach (var key in values) {
+            foreach (var key in keysToRemove) {
                 _viewModels.Remove(key);
             }
         }

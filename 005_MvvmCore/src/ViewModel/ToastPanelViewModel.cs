@@ -28,7 +28,7 @@ namespace Mvvm.Core.ViewModel
 		private bool _showPanel;
 		private IList<ToastCount> _toastCounts;
 		private ICommand _toggleVisibilityCommand;
-		private bool _visibility;
+		private bool _isOut;
 		private readonly object _locker = new object();
 
 		public ObservableCollection<ToastViewModel> Toasts { get; } = new ObservableCollection<ToastViewModel>();
@@ -79,10 +79,10 @@ namespace Mvvm.Core.ViewModel
 
 		public bool IsOut
 		{
-			get { return _visibility; }
+			get { return _isOut; }
 			set
 			{
-				if (Set(ref _visibility, value))
+				if (Set(ref _isOut, value))
 				{
 					RaiseIsOutChanged(value);
 				}
