@@ -57,8 +57,8 @@ namespace Geode.Core.Model
 
             if (receiver.GeodeSerialNumber == 0)
             {
-                var test = device.DeviceName.Replace("Geode", "").Trim();
-                if (!int.TryParse(test, out var geodeEsn))
+                var esnText = device.DeviceName.Replace("Geode", "").Trim();
+                if (!int.TryParse(esnText, out var geodeEsn))
                 {
                     int.TryParse(device.Address, out geodeEsn);
                 }

@@ -35,8 +35,8 @@ namespace Geode.Core.ViewModel
             {
                 // A non-null HasChangesOverride replaces the comparison with the last committed
                 // value.
-                var ov = _checkboxParameter.HasChangesOverride;
-                return ov ?? _original != IsChecked;
+                var hasChangesOverride = _checkboxParameter.HasChangesOverride;
+                return hasChangesOverride ?? _original != IsChecked;
             }
         }
 
@@ -51,10 +51,10 @@ namespace Geode.Core.ViewModel
                 {
                     RaisePropertyChanged(() => HasChanges);
                     Parent.NotifyHasChangesChanged();
-                    var ov = _checkboxParameter.HasChangesOverride;
+                    var hasChangesOverride = _checkboxParameter.HasChangesOverride;
                     // When the override says false, edits are pushed to the parameter at once, as
                     // such a checkbox is never pending.
-                    if (ov != null && ov == false) _checkboxParameter.IsChecked = value;
+                    if (hasChangesOverride != null && hasChangesOverride == false) _checkboxParameter.IsChecked = value;
                 }
             }
         }

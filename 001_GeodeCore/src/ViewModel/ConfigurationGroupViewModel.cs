@@ -33,7 +33,7 @@ namespace Geode.Core.ViewModel
         private CancellationToken _cancellationToken;
         private bool _isWorking;
         private ConfigurationGroupViewModel _selectedChild;
-        private bool _showCantNavigateDialog;
+        private bool _showIsLoadingDialog;
         private ICommand _showGroupCommand;
         private bool _wasSaved;
 
@@ -170,8 +170,8 @@ namespace Geode.Core.ViewModel
 
         public bool ShowIsLoadingDialog
         {
-            get => _showCantNavigateDialog;
-            set => Set(ref _showCantNavigateDialog, value, nameof(ShowIsLoadingDialog));
+            get => _showIsLoadingDialog;
+            set => Set(ref _showIsLoadingDialog, value, nameof(ShowIsLoadingDialog));
         }
 
         public string Title => ConfigurationGroup.DisplayName;
@@ -296,7 +296,7 @@ namespace Geode.Core.ViewModel
             }
         }
 
-        private async void PreviewNtripButtonClicked(object a, HandledAsyncEventArgs args)
+        private async void PreviewNtripButtonClicked(object sender, HandledAsyncEventArgs args)
         {
             await args.HandleAsync(async () =>
             {

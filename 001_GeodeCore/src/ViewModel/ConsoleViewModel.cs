@@ -452,14 +452,13 @@ namespace Geode.Core.ViewModel
                         bytes = new List<byte>(e.RawData);
                     }
 
-                    foreach (var b1 in nmeaString.ToCharArray())
+                    foreach (var character in nmeaString.ToCharArray())
                     {
-                        var b = (byte)b1;
-                        bytes.Add(b);
+                        bytes.Add((byte)character);
                     }
 
-                    var b1rr = BitConverter.ToString(bytes.ToArray());
-                    sb.AppendLine(time + b1rr);
+                    var hexText = BitConverter.ToString(bytes.ToArray());
+                    sb.AppendLine(time + hexText);
                 }
 
                 // This is a multiline add of just one of the multiple

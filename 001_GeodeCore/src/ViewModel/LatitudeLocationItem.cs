@@ -33,9 +33,9 @@ namespace Geode.Core.ViewModel
         {
             // This casts Receiver to INmeaGnssDevice, and it throws if the current receiver does
             // not implement it or if the GNSS settings are missing.
-            var format = Settings.GnssSettings.GetFormattedPosition(position, ((INmeaGnssDevice)Receiver).NmeaPrecision);
+            var formatted = Settings.GnssSettings.GetFormattedPosition(position, ((INmeaGnssDevice)Receiver).NmeaPrecision);
             // Only the first part of the formatted position tuple is shown.
-            Data = format.Item1;
+            Data = formatted.Item1;
         }
 
         #endregion

@@ -16,7 +16,7 @@ namespace Geode.Core.ViewModel
     /// </summary>
     public abstract class LocationItemViewModel : UIDispatcherViewModelBase, IDisposable
     {
-        private CancellationTokenSource _cancellationToken;
+        private CancellationTokenSource _cancellationTokenSource;
         private string _caption;
         private string _colorCode = "#00FFFFFF";
         private string _data;
@@ -151,9 +151,9 @@ namespace Geode.Core.ViewModel
             _watchDogDueTime = DateTime.Now;
             _watchDogEnabled = false;
 
-            if (_cancellationToken != null)
+            if (_cancellationTokenSource != null)
             {
-                _cancellationToken.Cancel();
+                _cancellationTokenSource.Cancel();
             }
 
             if (_watchDog != null &&
@@ -194,9 +194,9 @@ namespace Geode.Core.ViewModel
 
             // Disposed only after the wait so the watchdog is not left with a disposed source
             // while still running.
-            if (_cancellationToken != null)
+            if (_cancellationTokenSource != null)
             {
-                _cancellationToken.Dispose();
+                _cancellationTokenSource.Dispose();
             }
 
             _watchDog = null;

@@ -139,8 +139,7 @@ namespace Geode.Core.ViewModel
 
         private bool ParseLatLng()
         {
-            double lat, lng;
-            return ParseLatLng(out lng, out lat);
+            return ParseLatLng(out _, out _);
         }
 
         /// <summary>

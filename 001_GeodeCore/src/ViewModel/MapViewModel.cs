@@ -513,13 +513,13 @@ namespace Geode.Core.ViewModel
         {
             // Only a Hemisphere receiver can report a capture file; otherwise the files page opens
             // with an empty name.
-            var captureState = Receiver as HemisphereReceiver;
+            var hemisphereReceiver = Receiver as HemisphereReceiver;
             var filename = string.Empty;
-            if (captureState != null)
+            if (hemisphereReceiver != null)
             {
-                if (captureState.CaptureDataStream?.CapturingFileName != null)
+                if (hemisphereReceiver.CaptureDataStream?.CapturingFileName != null)
                 {
-                    filename = captureState.CaptureDataStream.CapturingFileName;
+                    filename = hemisphereReceiver.CaptureDataStream.CapturingFileName;
                 }
             }
 

@@ -26,10 +26,10 @@ namespace Geode.Core.ViewModel
         InfoItem _subMenu;
         string _toPointName;
 
-        public ScreenGeometryViewModel(int number, MapViewModel pointsViewModel, IGeometry geometry, string timeStamp = "")
+        public ScreenGeometryViewModel(int number, MapViewModel mapViewModel, IGeometry geometry, string timeStamp = "")
         {
             Number = number;
-            Parent = pointsViewModel;
+            Parent = mapViewModel;
             Geometry = geometry;
 
             if (Geometry is GnssPosition gnssPositionGeometry)
