@@ -17,8 +17,7 @@ namespace Geode.Core.Model
 
         public List<SerializableGeometry> Deserialize(string serializedData)
         {
-            var toReturn = JsonConvert.DeserializeObject<List<SerializableGeometry>>(serializedData);
-            return toReturn;
+            return JsonConvert.DeserializeObject<List<SerializableGeometry>>(serializedData);
         }
 
         public override List<SerializableGeometry> LoadData()

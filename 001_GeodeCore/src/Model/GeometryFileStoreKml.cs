@@ -50,7 +50,7 @@ namespace Geode.Core.Model
                         break;
                     case GARRINIX.Geometry.GeometryType.Point3D:
 	                    
-	                    placeMark.Geometry = new SharpKml.Dom.Point { Coordinate = new SharpKml.Base.Vector(((GARRINIX.Geometry.Point2D)(GARRINIX.Geometry.Point3D)point.Geometry).Y, ((GARRINIX.Geometry.Point2D)(GARRINIX.Geometry.Point3D)point.Geometry).X, ((GARRINIX.Geometry.Point3D)point.Geometry).Z) };
+	                    placeMark.Geometry = new SharpKml.Dom.Point { Coordinate = new SharpKml.Base.Vector(((GARRINIX.Geometry.Point3D)point.Geometry).Y, ((GARRINIX.Geometry.Point3D)point.Geometry).X, ((GARRINIX.Geometry.Point3D)point.Geometry).Z) };
                         break;
                 }
 

@@ -439,8 +439,7 @@ namespace Geode.Core.ViewModel
                     IsWorking = false;
                     return;
                 }
-                var isWorking = Configurations.Any(item => item.IsWorking);
-                IsWorking = isWorking;
+                IsWorking = Configurations.Any(item => item.IsWorking);
             }
         }
     }

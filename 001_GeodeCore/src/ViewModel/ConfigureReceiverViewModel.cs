@@ -259,7 +259,7 @@ namespace Geode.Core.ViewModel
         {
             ConfigurationGroup rootGroup = _currentMessage?.ConfigurationGroup ?? Receiver.Configurations;
             // A group key of -1 marks the root group, the only level where port choice is offered.
-            return rootGroup.GroupKey == -1;
+            return rootGroup.GroupKey == ConfigurationContainer.RootGroup;
         }
 
         public void NotifyHasChangesChanged()

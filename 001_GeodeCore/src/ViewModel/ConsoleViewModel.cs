@@ -648,9 +648,8 @@ namespace Geode.Core.ViewModel
                     var items = item.Split('|');
                     if (items.Length > 1)
                     {
-                        var replace = text.Replace(items[0].Replace("[lf]", Environment.NewLine),
-                                                   items[1].Replace("[lf]", Environment.NewLine));
-                        text = replace;
+                        text = text.Replace(items[0].Replace("[lf]", Environment.NewLine),
+                                            items[1].Replace("[lf]", Environment.NewLine));
                     }
                 }
                 if (string.IsNullOrWhiteSpace(text))
@@ -1036,8 +1035,7 @@ namespace Geode.Core.ViewModel
                               if (msg.Result != MessageResult.OK)
                                   return;
 
-                              string cmd = msg.Data[CustomCommand].Value as string;
-                              SendText = cmd;
+                              SendText = msg.Data[CustomCommand].Value as string;
                               SendCommand.Execute(null);
                           };
         }

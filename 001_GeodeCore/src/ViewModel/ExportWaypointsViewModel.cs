@@ -81,7 +81,7 @@ namespace Geode.Core.ViewModel
         /// NotSpecified is left out, so the user can only pick a real format.
         /// </summary>
         public List<ExportWaypointsFormat> ExportWaypointsOptions =>
-            ((ExportWaypointsFormat[]) System.Enum.GetValues(typeof(ExportWaypointsFormat))).Cast<ExportWaypointsFormat>().Where(x => x != ExportWaypointsFormat.NotSpecified).ToList();
+            ((ExportWaypointsFormat[]) System.Enum.GetValues(typeof(ExportWaypointsFormat))).Where(x => x != ExportWaypointsFormat.NotSpecified).ToList();
 
         public string Title
         {

@@ -31,9 +31,8 @@ namespace Geode.Core.ViewModel
 
         protected override void Update(GnssPosition position)
         {
-            // This casts Receiver to INmeaGnssDevice, and it throws if the current receiver does
-            // not implement it or if the GNSS settings are missing.
-            var formatted = Settings.GnssSettings.GetFormattedPosition(position, ((INmeaGnssDevice)Receiver).NmeaPrecision);
+            // This throws if the GNSS settings are missing.
+            var formatted = Settings.GnssSettings.GetFormattedPosition(position, Receiver.NmeaPrecision);
             // Only the first part of the formatted position tuple is shown.
             Data = formatted.Item1;
         }

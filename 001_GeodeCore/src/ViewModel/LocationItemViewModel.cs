@@ -91,7 +91,7 @@ namespace Geode.Core.ViewModel
             {
                 Set(ref _icon, value);
                 // Icon value 0 hides the icon.
-                IconVisible = (int) value != 0;
+                IconVisible = value != GeodeIcon.None;
             }
         }
 

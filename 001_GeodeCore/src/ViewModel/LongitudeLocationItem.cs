@@ -16,9 +16,8 @@ namespace Geode.Core.ViewModel
 
         protected override void Update(GnssPosition position)
         {
-            // The cast assumes the current receiver is an INmeaGnssDevice; any other receiver
-            // throws here. Item2 of the result holds the longitude text.
-            var formatted = Settings.GnssSettings.GetFormattedPosition(position, ((INmeaGnssDevice)Receiver).NmeaPrecision);
+            // Item2 of the result holds the longitude text.
+            var formatted = Settings.GnssSettings.GetFormattedPosition(position, Receiver.NmeaPrecision);
             Data = formatted.Item2;
         }
     }

@@ -597,8 +597,7 @@ namespace Geode.Core.ViewModel
                         return string.Compare(g2.Name, g1.Name, StringComparison.CurrentCultureIgnoreCase);
                     case SortType.Proximity:
                         // Proximity orders nearest first by each item's Distance in meters.
-                        var d = g1.Distance.Meters;
-                        return d.CompareTo(g2.Distance.Meters);
+                        return g1.Distance.Meters.CompareTo(g2.Distance.Meters);
                     default:
                         throw new ArgumentOutOfRangeException(nameof(sort), sort, null);
                 }

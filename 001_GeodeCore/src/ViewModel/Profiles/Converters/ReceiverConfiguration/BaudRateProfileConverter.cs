@@ -1,6 +1,7 @@
 using System.Linq;
 using GARRINIX.Devices;
 using GARRINIX.Devices.Configurations;
+using GARRINIX.Devices.Hemisphere;
 using Geode.Core.Model;
 
 namespace Geode.Core.ViewModel.Profiles.Converters.ReceiverConfiguration
@@ -24,7 +25,7 @@ namespace Geode.Core.ViewModel.Profiles.Converters.ReceiverConfiguration
             if (profile.BaudRate is null or BaudRate.Unspecified)
                 return;
 
-            var configuration = _receiverHost.Current.GetConfiguration(3);
+            var configuration = _receiverHost.Current.GetConfiguration(HemisphereConfigurations.BaudRate);
             if (configuration is null)
                 return;
 
@@ -44,7 +45,7 @@ namespace Geode.Core.ViewModel.Profiles.Converters.ReceiverConfiguration
 
         public void LoadIntoProfile(ConfigurationProfileModel profile)
         {
-            var configuration = _receiverHost.Current.GetConfiguration(3);
+            var configuration = _receiverHost.Current.GetConfiguration(HemisphereConfigurations.BaudRate);
             if (configuration is null)
                 return;
 

@@ -40,7 +40,7 @@ namespace Geode.Core.ViewModel.Profiles.Converters.ReceiverConfiguration
         /// </summary>
         private static GARRINIX.Devices.Configurations.ReceiverConfiguration? GetCorrectionSourceConfiguration(IGnssReceiver receiver)
         {
-            var group = receiver.GetConfigurationGroup(2);
+            var group = receiver.GetConfigurationGroup(HemisphereConfigurationGroups.Advanced);
             foreach (var configuration in group.Configurations)
             {
                 if (configuration.Parameters.OfType<EnumPickListConfigurationParameter<CorrectionOption>>().Any())

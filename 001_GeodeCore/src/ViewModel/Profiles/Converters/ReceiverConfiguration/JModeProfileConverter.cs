@@ -26,7 +26,7 @@ namespace Geode.Core.ViewModel.Profiles.Converters.ReceiverConfiguration
             if (profile.EnabledJModes is null)
                 return;
 
-            var configuration = _receiverHost.Current.GetConfiguration(5);
+            var configuration = _receiverHost.Current.GetConfiguration(HemisphereConfigurations.Mode);
 
             foreach (var parameter in configuration.Parameters.OfType<JModeParameter>())
             {
@@ -46,7 +46,7 @@ namespace Geode.Core.ViewModel.Profiles.Converters.ReceiverConfiguration
 
         public void LoadIntoProfile(ConfigurationProfileModel profile)
         {
-            var configuration = _receiverHost.Current.GetConfiguration(5);
+            var configuration = _receiverHost.Current.GetConfiguration(HemisphereConfigurations.Mode);
             configuration.Refresh(_receiverHost.Current);
 
             var enabledMessages = configuration.Parameters

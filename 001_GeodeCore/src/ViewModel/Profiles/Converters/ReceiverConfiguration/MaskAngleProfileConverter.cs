@@ -1,6 +1,7 @@
 using System.Linq;
 using GARRINIX.Devices;
 using GARRINIX.Devices.Configurations;
+using GARRINIX.Devices.Hemisphere;
 using Geode.Core.Model;
 
 namespace Geode.Core.ViewModel.Profiles.Converters.ReceiverConfiguration
@@ -22,7 +23,7 @@ namespace Geode.Core.ViewModel.Profiles.Converters.ReceiverConfiguration
             if (profile.MaskAngle == null)
                 return;
 
-            var configuration = _receiverHost.Current.GetConfiguration(4);
+            var configuration = _receiverHost.Current.GetConfiguration(HemisphereConfigurations.Mask);
             // Any range limit on the value is left to the parameter itself; nothing is checked
             // here.
             var maskAngleParameter = configuration.Parameters.OfType<NumericConfigurationParameter>().First();
@@ -40,7 +41,7 @@ namespace Geode.Core.ViewModel.Profiles.Converters.ReceiverConfiguration
 
         public void LoadIntoProfile(ConfigurationProfileModel profile)
         {
-            var configuration = _receiverHost.Current.GetConfiguration(4);
+            var configuration = _receiverHost.Current.GetConfiguration(HemisphereConfigurations.Mask);
             configuration.Refresh(_receiverHost.Current);
             var maskAngleParameter = configuration.Parameters.OfType<NumericConfigurationParameter>().First();
             // The value is read after Refresh so the profile reflects the receiver, not a cached

@@ -1,6 +1,7 @@
 using System.Linq;
 using GARRINIX.Devices;
 using GARRINIX.Devices.Configurations;
+using GARRINIX.Devices.Hemisphere;
 using Geode.Core.Model;
 
 namespace Geode.Core.ViewModel.Profiles.Converters.ReceiverConfiguration
@@ -24,7 +25,7 @@ namespace Geode.Core.ViewModel.Profiles.Converters.ReceiverConfiguration
             if (profile.NmeaPrecision == null)
                 return;
 
-            var configuration = _receiverHost.Current.GetConfiguration(10);
+            var configuration = _receiverHost.Current.GetConfiguration(HemisphereConfigurations.NmeaPrecision);
             var nmeaPrecisionParameter = configuration.Parameters.OfType<NumericConfigurationParameter>().First();
 
             nmeaPrecisionParameter.Value = profile.NmeaPrecision.Value;
@@ -40,7 +41,7 @@ namespace Geode.Core.ViewModel.Profiles.Converters.ReceiverConfiguration
 
         public void LoadIntoProfile(ConfigurationProfileModel profile)
         {
-            var configuration = _receiverHost.Current.GetConfiguration(10);
+            var configuration = _receiverHost.Current.GetConfiguration(HemisphereConfigurations.NmeaPrecision);
             configuration.Refresh(_receiverHost.Current);
             var nmeaPrecisionParameter = configuration.Parameters.OfType<NumericConfigurationParameter>().First();
             // Refresh must run before the read, otherwise the value may be stale.

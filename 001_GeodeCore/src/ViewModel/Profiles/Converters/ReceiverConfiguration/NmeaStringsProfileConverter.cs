@@ -25,7 +25,7 @@ namespace Geode.Core.ViewModel.Profiles.Converters.ReceiverConfiguration
             if (profile.EnabledNmeaStrings is null)
                 return;
 
-            var configuration = _receiverHost.Current.GetConfiguration(1);
+            var configuration = _receiverHost.Current.GetConfiguration(HemisphereConfigurations.NmeaStrings);
 
             foreach (var parameter in configuration.Parameters.OfType<HemisphereNmeaSentenceParameter>())
             {
@@ -45,7 +45,7 @@ namespace Geode.Core.ViewModel.Profiles.Converters.ReceiverConfiguration
 
         public void LoadIntoProfile(ConfigurationProfileModel profile)
         {
-            var configuration = _receiverHost.Current.GetConfiguration(1);
+            var configuration = _receiverHost.Current.GetConfiguration(HemisphereConfigurations.NmeaStrings);
             configuration.Refresh(_receiverHost.Current);
 
             var enabledMessages = configuration.Parameters

@@ -26,7 +26,7 @@ namespace Geode.Core.ViewModel.Profiles.Converters.ReceiverConfiguration
             if (profile.EnabledNmeaTalkers is null)
                 return;
 
-            var configuration = _receiverHost.Current.GetConfiguration(9);
+            var configuration = _receiverHost.Current.GetConfiguration(HemisphereConfigurations.NmeaTalker);
 
             var nmeaTalkerParameters = configuration.Parameters.OfType<NmeaTalkerParameter>().ToList();
             // Receivers without a talker parameter are skipped without saving.
@@ -51,7 +51,7 @@ namespace Geode.Core.ViewModel.Profiles.Converters.ReceiverConfiguration
 
         public void LoadIntoProfile(ConfigurationProfileModel profile)
         {
-            var configuration = _receiverHost.Current.GetConfiguration(9);
+            var configuration = _receiverHost.Current.GetConfiguration(HemisphereConfigurations.NmeaTalker);
             configuration.Refresh(_receiverHost.Current);
 
             // Only checked talkers are stored; a missing parameter gives an empty set.

@@ -1,6 +1,7 @@
 using System.Linq;
 using GARRINIX.Devices;
 using GARRINIX.Devices.Configurations;
+using GARRINIX.Devices.Hemisphere;
 using Geode.Core.Model;
 
 namespace Geode.Core.ViewModel.Profiles.Converters.ReceiverConfiguration
@@ -38,7 +39,7 @@ namespace Geode.Core.ViewModel.Profiles.Converters.ReceiverConfiguration
         /// </summary>
         private static GARRINIX.Devices.Configurations.ReceiverConfiguration? GetSbasConfiguration(IGnssReceiver receiver)
         {
-            var group = receiver.GetConfigurationGroup(2);
+            var group = receiver.GetConfigurationGroup(HemisphereConfigurationGroups.Advanced);
             foreach (var configuration in group.Configurations)
             {
                 if (configuration.Parameters.OfType<EnumPickListConfigurationParameter<SBAS>>().Any())

@@ -36,7 +36,7 @@ namespace Geode.Core.ViewModel.Profiles.Converters.ReceiverConfiguration
             // never silently ignored.
             updateRateParameter.SelectedItem = updateRateParameter.AvailableItems.First(
                 item => (ReceiverUpdateRates)item.Item == profile.UpdateRate);
-            ((GARRINIX.Devices.Configurations.ReceiverConfiguration) configuration).Save(_receiverHost.Current);
+            configuration.Save(_receiverHost.Current);
         }
 
         public bool IsCompatible(ConfigurationProfileModel profile, out string incompatibleReason)
