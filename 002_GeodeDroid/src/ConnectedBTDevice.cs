@@ -53,10 +53,9 @@ namespace Geode.Droid
         {
             const string geodeStr = "Geode ";
             var index = deviceName.IndexOf(geodeStr);
-            var comPortName = index < 0 ?
+            return index < 0 ?
                 deviceName :
                 deviceName.Remove(index, geodeStr.Length);
-            return comPortName;
         }
 
         public void Refresh()

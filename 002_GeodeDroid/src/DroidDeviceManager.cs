@@ -178,10 +178,10 @@ namespace Geode.Droid
         /// </summary>
         public override bool PairDevice(IConnectedDevice device, string? pin)
         {
-            if ((device as ConnectedDeviceViewModel)?.Device is not ConnectedBTDevice device2)
+            if ((device as ConnectedDeviceViewModel)?.Device is not ConnectedBTDevice btDevice)
                 return false;
 
-            var task = _receiver.PairDevice(device2.Device, CancellationToken.None);
+            var task = _receiver.PairDevice(btDevice.Device, CancellationToken.None);
 
             return task.Result;
         }

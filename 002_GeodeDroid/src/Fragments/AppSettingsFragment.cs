@@ -27,7 +27,7 @@ namespace Geode.Droid.Fragments
         private Button _degreesMinutesButton;
         private CheckBox _showHemisphereCheckBox;
         private FloatingActionButton _saveButton;
-        private ApplicationUnitsSettingViewModel _appSettingsViewModel;
+        private ApplicationUnitsSettingViewModel _unitsSettingViewModel;
         private PositionFormatSettingViewModel _positionFormatSettingViewModel;
         private IMockLocationProvider _mockLocation;
         private CheckBox _mockLocationToggle;
@@ -54,8 +54,8 @@ namespace Geode.Droid.Fragments
                 switch (viewModel)
                 {
                     case ApplicationUnitsSettingViewModel applicationUnitsSettingViewModel:
-                        _appSettingsViewModel = applicationUnitsSettingViewModel;
-                        _appSettingsViewModel.PropertyChanged += UnitsSettingsChanged;
+                        _unitsSettingViewModel = applicationUnitsSettingViewModel;
+                        _unitsSettingViewModel.PropertyChanged += UnitsSettingsChanged;
                         break;
                     case PositionFormatSettingViewModel positionFormatSettingViewModel:
                         _positionFormatSettingViewModel = positionFormatSettingViewModel;
@@ -82,10 +82,10 @@ namespace Geode.Droid.Fragments
             // Unit Controls
             _unitsFeetButton = root.FindViewById<Button>(Resource.Id.unitsFeetButton);
             _unitsFeetButton.Click += SelectImperialUnits;
-            _unitsFeetButton.Selected = _appSettingsViewModel.IsImperial;
+            _unitsFeetButton.Selected = _unitsSettingViewModel.IsImperial;
             _unitsMetricButton = root.FindViewById<Button>(Resource.Id.unitsMetricButton);
             _unitsMetricButton.Click += SelectMetricUnits;
-            _unitsMetricButton.Selected = _appSettingsViewModel.IsMetric;
+            _unitsMetricButton.Selected = _unitsSettingViewModel.IsMetric;
 
             _decimalDegreesButton = root.FindViewById<Button>(Resource.Id.decimalDegreesButton);
             // Only sets the chosen format. Turning the other options off is left to the view
@@ -184,8 +184,8 @@ namespace Geode.Droid.Fragments
                 switch (viewModel)
                 {
                     case ApplicationUnitsSettingViewModel applicationUnitsSettingViewModel:
-                        _appSettingsViewModel = applicationUnitsSettingViewModel;
-                        _appSettingsViewModel.PropertyChanged -= UnitsSettingsChanged;
+                        _unitsSettingViewModel = applicationUnitsSettingViewModel;
+                        _unitsSettingViewModel.PropertyChanged -= UnitsSettingsChanged;
                         break;
                     case PositionFormatSettingViewModel positionFormatSettingViewModel:
                         _positionFormatSettingViewModel = positionFormatSettingViewModel;
@@ -239,22 +239,22 @@ namespace Geode.Droid.Fragments
         /// </summary>
         private void SelectImperialUnits(object sender, EventArgs e)
         {
-            if (_appSettingsViewModel.IsImperial)
+            if (_unitsSettingViewModel.IsImperial)
             {
                 return;
             }
 
-            _appSettingsViewModel.IsImperial = true;
+            _unitsSettingViewModel.IsImperial = true;
         }
 
         private void SelectMetricUnits(object sender, EventArgs e)
         {
-            if (_appSettingsViewModel.IsMetric)
+            if (_unitsSettingViewModel.IsMetric)
             {
                 return;
             }
 
-            _appSettingsViewModel.IsMetric = true;
+            _unitsSettingViewModel.IsMetric = true;
         }
 
         private void UnitsSettingsChanged(object sender, PropertyChangedEventArgs e)
@@ -262,10 +262,10 @@ namespace Geode.Droid.Fragments
             switch (e.PropertyName)
             {
                 case nameof(ApplicationUnitsSettingViewModel.IsImperial):
-                    _unitsFeetButton.Selected = _appSettingsViewModel.IsImperial;
+                    _unitsFeetButton.Selected = _unitsSettingViewModel.IsImperial;
                     break;
                 case nameof(ApplicationUnitsSettingViewModel.IsMetric):
-                    _unitsMetricButton.Selected = _appSettingsViewModel.IsMetric;
+                    _unitsMetricButton.Selected = _unitsSettingViewModel.IsMetric;
                     break;
             }
         }

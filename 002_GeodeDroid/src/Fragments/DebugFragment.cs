@@ -185,9 +185,9 @@ namespace Geode.Droid.Fragments
 
 		void SendUserNotification()
 		{
-			NotificationSeverity[] userNotificationStatusValues
+			NotificationSeverity[] userNotificationSeverityValues
 				= (NotificationSeverity[])Enum.GetValues(typeof(NotificationSeverity));
-			NotificationSeverity severity = userNotificationStatusValues[_userNotificationSeveritySpinner.SelectedItemPosition];
+			NotificationSeverity severity = userNotificationSeverityValues[_userNotificationSeveritySpinner.SelectedItemPosition];
 
 			NotificationPriority[] userNotificationPriorityValues
 				= (NotificationPriority[])Enum.GetValues(typeof(NotificationPriority));

@@ -52,9 +52,9 @@ namespace Geode.Droid.GeodeService
 		/// </summary>
 		public override IBinder OnBind(Intent intent)
 		{
-			var bm = ApplicationContext.GetSystemService(global::Android.Content.Context.BluetoothService) as BluetoothManager;
+			var bluetoothManager = ApplicationContext.GetSystemService(global::Android.Content.Context.BluetoothService) as BluetoothManager;
 
-			DataProvider = new BluetoothDataProvider(bm.Adapter, App.CurrentActivity, _logger);
+			DataProvider = new BluetoothDataProvider(bluetoothManager.Adapter, App.CurrentActivity, _logger);
 
 			_binder = new GeodeServiceBinder(this);
 

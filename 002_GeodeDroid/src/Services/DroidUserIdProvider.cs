@@ -26,8 +26,7 @@ namespace Geode.Droid.Services
 
             // The key exists after EnsureUserIdIsGenerated, so the empty default is not expected
             // here.
-            var userId = Preferences.Get(UserIdPreferencesKey, string.Empty);
-            return userId;
+            return Preferences.Get(UserIdPreferencesKey, string.Empty);
         }
     }
 }

@@ -37,7 +37,7 @@ namespace Geode.Droid.Services
             // Creates the parent folder before FileStream opens the file.
             outputFilePath.Parent.Touch();
 
-            using var photoStream = await openReadAsync().ConfigureAwait(false);
+            using var sourceStream = await openReadAsync().ConfigureAwait(false);
             // FileMode.Create overwrites any existing file at that path.
             using var outputStream = new FileStream(
                 (string)outputFilePath,
@@ -45,7 +45,7 @@ namespace Geode.Droid.Services
                 FileAccess.ReadWrite,
                 FileShare.None);
 
-            await photoStream.CopyToAsync(outputStream).ConfigureAwait(false);
+            await sourceStream.CopyToAsync(outputStream).ConfigureAwait(false);
 
             return outputFilePath;
         }

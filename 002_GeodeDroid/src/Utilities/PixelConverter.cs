@@ -10,8 +10,7 @@ namespace Geode.Droid.Utilities
         public static int DpToPx(float dp, Context context)
         {
             // The cast truncates: 10.5 dp at density 1.5 gives 15.75, which becomes 15 px.
-            var pixels = (int)(dp * context.Resources!.DisplayMetrics!.Density);
-            return pixels;
+            return (int)(dp * context.Resources!.DisplayMetrics!.Density);
         }
 
         /// <summary>
@@ -37,8 +36,7 @@ namespace Geode.Droid.Utilities
         /// </summary>
         public static int SpToPx(float sp, Context context)
         {
-            var pixels = (int)(sp * context.Resources!.DisplayMetrics!.ScaledDensity);
-            return pixels;
+            return (int)(sp * context.Resources!.DisplayMetrics!.ScaledDensity);
         }
     }
 }

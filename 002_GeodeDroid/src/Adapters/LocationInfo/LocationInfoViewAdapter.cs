@@ -36,12 +36,12 @@ namespace Geode.Droid.Adapters.LocationInfo
         public void AddItem(LocationItemViewModel locationItem)
         {
             var exists = false;
-            var updatedValue = locationItem.Caption;
+            var caption = locationItem.Caption;
             for (var i = 0; i < LocationItems.Count; i++)
             {
                 // Every entry with the caption is checked, so duplicates already in the list are
                 // all replaced.
-                if (updatedValue == LocationItems[i].Caption)
+                if (caption == LocationItems[i].Caption)
                 {
                     exists = true;
                     if (LocationItems[i].Data != locationItem.Data)

@@ -94,9 +94,9 @@ public class ConfiguringPortDialogFragment : DialogFragment
             ((IDialogInterface)sender).Dismiss();
         });
 
-        builder.SetNegativeButton(Resource.String.cancel, (sedner, args) =>
+        builder.SetNegativeButton(Resource.String.cancel, (sender, args) =>
         {
-            ((IDialogInterface)sedner).Dismiss();
+            ((IDialogInterface)sender).Dismiss();
         });
 
         return builder.Create();

@@ -103,12 +103,12 @@ namespace Geode.Droid.ViewModels.Toolbar
         {
             // Menu item IDs are assigned as index + 1 in UpdateMenu, so ID 1 maps to
             // _menuItems[0].
-            int tabPosition = e.Item.ItemId - 1;
+            int menuIndex = e.Item.ItemId - 1;
             // IDs beyond the built items fall through to the debug item, which Debug builds add.
-            if (tabPosition < _menuItems.Count)
+            if (menuIndex < _menuItems.Count)
             {
-                _menuItems[tabPosition].IsSelected = true;
-                _menuItems[tabPosition].SelectedCommand.Execute(null);
+                _menuItems[menuIndex].IsSelected = true;
+                _menuItems[menuIndex].SelectedCommand.Execute(null);
             }
             else if (e.Item == _debugMenuItem)
             {

@@ -36,11 +36,11 @@ public sealed class CheckBoxConfigurationContainerView : FlexboxLayout
 
         // Each width is the widest label plus 32 dp for the box itself. With no checkboxes the
         // width is just the 32 dp.
-        var maxTextWidth = GetMaxTextWidth(checkBoxes) + PixelConverter.DpToPx(CheckBoxSizeDp, Context);
+        var checkBoxWidth = GetMaxTextWidth(checkBoxes) + PixelConverter.DpToPx(CheckBoxSizeDp, Context);
 
         foreach (var checkBox in checkBoxes)
         {
-            checkBox.SetWidth(maxTextWidth);
+            checkBox.SetWidth(checkBoxWidth);
             AddView(checkBox);
         }
     }

@@ -259,11 +259,11 @@ public sealed class ConfigurationContainerView : CardView, View.IOnClickListener
         var title = _title.Text;
         // This checks for a trailing asterisk, not italics. An empty title would throw here, so
         // the title must not be empty.
-        var isTitleItalic = title[title.Length - 1] == '*';
+        var hasChangeMarker = title[title.Length - 1] == '*';
         if (_viewModel.HasChanges)
         {
             _title.SetTypeface(_title.Typeface, TypefaceStyle.Bold);
-            if (!isTitleItalic)
+            if (!hasChangeMarker)
             {
                 // The asterisk is added at most once however often HasChanges is raised.
                 _title.Text += "*";
@@ -272,7 +272,7 @@ public sealed class ConfigurationContainerView : CardView, View.IOnClickListener
         else
         {
             _title.SetTypeface(Typeface.Create(_title.Typeface, TypefaceStyle.Normal), TypefaceStyle.Normal);
-            if (isTitleItalic)
+            if (hasChangeMarker)
             {
                 // TrimEnd strips every trailing asterisk, including any that are part of the
                 // display name itself.

@@ -62,9 +62,9 @@ public sealed class SkyplotPointTextView : TextView
     /// A satellite not used in the fix is always white whatever its system; unknown systems in use
     /// are transparent.
     /// </summary>
-    public static Color GetBackgroundColor(SatelliteConstellation constellation, bool tracking)
+    public static Color GetBackgroundColor(SatelliteConstellation constellation, bool usedInFix)
     {
-        if (!tracking)
+        if (!usedInFix)
         {
             return Color.White;
         }
@@ -153,8 +153,8 @@ public sealed class SkyplotPointTextView : TextView
 
     private void SetTextSize()
     {
-        if ((int)Build.VERSION.SdkInt >=
-            26) // https://developer.android.com/guide/topics/ui/look-and-feel/autosizing-textview
+        if (Build.VERSION.SdkInt >=
+            BuildVersionCodes.O) // https://developer.android.com/guide/topics/ui/look-and-feel/autosizing-textview
         {
             // On API 26 and later the text shrinks from 12 sp down to 6 sp in 1 sp steps until the
             // number fits on one line.
