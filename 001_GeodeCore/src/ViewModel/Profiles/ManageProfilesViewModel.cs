@@ -124,23 +124,7 @@ namespace Geode.Core.ViewModel.Profiles
                 {
                     // Runs off the UI thread; exceptions are shown to the user.
                     Task.Run(() => ApplyProfile(profile))
-                        .SafeFireAndForget(ex =>
-                        {
-                            if (ex is ConfigurationWarningException warning)
-                            {
-                                UserNotification.SendWarning(
-                                    warning.Message,
-                                    warning.Caption,
-                                    actions: warning.Actions.ToUserNotificationActions());
-                            }
-                            else
-                            {
-                                UserNotification.SendWarning(ex.Message, "An error occurred applying profile");
-                            }
-
-                            // The receiver may be partly changed, so the selection is recomputed.
-                            SelectMatchingProfile();
-                        });
+                        .SafeFireAndForget(WhenApplyingProfileFails);
                 }));
 
         /// <summary>
@@ -226,27 +210,7 @@ namespace Geode.Core.ViewModel.Profiles
                 if (Set(ref _selectedProfile, value) && !_suppressApplyProfile)
                 {
                     Task.Run(() => ApplyProfile(value))
-                        .SafeFireAndForget(ex =>
-                        {
-                            // A configuration warning carries its own caption and actions; other
-                            // failures get a generic caption.
-                            if (ex is ConfigurationWarningException warning)
-                            {
-                                UserNotification.SendWarning(
-                                    warning.Message, 
-                                    warning.Caption,
-                                    actions: warning.Actions.ToUserNotificationActions());
-                            }
-                            else
-                            {
-                                UserNotification.SendWarning(ex.Message, "An error occurred applying profile");
-                            }
-
-                            // After a failed apply the receiver may be partly changed, so the
-                            // selection is recomputed from the actual configuration rather than
-                            // left on the failed profile.
-                            SelectMatchingProfile();
-                        });
+                        .SafeFireAndForget(WhenApplyingProfileFails);
                 }
             }
         }
@@ -613,6 +577,28 @@ namespace Geode.Core.ViewModel.Profiles
             // A receiver reset changes settings outside this screen, so the selected profile is
             // refreshed to match.
             NotifyReceiverConfigurationChanged();
+        }
+
+        private void WhenApplyingProfileFails(Exception ex)
+        {
+            // A configuration warning carries its own caption and actions; other
+            // failures get a generic caption.
+            if (ex is ConfigurationWarningException warning)
+            {
+                UserNotification.SendWarning(
+                    warning.Message, 
+                    warning.Caption,
+                    actions: warning.Actions.ToUserNotificationActions());
+            }
+            else
+            {
+                UserNotification.SendWarning(ex.Message, "An error occurred applying profile");
+            }
+
+            // After a failed apply the receiver may be partly changed, so the
+            // selection is recomputed from the actual configuration rather than
+            // left on the failed profile.
+            SelectMatchingProfile();
         }
 
         /// <summary>
