@@ -29,6 +29,7 @@ namespace Geode.Core.ViewModel
         private ICommand _configureCommand;
         private GpsImageType _gpsStatusImage;
         private GnssPositionStatus _lastGpsStatus;
+        private IGnssReceiver _statusReceiver;
 
         public event EventHandler WatchdogTick;
 
@@ -75,6 +76,8 @@ namespace Geode.Core.ViewModel
             // Subscribed here and removed in Cleanup; without the removal the host keeps this view
             // model alive.
             _receiverHost.CurrentGnssDeviceChanged += WhenCurrentGnssDeviceChanges;
+            // Attaches the status handler to a receiver already current.
+            WhenCurrentGnssDeviceChanges(this, EventArgs.Empty);
             // Fire-and-forget: the loop runs on the thread pool until Cleanup cancels the token.
             StartItemUpdate();
         }
@@ -152,6 +155,10 @@ namespace Geode.Core.ViewModel
             _cancellationTokenSource.Cancel();
             _cancellationTokenSource.Dispose();
             _receiverHost.CurrentGnssDeviceChanged -= WhenCurrentGnssDeviceChanges;
+            if (_statusReceiver != null)
+            {
+                _statusReceiver.GnssPositionStatusChanged -= OnGpsStatusChanged;
+            }
         }
 
         public ObservableCollection<LocationItemViewModel> GetSortedLocationItems()
@@ -318,6 +325,18 @@ namespace Geode.Core.ViewModel
 
         private void WhenCurrentGnssDeviceChanges(object sender, EventArgs e)
         {
+            // The status handler moves from the previous receiver to the current one.
+            if (_statusReceiver != null)
+            {
+                _statusReceiver.GnssPositionStatusChanged -= OnGpsStatusChanged;
+            }
+
+            _statusReceiver = _receiverHost.Current;
+            if (_statusReceiver != null)
+            {
+                _statusReceiver.GnssPositionStatusChanged += OnGpsStatusChanged;
+            }
+
             RaisePropertyChanged(() => CanConfigure);
         }
     }
