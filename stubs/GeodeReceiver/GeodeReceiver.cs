@@ -101,6 +101,14 @@ namespace Stubs.Geode
         {
             _stop.Cancel();
             _listener?.Stop();
+            DropClients();
+        }
+
+        /// <summary>
+        /// Closes every client connection and goes on listening, as a Geode whose link drops.
+        /// </summary>
+        public void DropClients()
+        {
             List<TcpClient> clients;
             lock (_clients)
             {

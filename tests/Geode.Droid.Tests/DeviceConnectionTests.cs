@@ -18,8 +18,8 @@ namespace Geode.Droid.Tests
     /// Device setup and connection: the setup screen lists the Geodes discovery finds and sets up
     /// the one chosen, and from the home menu changes the configured Geode; the toolbar's connect
     /// button connects it (its name, the connected icon, the battery and the correction source)
-    /// and disconnects it; the connection's notification stops it; a Geode that does not answer
-    /// fails to connect.
+    /// and disconnects it; the connection's notification stops it; a lost link is reported; a Geode
+    /// that does not answer fails to connect.
     /// </summary>
     [Collection(DroidAppCollection.Name)]
     public class DeviceConnectionTests
@@ -111,6 +111,20 @@ namespace Geode.Droid.Tests
 
             Assert.True(Poll.Until(() => _app.OnMain(() => !_app.Main.ConfiguredDeviceInfo.IsConnected && ConnectIcon == "blue_connect") &&
                 ConnectionNotification() == null, 10000));
+        }
+
+        [Fact]
+        public void ALostLink_IsReported_AndTheToolbarShowsTheGeodeDisconnected()
+        {
+            _app.ConnectGeode();
+            var receiverName = _app.ReceiverHost.Current.ReceiverName;
+
+            _app.Receiver.DropClients();
+
+            var lost = _app.WaitForDialog("Connection lost to " + receiverName, 10000);
+            Assert.Equal("Trying to recover the connection.", _app.OnMain(() => lost.Message));
+            _app.OnMain(() => lost.GetButton((int)DialogButtonType.Positive).PerformClick());
+            Assert.True(Poll.Until(() => _app.OnMain(() => !_app.Main.ConfiguredDeviceInfo.IsConnected && ConnectIcon == "blue_connect"), 10000));
         }
 
         [Fact]

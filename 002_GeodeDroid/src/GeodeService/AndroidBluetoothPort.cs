@@ -145,8 +145,8 @@ namespace Geode.Droid.GeodeService
 		}
 
 		/// <summary>
-		/// Sets the field directly rather than IsOpen, whose setter is private-only. Every state
-		/// reports Connected as the change type, and only Error sets the extra flag.
+		/// Sets the field directly rather than IsOpen, whose setter is private-only. A link that ends
+		/// reports SerialPortClosed, and only Failed sets the extra flag.
 		/// </summary>
 		private void BluetoothStateChanged(object sender, BluetoothStateChangeEventArgs e)
 		{
@@ -158,11 +158,11 @@ namespace Geode.Droid.GeodeService
 					break;
 				case BluetoothState.None:
 					_portOpen = false;
-					PortChanged?.Invoke(this, new SerialPortChangedEventArgs(this, SerialPortChangedEventType.Connected));
+					PortChanged?.Invoke(this, new SerialPortChangedEventArgs(this, SerialPortChangedEventType.SerialPortClosed));
 					break;
 				case BluetoothState.Failed:
 					_portOpen = false;
-					PortChanged?.Invoke(this, new SerialPortChangedEventArgs(this, SerialPortChangedEventType.Connected, true));
+					PortChanged?.Invoke(this, new SerialPortChangedEventArgs(this, SerialPortChangedEventType.SerialPortClosed, true));
 					break;
 				default:
 					break;
