@@ -1,4 +1,5 @@
 using System;
+using GARRINIX.Devices;
 using GARRINIX.Units;
 using SELVEREN.Common.Units;
 using Xunit;
@@ -6,7 +7,7 @@ using Xunit;
 namespace GARRINIX.Tests
 {
     /// <summary>
-    /// Conversions of GeoDistance and Speed.
+    /// Conversions of GeoDistance, Speed and receiver update rates.
     /// </summary>
     public class UnitTests
     {
@@ -27,6 +28,18 @@ namespace GARRINIX.Tests
             Assert.Equal(0.3048, distance.Meters, 1e-6);
             distance.Yards = 1;
             Assert.Equal(0.9144, distance.Meters, 1e-6);
+        }
+
+        [Fact]
+        public void AnUpdateRatesPeriodIsOneSecondOverItsFrequency()
+        {
+            foreach (ReceiverUpdateRates rate in Enum.GetValues(typeof(ReceiverUpdateRates)))
+            {
+                if (rate != ReceiverUpdateRates.Zero)
+                {
+                    Assert.Equal(1000 / rate.ToHz(), rate.ToMilliseconds(), 1e-9);
+                }
+            }
         }
 
         [Fact]

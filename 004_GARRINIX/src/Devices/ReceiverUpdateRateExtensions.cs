@@ -72,9 +72,8 @@ namespace GARRINIX.Devices
                     return 200;
                 case ReceiverUpdateRates.Ten:
                     return 100;
-                // Twenty gives 10, not the 50 that 1000 / 20 would give.
                 case ReceiverUpdateRates.Twenty:
-                    return 10;
+                    return 50;
                 case ReceiverUpdateRates.FiveSeconds:
                     return 5000;
                 default:
