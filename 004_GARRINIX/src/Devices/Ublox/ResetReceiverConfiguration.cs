@@ -89,6 +89,7 @@ namespace GARRINIX.Devices.Ublox
                 new GnssSystemConfigBlock(5,0,3,true,0x01),
                 new GnssSystemConfigBlock(6,8,14,true,0x01)
             }), true);
+            receiver.SendCommand(new SaveConfigCommand(), true);
         }
 
         private static void ConfigureDefaultM8T(UbloxReceiver receiver)
@@ -105,11 +106,13 @@ namespace GARRINIX.Devices.Ublox
                 new GnssSystemConfigBlock(5,0,3,true,0x05),
                 new GnssSystemConfigBlock(6,8,14,true,0x01)
             }), true);
+            receiver.SendCommand(new SaveConfigCommand(), true);
         }
 
         /// <summary>
-        /// Rates and engine settings are sent before the port change to 115200 baud, and the save
-        /// command comes last so that everything before it is persisted.
+        /// Rates and engine settings are sent before the port change to 115200 baud. The save
+        /// command is sent by the callers after the GNSS system configuration, so that everything
+        /// before it is persisted.
         /// </summary>
         private static void ConfigureM8Common(UbloxReceiver receiver)
         {
@@ -119,7 +122,6 @@ namespace GARRINIX.Devices.Ublox
                 0,null,
                 115200,
                 0, 0), true);
-            receiver.SendCommand(new SaveConfigCommand(), true);
         }
 
         private static void SetDefaultNavigationEngineSettings(UbloxReceiver receiver)
