@@ -47,6 +47,20 @@ namespace GARRINIX.Tests
         }
 
         [Fact]
+        public void TryParseStringGivesFalseForABrokenLineAndReadsALineWithItsLineEnd()
+        {
+            // Empty, cut short, and with a checksum that is not hexadecimal.
+            foreach (var line in new[] { "", "$GPGGA", "$GPGGA,123519.00*ZZ" })
+            {
+                Assert.False(NmeaString.TryParseString(line, out NmeaString _), line);
+            }
+
+            Assert.True(NmeaString.TryParseString(
+                "$GPGGA,123519.00,3351.5160,S,15112.6470,W,4,07,0.9,545.4,M,46.9,M,1.0,0012*47\r\n", out NmeaStringGga gga));
+            Assert.Equal(12, gga.DiffRefStationId);
+        }
+
+        [Fact]
         public void SentencesWithBadChecksumsAreNotTaken()
         {
             using (var host = ReceiverScripts.Connect(_port))

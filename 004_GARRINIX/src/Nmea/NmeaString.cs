@@ -176,9 +176,18 @@ namespace GARRINIX.Nmea
 		/// <returns>True if the parsing was successful.</returns>
 		public static bool TryParseString<T>(string nmeaString, out T parsedString, bool skipChecksum = false) where T : NmeaString
 		{
-			// Throws if the string is shorter than 2 characters or its checksum field cannot be
-			// parsed. This happens before any type check.
-			var components = GetStringComponents(nmeaString, skipChecksum);
+			// A string too short to split, or whose checksum field cannot be parsed, gives false
+			// before any type check.
+			Tuple<string, string, string, int> components;
+			try
+			{
+				components = GetStringComponents(nmeaString, skipChecksum);
+			}
+			catch (ArgumentException)
+			{
+				parsedString = null;
+				return false;
+			}
 			NmeaString parsed;
 
 			if (!IsMatchingStringType<T>(components.Item2))
@@ -565,17 +574,18 @@ namespace GARRINIX.Nmea
 					data += fields[i]  + delimitter;
                 }
 
-				// Data is rejoined without the final comma, and the trailing "*hh" (3 characters)
-				// is then cut off.
-				data = data.Contains("*") ? data.Remove(data.Length - 3, 3) : data;
+				// Data is rejoined without the final comma, and the trailing "*hh" (3 characters),
+				// with any white space after it, is then cut off.
+				data = data.Contains("*") ? data.Remove(data.TrimEnd().Length - 3) : data;
 			}
 			else
 			{
 				talker = nmeaString.Substring(1, 2);
 				message = nmeaString.Substring(3, 3);
 				// Using skipChecksum widens the data by 2 characters, to the string's end minus
-				// "*"; a string shorter than 10 characters throws.
-				data = nmeaString.Substring(7, nmeaString.Length - CruftLength + (skipChecksum ? 2 : 0));
+				// "*"; trailing white space such as a line end is not counted, and a string
+				// shorter than 10 characters throws.
+				data = nmeaString.Substring(7, nmeaString.TrimEnd().Length - CruftLength + (skipChecksum ? 2 : 0));
 			}
 
 			int checksum;
