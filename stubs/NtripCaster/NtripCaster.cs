@@ -97,16 +97,25 @@ namespace Stubs.Ntrip
         }
 
         /// <summary>
+        /// Closes every open client connection in order, as a caster that ends its streams does;
+        /// the caster itself keeps listening, so clients can reconnect.
+        /// </summary>
+        public void CloseConnections()
+        {
+            foreach (var client in TakeClients())
+            {
+                client.Close();
+            }
+        }
+
+        /// <summary>
         /// Stops listening and closes every client connection.
         /// </summary>
         public void Dispose()
         {
             _stop.Cancel();
             _listener?.Stop();
-            foreach (var client in TakeClients())
-            {
-                client.Close();
-            }
+            CloseConnections();
         }
 
         private List<TcpClient> TakeClients()

@@ -131,13 +131,13 @@ namespace GARRINIX.Ntrip
 
         private void InitializeReadTask()
         {
-            _readTask = Task.Run(new Action(ReadProc));
+            _readTask = Task.Run(ReadProc);
         }
 
         /// <summary>
-        /// async void, so exceptions past the catch here are not observable through _readTask.
+        /// _readTask completes when this loop has ended and the disconnect has been reported.
         /// </summary>
-        private async void ReadProc()
+        private async Task ReadProc()
         {
             _logger.Debug("Starting NTRIP socket read thread");
             _socket.ReceiveTimeout = 4500; // 4.5 seconds
@@ -318,7 +318,7 @@ namespace GARRINIX.Ntrip
         public void Dispose()
         {
             _shutdownFlag = true;
-            if (_socket.Connected)
+            if (_socket?.Connected == true)
             {
                 _socket.Shutdown();
             }
@@ -328,7 +328,7 @@ namespace GARRINIX.Ntrip
         }
 
         /// <summary>
-        /// Unhooks GGA events, so a later reconnect with SendGga relies on _lastGga from before.
+        /// Unhooks GGA events; TryReconnect hooks them again.
         /// </summary>
         public void Disconnect()
         {
@@ -337,7 +337,7 @@ namespace GARRINIX.Ntrip
             {
                 GgaProvider.GgaReceived -= OnGgaStringReceived;
             }
-            if (_socket.Connected)
+            if (_socket?.Connected == true)
             {
                 _socket.Shutdown();
             }
@@ -353,6 +353,13 @@ namespace GARRINIX.Ntrip
                 if (_socket.Connected)
                 {
                     Disconnect();
+                }
+
+                if (SendGga)
+                {
+                    // Hooked once, whether or not a Disconnect unhooked it, so new fixes reach the caster.
+                    GgaProvider.GgaReceived -= OnGgaStringReceived;
+                    HookGga();
                 }
 
                 await InitializeConnection(_socketProvider);

@@ -125,6 +125,15 @@ namespace GARRINIX.Tests.Ntrip
                 Assert.Contains(controller.StatusLog, entry => entry.Item2 == LogLevel.Warn);
             }
             Assert.True(controller.Connected);
+
+            // After the caster ends the stream in order and takes the reconnect, a new fix is the one the next
+            // reconnect sends.
+            _caster.CloseConnections();
+            Assert.True(Poll.Until(() => _caster.GgaSentences.Count > 3));
+            _port.Push(Gga(4));
+            Assert.True(Poll.Until(() => controller.State == NtripState.CorrectionsApplied));
+            _caster.DropConnections();
+            Assert.True(Poll.Until(() => _caster.GgaSentences.Contains(Gga(4).TrimEnd())));
         }
 
         [Fact]
