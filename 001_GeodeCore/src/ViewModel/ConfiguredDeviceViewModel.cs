@@ -134,7 +134,10 @@ namespace Geode.Core.ViewModel
             _deviceManager.CurrentDataProviderIsEnabledChanged -= WhenDataProvidedEnabledChanges;
             // Receiver's event forwards to Receiver.NmeaProcessor's, where InvalidateConnection
             // attaches.
-            Receiver.BatteryInfoReceived -= OnBatteryInfoReceived;
+            if (Receiver != null)
+            {
+                Receiver.BatteryInfoReceived -= OnBatteryInfoReceived;
+            }
         }
 
 
