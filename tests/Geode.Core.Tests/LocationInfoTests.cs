@@ -56,6 +56,10 @@ namespace Geode.Core.Tests
             // Less than a degree west of Greenwich is still west.
             Assert.NotNull(_app.PushFix(51.5, -0.1246));
             Assert.True(Poll.Until(() => Item<LongitudeLocationItem>().Data == "0.1246° W"), Item<LongitudeLocationItem>().Data);
+
+            // A fraction that rounds up to a whole degree carries into the degrees.
+            Assert.NotNull(_app.PushFix(41.999999, -111.5));
+            Assert.True(Poll.Until(() => latitude.Data == "42.0000° N"), latitude.Data);
         }
 
         public void Dispose()

@@ -667,6 +667,19 @@ namespace GARRINIX.Positioning
             bool decimalMode = false;
             char decimalModeSpecifier = '0';
 
+            // A value whose fraction, in the unit that carries the decimal places, rounds up to one
+            // is rounded first, so the carry reaches the whole degrees, minutes or seconds: 41.99999
+            // with "DD.DDDD" gives 42.0000, not 41.0000.
+            if (hasDecimalPlaces && decimalPlaces > 0)
+            {
+                decimal unitsPerDegree = format[decimalPosition + 1] == 'S' ? 3600 : format[decimalPosition + 1] == 'M' ? 60 : 1;
+                decimal rounded = Math.Round(decimalValue * unitsPerDegree, decimalPlaces, MidpointRounding.AwayFromZero);
+                if (Math.Truncate(rounded) != Math.Truncate(decimalValue * unitsPerDegree))
+                {
+                    decimalValue = rounded / unitsPerDegree;
+                }
+            }
+
             // Degrees are truncated toward zero, and the fraction is taken from the absolute
             // value. For example, -12.75 gives degrees -12, NotDegrees 0.75 and minutes 45.
             int degrees = (int)decimalValue;
