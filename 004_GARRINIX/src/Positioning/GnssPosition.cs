@@ -672,9 +672,11 @@ namespace GARRINIX.Positioning
             // with "DD.DDDD" gives 42.0000, not 41.0000.
             if (hasDecimalPlaces && decimalPlaces > 0)
             {
-                decimal unitsPerDegree = format[decimalPosition + 1] == 'S' ? 3600 : format[decimalPosition + 1] == 'M' ? 60 : 1;
-                decimal rounded = Math.Round(decimalValue * unitsPerDegree, decimalPlaces, MidpointRounding.AwayFromZero);
-                if (Math.Truncate(rounded) != Math.Truncate(decimalValue * unitsPerDegree))
+                char decimalUnit = format[decimalPosition + 1];
+                decimal unitsPerDegree = decimalUnit == 'S' ? 3600 : decimalUnit == 'M' ? 60 : 1;
+                decimal units = decimalValue * unitsPerDegree;
+                decimal rounded = Math.Round(units, decimalPlaces, MidpointRounding.AwayFromZero);
+                if (Math.Truncate(rounded) != Math.Truncate(units))
                 {
                     decimalValue = rounded / unitsPerDegree;
                 }
